@@ -4,7 +4,6 @@
  */
 using UnityEngine;
 
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 
 public class ClientSettings : Singleton

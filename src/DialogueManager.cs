@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft.GameStates;
 

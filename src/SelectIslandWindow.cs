@@ -7,7 +7,6 @@
  * to EnterPVP. Clear detaches the timer and the manager handler before destroying the buttons.
  */
 using System.Collections.Generic;
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Content;

@@ -4,7 +4,6 @@
  * grid. After each added button and on every screen resize, the grid gains one more column when a
  * single column would be taller than the UI root's active height.
  */
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 
 using UnityEngine;

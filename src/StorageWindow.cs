@@ -5,14 +5,12 @@
  * becomes visible, so the slots match the current contents when opened. Clear hands cleanup to
  * both controllers.
  */
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
 
 using UnityEngine;
 
 using TelnoFen.MagicCraft.GameStates;
-using TelnoFen.MagicCraft.UI;
 
 public class StorageWindow : GameWindow
 {

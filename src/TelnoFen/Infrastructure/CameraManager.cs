@@ -10,9 +10,6 @@
 using System.Linq;
 using TelnoFen.Utils;
 using UnityEngine;
-using DarkTonic.MasterAudio;
-using TelnoFen.Building;
-using disorti;
 using TelnoFen.MagicCraft.Actors;
 using TelnoFen.MagicCraft.Content;
 using System;

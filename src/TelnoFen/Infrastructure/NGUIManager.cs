@@ -7,7 +7,6 @@
  */
 using System;
 using UnityEngine;
-using TelnoFen.Infrastructure.Singletons;
 using TelnoFen.MagicCraft;
 using TelnoFen.Infrastructure.FileSystem;
 using TelnoFen.MagicCraft.Content;

@@ -3,8 +3,6 @@
  * overridden with an empty body.
  */
 using UnityEngine;
-using TelnoFen.MagicCraft.Server;
-using TelnoFen.Utils.Pools;
 
 namespace TelnoFen.Infrastructure {
 	public class PermanentUnityEvent : UnityEventRuntimeConductor {

@@ -4,8 +4,6 @@
  */
 using System;
 using UnityEngine;
-using TelnoFen.MagicCraft.Server;
-using TelnoFen.Utils.Pools;
 
 namespace TelnoFen.Infrastructure {
 	public class UnityEventRuntimeConductor : UnityEvent {

@@ -6,7 +6,6 @@
  * Dispose destroys, so callers must dispose it when the preview is no longer needed.
  */
 using System;
-using com.github.antirect.enum2int;
 using TelnoFen.Infrastructure;
 using TelnoFen.VoxelEngine;
 using DG.Tweening;

@@ -1,6 +1,5 @@
 using System;
 using TelnoFen.Infrastructure;
-using TelnoFen.Localization;
 using TelnoFen.MagicCraft.Authorization;
 using UnityEngine;
 

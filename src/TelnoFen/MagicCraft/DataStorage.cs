@@ -3,10 +3,7 @@
  * can read or overwrite them; the values written here are only the defaults.
  */
 using UnityEngine;
-using TelnoFen.Data.Repositories;
 using TelnoFen.Utils;
-using TelnoFen.MagicCraft.Server;
-using TelnoFen.MagicCraft.Settings;
 
 namespace TelnoFen.MagicCraft {
     public static class DataStorage {

@@ -13,7 +13,6 @@ using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Infrastructure;
 using TelnoFen.MagicCraft.Logic;
 using TelnoFen.MagicCraft.Managers;
-using TelnoFen.MagicCraft.PlayerUI.SidePanels;
 using TelnoFen.Utils;
 using TelnoFen.VoxelEngine;
 using UnityEngine;

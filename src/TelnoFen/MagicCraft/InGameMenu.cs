@@ -12,11 +12,7 @@ using TelnoFen.MagicCraft.GameStates;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Diagnostics;
-using TelnoFen.MagicCraft.Gameplay;
-using TelnoFen.Core.Components.NGUI;
-using TelnoFen.Core.Components;
 using TelnoFen.MagicCraft.Content;
-using TelnoFen.MagicCraft.Networking;
 
 namespace TelnoFen.MagicCraft
 {

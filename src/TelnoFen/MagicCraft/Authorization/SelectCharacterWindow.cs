@@ -7,7 +7,6 @@
  */
 using System;
 using UnityEngine;
-using TelnoFen.Sfs2X.Util;
 
 namespace TelnoFen.MagicCraft.Authorization
 {

@@ -4,12 +4,10 @@
  * realm is entered without opening the window; otherwise each realm gets a grid button.
  */
 using System;
-using Sfs2X.Util;
 using UnityEngine;
 using TelnoFen.Infrastructure;
 using Object = UnityEngine.Object;
 using TelnoFen.MagicCraft.GameStates;
-using TelnoFen.Sfs2X.Util;
 
 namespace TelnoFen.MagicCraft.Authorization
 {

@@ -1,6 +1,4 @@
 using TelnoFen.MagicCraft.Authorization;
-using TelnoFen.MagicCraft.DataBinding;
-using TelnoFen.MagicCraft.Products;
 using UnityEngine;
 
 namespace TelnoFen.MagicCraft.GameStates

@@ -3,12 +3,10 @@
  * pvp_info enters the next PVP. A nonzero status or a present pvp_info sends the check again.
  * After the retry limit the player is sent home.
  */
-using Sfs2X.Entities.Data;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Network.Server;
-using TelnoFen.MagicCraft.UI;
 
 namespace TelnoFen.MagicCraft.GameStates
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
-using TelnoFen.MagicCraft.Interfaces;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft.Actors;

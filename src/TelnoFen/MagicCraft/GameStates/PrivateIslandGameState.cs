@@ -4,7 +4,6 @@ using TelnoFen.Utils;
 using TelnoFen.VoxelEngine;
 using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.Actors;
-using TelnoFen.MagicCraft.Input;
 
 namespace TelnoFen.MagicCraft.GameStates
     {

@@ -3,15 +3,8 @@
  * registers no handlers and changes no settings. The debug behaviour its name suggests is not
  * present in this code.
  */
-using TelnoFen.MagicCraft.Animations;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft.Content;
-using TelnoFen.MagicCraft.Debugging;
-using TelnoFen.MagicCraft.Initialization;
-using TelnoFen.MagicCraft.Input;
-using TelnoFen.MagicCraft.Spells;
-using TelnoFen.MagicCraft.Spells.Articuls;
-using TelnoFen.MagicCraft.Monsters;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
 

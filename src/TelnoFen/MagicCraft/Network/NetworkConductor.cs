@@ -6,7 +6,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using System;
-using TelnoFen.Core.Network.Interface;
 using TelnoFen.Infrastructure;
 
 namespace TelnoFen.MagicCraft.Network {

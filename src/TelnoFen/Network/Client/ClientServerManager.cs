@@ -7,7 +7,6 @@ using TelnoFen.Utils;
 using TelnoFen.Infrastructure;
 using TelnoFen.VoxelEngine;
 
-using LuaClient;
 
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Network.Server;

@@ -4,7 +4,6 @@ namespace TelnoFen.MagicCraft.Network.Server
 
     using TelnoFen.Infrastructure;
     using TelnoFen.MagicCraft.Content;
-    using TelnoFen.MagicCraft.Services;
     using TelnoFen.Network.Client;
     using TelnoFen.VoxelEngine;
 

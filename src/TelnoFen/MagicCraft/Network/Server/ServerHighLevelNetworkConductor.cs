@@ -4,9 +4,7 @@
  */
 using UnityEngine;
 using UnityEngine.Networking;
-using TelnoFen.Core.Network.Interface;
 
-using UnityEngine.Networking.Types;
 
 namespace TelnoFen.MagicCraft.Network.Server {
     public class ServerHighLevelNetworkConductor : HighLevelNetworkConductor {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Interlace.Amf;
-using TelnoFen.MagicCraft.Actors.Npc;
 using TelnoFen.MagicCraft.Models;
 using TelnoFen.MagicCraft.Data;
 using TelnoFen.VoxelEngine;

@@ -1,4 +1,3 @@
-using TelnoFen.MagicCraft.GUI;
 using TelnoFen.MagicCraft.Network;
 
 namespace TelnoFen.MagicCraft.Network.Server
