@@ -14,5 +14,11 @@ public enum PrefabHolders
     NGuiBasePrefabsHolder,  // Общие префабы.
     NGuiPrefabsHolder,      // Основной UI.
     NGuiPrimitive,          // 3D объекты без света для UI.
-    SplashScreen            // Сплеш-скрин для света.
+    SplashScreen,           // Сплеш-скрин для света.
+
+    // Other names the code uses for the environment holders (cameras and voxel materials).
+    A = Enviroment,
+    A_Mobile = EnviromentMobile,
+    Cameras = Enviroment,
+    Mobile = EnviromentMobile
 }

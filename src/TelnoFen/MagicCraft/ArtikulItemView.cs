@@ -72,7 +72,7 @@ namespace TelnoFen.MagicCraft
 
                         // Each preview gets its own new Mesh, so building one voxel never
                         // overwrites another preview's geometry.
-                        meshFilter.sharedMesh = new Mesh();
+                        meshFilter.sharedMesh = new UnityEngine.Mesh();
                         builder.BuildSingleVoxel(voxelData, meshFilter.sharedMesh);
 
                         meshRenderer.sharedMaterial = voxelManager.Settings.VoxelMaterial;

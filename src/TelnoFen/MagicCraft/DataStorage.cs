@@ -13,7 +13,10 @@ namespace TelnoFen.MagicCraft {
         /// </summary>
         public const int RETRY_COUNT = 3;
 
-        public static string version;
+        /// <summary>
+        /// This client's build; ContentManager checks it against the builds named in versions.info.
+        /// </summary>
+        public static string version = "1.0.0";
         public static string launcherVersion;
         public static string forkId;
 
@@ -26,7 +29,7 @@ namespace TelnoFen.MagicCraft {
         public static int unetPort = 10000;
         public static string unetUrl = "localhost";
 
-        public static string rpc = "http://10.0.1.35:8000/";
+        public static string rpc = "http://127.0.0.1:8780/lua/";
 
         public static int islandId = 1;
 

@@ -24,7 +24,7 @@ namespace TelnoFen.MagicCraft
 		/// </summary>
 		bool isFullScreen = false;
 
-		Infrastructure.PrefabsManager prefabsManager_;
+		TelnoFen.Infrastructure.PrefabsManager prefabsManager_;
 		/// <summary>
 		/// Keyed by the code each item was added with; HandleLoginCompleted later changes an item's
 		/// code but never its key.
@@ -32,8 +32,8 @@ namespace TelnoFen.MagicCraft
 		Dictionary<InGameMenuItemCode, InGameMenuItem> items_;
 		UIButton toggleButton_;
 
-		Infrastructure.CameraManager cameraManager_;
-		Infrastructure.NGUIManager nguiManager_;
+		TelnoFen.Infrastructure.CameraManager cameraManager_;
+		TelnoFen.Infrastructure.NGUIManager nguiManager_;
 		UIWindowWithListHierarchy list_;
 		PersistanceUserSettings userSettings_;
 

@@ -136,7 +136,9 @@ namespace TelnoFen.VoxelEngine
             var playerVoxelIndex2 = (int)playerPosition2D_.y / voxelManager_.Settings.ChunkSize;
 
             tasks_ = new List<VoxelChunkTask>();
-            flush_ = new List<VoxelChunkTask>();
+            // Flush runs every frame meanwhile and ends the load once both lists are empty, so
+            // flush_ is set only when filled.
+            var flush = new List<VoxelChunkTask>();
             clear_ = new List<VoxelChunkTask>();
 
             // Adding load and find light
@@ -161,11 +163,12 @@ namespace TelnoFen.VoxelEngine
                         Add(tasks_, new SpreadLightTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
                         Add(tasks_, new RenderChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
 
-                        Add(flush_, new FlushChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
+                        Add(flush, new FlushChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
                     }
                 }
             }
 
+            flush_ = flush;
             tasksCount_ = tasks_.Count;
             tasksCompleted_ = 0;
 

@@ -13,7 +13,7 @@ namespace TelnoFen.VoxelEngine
     public class VoxelChunkView
     {
         public GameObject GameObject { get; private set; }
-        public Mesh Mesh { get; private set; }
+        public UnityEngine.Mesh Mesh { get; private set; }
 
         private static ObjectPool<VoxelChunkView> pool = new ObjectPool<VoxelChunkView>();
         private MeshFilter meshFilter_;
@@ -26,7 +26,7 @@ namespace TelnoFen.VoxelEngine
         {
             GameObject = new GameObject();
             GameObject.layer = 8;
-            Mesh = new Mesh();
+            Mesh = new UnityEngine.Mesh();
         }
 
         internal static VoxelChunkView Create(Material material, Transform parent, Vector3 position, bool addRenderer, bool addCollider)

@@ -70,7 +70,7 @@ namespace TelnoFen.VoxelEngine
 		/// checkCurrent is the state a chunk must be in to be accepted; checkNext is stamped on it
 		/// when queued and checked again at start, unless it is Unset.
 		/// </summary>
-		public void SetUp(int checkCurrent, int checkNext, bool needToBeVisible,VoxelEnviromentTaskQueue nextQueue)
+		public void SetUp(int checkCurrent, int checkNext, bool needToBeVisible,VoxelEnviromentTaskQueue nextQueue = null)
 		{
 			queue_ = new List<VoxelQueueItem>();
 			currentChunkState = checkCurrent;
@@ -111,7 +111,7 @@ namespace TelnoFen.VoxelEngine
 		/// Returns true only when the chunk was newly queued; null, invisible (when visibility is
 		/// required), already-queued or wrong-state chunks are rejected.
 		/// </summary>
-		public bool TryAdd(VoxelChunk chunk, bool tryPassToNextQueue, bool background = true)
+		public bool TryAdd(VoxelChunk chunk, bool tryPassToNextQueue = false, bool background = true)
 		{
 			var result = false;
 			try

@@ -84,7 +84,7 @@ namespace TelnoFen.MagicCraft.Authorization
 			Open();
 		}
 
-		void CreateCharacterWindow_ViewChanged(object sender, Infrastructure.BoolEventArguments e)
+		void CreateCharacterWindow_ViewChanged(object sender, TelnoFen.Infrastructure.BoolEventArguments e)
 		{
 			if(defaultSkinSelectorHierarchy_ != null)
 			{

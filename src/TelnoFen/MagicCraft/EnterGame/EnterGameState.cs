@@ -23,7 +23,7 @@ namespace TelnoFen.MagicCraft.EnterGame
         const string RPC_ARGUMENT = "rpc";
         const string DEPLOY_VERSION_ARGUMENT = "deploy_version";
         const string DEPLOY_URL_ARGUMENT = "deploy_url";
-        const GameStateType DEFAULT_GAMESTATE = GameStateType.Network;
+        const GameStateType DEFAULT_GAMESTATE = GameStateType.LoadSession;
         GameStateType nextGameState_;
 
         public EnterGameState()

@@ -5,6 +5,7 @@ using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft.Actors;
+using TelnoFen.VoxelEngine;
 
 namespace TelnoFen.MagicCraft.GameStates
 {

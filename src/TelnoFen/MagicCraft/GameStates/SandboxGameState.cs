@@ -87,7 +87,7 @@ namespace TelnoFen.MagicCraft.GameStates
             voxelEnviroment_.loadSyncMode = true;
 
             // The absolute path is turned into a file URL for Island.
-            voxelSandbox_.LoadIsland(new Island("file:///" + fileName));
+            voxelSandbox_.LoadIsland(new Island("file:///" + fileName), false);
             voxelSandbox_.AddGraphics();
             voxelSandbox_.AddInteraction();
             voxelSandbox_.VoxelInteraction.creativeMode = true;

@@ -3,10 +3,13 @@ namespace TelnoFen.MagicCraft.Logic
 	public enum MoveSwapError
 	{
 		/// <summary>
-		/// Implicit values from zero; Error is the last value.
+		/// Implicit values from zero. None is the name callers test for an allowed move, the same
+		/// value as Move; ErrorSwap is a swap refused because only part of a stack was dragged.
 		/// </summary>
 		Move, 
 		Swap, 
-		Error
+		Error,
+		ErrorSwap,
+		None = Move
 	}
 }

@@ -273,7 +273,7 @@ namespace TelnoFen.Network.Client
 
             // Slots are reset and filled before the server's contents are written, so any slot the
             // sync leaves out ends up in its initial state.
-            SlotLogic.InitSlots(slotManager_.slots, isFurniture: false, fill: true);
+            SlotLogic.InitSlots(slotManager_.slots, creativeMode: false, useStorage: true);
             for (int i = 0; i < e.slots.Length; i++)
             {
                 var slot = e.slots[i];
@@ -286,7 +286,7 @@ namespace TelnoFen.Network.Client
             for (int i = 0; i < e.loot.Length; i++)
             {
                 var loot = e.loot[i];
-                slotManager_.loot.Add(new LootItem(loot.artikulId, loot.position, loot.count));
+                slotManager_.loot.Add(new LootItem(loot.artikulId, loot.position, loot.lootId) { count = loot.count });
             }
             voxelSandbox.VoxelInteraction.LootManager.SpawnInitialLootItems();
 

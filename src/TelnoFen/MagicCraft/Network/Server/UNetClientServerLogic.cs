@@ -186,7 +186,7 @@ namespace TelnoFen.MagicCraft.Network.Server
         private void HangleError(NetworkMessage netMsg)
         {
             var data = netMsg.reader.ReadMessage<ErrorMessage>();
-            ReportError(null, new Infrastructure.ErrorEventArguments(data.errorText, -1));
+            ReportError(null, new TelnoFen.Infrastructure.ErrorEventArguments(data.errorText, -1));
         }
 
         private void LocalNetworkUpdate(object sender, System.EventArgs args)

@@ -1,0 +1,12 @@
+// Stand-in for NGUI's NGUIText: only its Alignment enum is named by the game.
+public static class NGUIText
+{
+	public enum Alignment
+	{
+		Automatic,
+		Left,
+		Center,
+		Right,
+		Justified,
+	}
+}

@@ -1,0 +1,177 @@
+// Stand-in for Unity's Matrix4x4 (mRC = row R, column C; points are column vectors).
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03;
+		public float m10, m11, m12, m13;
+		public float m20, m21, m22, m23;
+		public float m30, m31, m32, m33;
+
+		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
+		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+
+		public float this[int row, int column]
+		{
+			get
+			{
+				switch (row * 4 + column)
+				{
+					case 0: return m00; case 1: return m01; case 2: return m02; case 3: return m03;
+					case 4: return m10; case 5: return m11; case 6: return m12; case 7: return m13;
+					case 8: return m20; case 9: return m21; case 10: return m22; case 11: return m23;
+					case 12: return m30; case 13: return m31; case 14: return m32; case 15: return m33;
+					default: throw new IndexOutOfRangeException();
+				}
+			}
+			set
+			{
+				switch (row * 4 + column)
+				{
+					case 0: m00 = value; break; case 1: m01 = value; break; case 2: m02 = value; break; case 3: m03 = value; break;
+					case 4: m10 = value; break; case 5: m11 = value; break; case 6: m12 = value; break; case 7: m13 = value; break;
+					case 8: m20 = value; break; case 9: m21 = value; break; case 10: m22 = value; break; case 11: m23 = value; break;
+					case 12: m30 = value; break; case 13: m31 = value; break; case 14: m32 = value; break; case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException();
+				}
+			}
+		}
+
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
+			return new Matrix4x4
+			{
+				m00 = x.x, m01 = y.x, m02 = z.x, m03 = pos.x,
+				m10 = x.y, m11 = y.y, m12 = z.y, m13 = pos.y,
+				m20 = x.z, m21 = y.z, m22 = z.z, m23 = pos.z,
+				m33 = 1f
+			};
+		}
+
+		public static Matrix4x4 Translate(Vector3 v) { return TRS(v, Quaternion.identity, Vector3.one); }
+		public static Matrix4x4 Scale(Vector3 v) { return TRS(Vector3.zero, Quaternion.identity, v); }
+		public static Matrix4x4 Rotate(Quaternion q) { return TRS(Vector3.zero, q, Vector3.one); }
+
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			Vector3 r = MultiplyPoint3x4(p);
+			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+			return w == 0f || w == 1f ? r : r / w;
+		}
+
+		public Vector3 MultiplyPoint3x4(Vector3 p)
+		{
+			return new Vector3(
+				m00 * p.x + m01 * p.y + m02 * p.z + m03,
+				m10 * p.x + m11 * p.y + m12 * p.z + m13,
+				m20 * p.x + m21 * p.y + m22 * p.z + m23);
+		}
+
+		public Vector3 MultiplyVector(Vector3 v)
+		{
+			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+		}
+
+		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+		{
+			Matrix4x4 r = new Matrix4x4();
+			for (int i = 0; i < 4; i++)
+			{
+				for (int j = 0; j < 4; j++)
+				{
+					float s = 0f;
+					for (int k = 0; k < 4; k++)
+					{
+						s += a[i, k] * b[k, j];
+					}
+					r[i, j] = s;
+				}
+			}
+			return r;
+		}
+
+		public Matrix4x4 transpose
+		{
+			get
+			{
+				Matrix4x4 r = new Matrix4x4();
+				for (int i = 0; i < 16; i++)
+				{
+					r[i % 4, i / 4] = this[i / 4, i % 4];
+				}
+				return r;
+			}
+		}
+
+		/// Gauss-Jordan inverse; zero for a singular matrix.
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				double[,] a = new double[4, 8];
+				for (int i = 0; i < 4; i++)
+				{
+					for (int j = 0; j < 4; j++)
+					{
+						a[i, j] = this[i, j];
+					}
+					a[i, i + 4] = 1.0;
+				}
+				for (int c = 0; c < 4; c++)
+				{
+					int pivot = c;
+					for (int r = c + 1; r < 4; r++)
+					{
+						if (Math.Abs(a[r, c]) > Math.Abs(a[pivot, c]))
+						{
+							pivot = r;
+						}
+					}
+					if (Math.Abs(a[pivot, c]) < 1e-12)
+					{
+						return zero;
+					}
+					for (int j = 0; j < 8; j++)
+					{
+						double t = a[c, j]; a[c, j] = a[pivot, j]; a[pivot, j] = t;
+					}
+					double d = a[c, c];
+					for (int j = 0; j < 8; j++)
+					{
+						a[c, j] /= d;
+					}
+					for (int r = 0; r < 4; r++)
+					{
+						if (r != c)
+						{
+							double f = a[r, c];
+							for (int j = 0; j < 8; j++)
+							{
+								a[r, j] -= f * a[c, j];
+							}
+						}
+					}
+				}
+				Matrix4x4 m = new Matrix4x4();
+				for (int i = 0; i < 4; i++)
+				{
+					for (int j = 0; j < 4; j++)
+					{
+						m[i, j] = (float)a[i, j + 4];
+					}
+				}
+				return m;
+			}
+		}
+
+		public override string ToString()
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
+				m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
+		}
+	}
+}

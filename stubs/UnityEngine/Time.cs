@@ -1,0 +1,44 @@
+// Stand-in for Unity's Time: advanced by Engine.Frame (scaled and unscaled clocks, frame count);
+// realtimeSinceStartup is the process's real clock.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static readonly Stopwatch clock_ = Stopwatch.StartNew();
+
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float timeSinceLevelLoad { get; private set; }
+		public static float fixedTime { get; internal set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; private set; }
+		public static int captureFramerate { get; set; }
+		public static float realtimeSinceStartup { get { return (float)clock_.Elapsed.TotalSeconds; } }
+
+		internal static void Advance(float dt)
+		{
+			unscaledDeltaTime = dt;
+			unscaledTime += dt;
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+			timeSinceLevelLoad += deltaTime;
+			frameCount++;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = fixedTime = 0f;
+			fixedDeltaTime = 0.02f;
+			timeScale = 1f;
+			frameCount = 0;
+		}
+	}
+}

@@ -1,0 +1,300 @@
+// Play on one's own island (issue 6): the dig time of a block (InstrumentInteraction), the checks
+// of placing a block (BlockLogicManager.CanBuildBlock), and how LuaClientServer batches the
+// player's actions into island_actions, against a recording HTTP endpoint.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GameServer;
+using Interlace.Amf;
+using TelnoFen.Infrastructure;
+using TelnoFen.MagicCraft;
+using TelnoFen.MagicCraft.Actors;
+using TelnoFen.MagicCraft.Content;
+using TelnoFen.MagicCraft.GameStates;
+using TelnoFen.MagicCraft.Managers;
+using TelnoFen.MagicCraft.Network.Server;
+using TelnoFen.VoxelEngine;
+using UnityEngine;
+using Xunit;
+
+namespace MagicCraft.Tests
+{
+	[Collection("Engine")]
+	public class IslandTests : IDisposable
+	{
+		// Shipped content: voxel 1 dirt (durability 2, type 1), 3 stone (durability 6, type 2);
+		// artikul 7 the pickaxe (damage 4 on type 2, 1 otherwise).
+		const ushort Dirt = 1, Stone = 3, Pickaxe = 7;
+
+		readonly List<AmfObject> requests_ = new List<AmfObject>();
+		HttpListener listener_;
+
+		public IslandTests()
+		{
+			SingletonManager.Dispose();
+			Engine.Reset();
+			SingletonManager.Init();
+			AmfArray map = (AmfArray)AmfReader.Read(AmfWriter.Write(
+				DeployHost.ReadContentMap(Path.Combine(DeployHost.FindDeployDir(), "content_map"), "en")));
+			new ContentMap().SetValues(map.AssociativeElements);
+		}
+
+		public void Dispose()
+		{
+			SingletonManager.Dispose();
+			Engine.Reset();
+			if (listener_ != null)
+				listener_.Close();
+		}
+
+		static void EnterState(GameStateType type)
+		{
+			SingletonManager.Add(typeof(GameState), new GameState { type = type });
+		}
+
+		[Fact]
+		public void PrivateIslandDigsEveryBlockInTheFixedTime()
+		{
+			EnterState(GameStateType.PrivateIsland);
+
+			var dig = new InstrumentInteraction();
+
+			Assert.Equal(ContentMap.VoxelSettings.FixedTime, dig.GetDigTime(Stone, 0));
+			Assert.Equal(ContentMap.VoxelSettings.FixedTime, dig.GetDigTime(Dirt, Pickaxe));
+		}
+
+		[Fact]
+		public void ToolDigsWithFullDamageOnlyItsOwnDurabilityType()
+		{
+			EnterState(GameStateType.CommonIsland);
+			var dig = new InstrumentInteraction();
+			dig.DurabilityTimeSpan = 0.5f;
+			dig.MinimumTime = 0.1f;
+
+			// Stone matches the pickaxe: 6 / 4 * 0.5; dirt does not: 2 / 1 * 0.5.
+			Assert.Equal(0.75f, dig.GetDigTime(Stone, Pickaxe), 3);
+			Assert.Equal(1f, dig.GetDigTime(Dirt, Pickaxe), 3);
+		}
+
+		[Fact]
+		public void BareHandDigTimeNeverDropsBelowTheMinimum()
+		{
+			EnterState(GameStateType.CommonIsland);
+			var dig = new InstrumentInteraction();
+			dig.DurabilityTimeSpan = 0.5f;
+			dig.HandDPS = 1f;
+
+			dig.MinimumTime = 0.1f;
+			Assert.Equal(3f, dig.GetDigTime(Stone, 0), 3);
+			dig.MinimumTime = 5f;
+			Assert.Equal(5f, dig.GetDigTime(Stone, 0), 3);
+		}
+
+		// ---- placing -------------------------------------------------------------------------
+
+		const ushort Ground = 1, Carpet = 2, Lamp = 3, Torch = 4;
+
+		static VoxelManager AddWorld()
+		{
+			var manager = SingletonManager.Add(new VoxelManager());
+			var settings = manager.Settings;
+			settings.dataMap = new VoxelData[5];
+			foreach (ushort id in new[] { Ground, Carpet, Lamp, Torch })
+				settings.GetVoxelData(id, id == Torch);
+			settings.dataMap[Carpet].NotBuildOnWallOrCeil = true;
+			settings.dataMap[Lamp].NotBuildOnGround = true;
+			settings.dataMap[Torch].TorchRotation = true;
+			manager.Init();
+
+			// One ground block at (4,4,4).
+			int chunkIndex, index;
+			VoxelMath.GlobalKeyToIndex3D(new VoxelKey(4, 4, 4), out chunkIndex, out index);
+			manager.map[chunkIndex].Init(false);
+			manager.map[chunkIndex].SetVoxel(index, Ground, false, false);
+			return manager;
+		}
+
+		[Fact]
+		public void BlocksThatMustStandOnGroundAreRefusedInTheAir()
+		{
+			var logic = AddWorld().BlockLogic;
+			var onGround = new VoxelKey(4, 5, 4);
+			var inAir = new VoxelKey(4, 4, 5);
+			var ground = new VoxelKey(4, 4, 4);
+
+			Assert.True(logic.CanBuildBlock(Carpet, onGround, ground, 2));
+			Assert.False(logic.CanBuildBlock(Carpet, inAir, ground, 4));
+			Assert.True(logic.CanBuildBlock(Ground, inAir, ground, 4));
+		}
+
+		[Fact]
+		public void BlocksThatMustHangAreRefusedOnGround()
+		{
+			var logic = AddWorld().BlockLogic;
+
+			Assert.False(logic.CanBuildBlock(Lamp, new VoxelKey(4, 5, 4), new VoxelKey(4, 4, 4), 2));
+			Assert.True(logic.CanBuildBlock(Lamp, new VoxelKey(4, 3, 4), new VoxelKey(4, 4, 4), 3));
+		}
+
+		[Fact]
+		public void TorchIsRefusedOnTheTopFaceOfABlock()
+		{
+			var logic = AddWorld().BlockLogic;
+
+			Assert.False(logic.CanBuildBlock(Torch, new VoxelKey(4, 5, 4), new VoxelKey(4, 4, 4), 2));
+			Assert.True(logic.CanBuildBlock(Torch, new VoxelKey(4, 4, 5), new VoxelKey(4, 4, 4), 4));
+		}
+
+		// ---- batching of island actions --------------------------------------------------------
+
+		/// <summary>
+		/// A Lua endpoint that keeps every request and answers status 0, and the island's Lua server
+		/// set up against it, its save interval in seconds as given.
+		/// </summary>
+		LuaClientServerLogic StartServer(int saveInterval)
+		{
+			var socket = new TcpListener(IPAddress.Loopback, 0);
+			socket.Start();
+			int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+			socket.Stop();
+			listener_ = new HttpListener();
+			listener_.Prefixes.Add(string.Format("http://127.0.0.1:{0}/lua/", port));
+			listener_.Start();
+			listener_.BeginGetContext(Answer, null);
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+
+			SingletonManager.Add(new PermanentUnityEvent(), true);
+			SingletonManager.Add(new HttpService(), true);
+			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor());
+			SingletonManager.Add(new PlayerStatus()).position = new Vector3(10.5f, 40f, 12.5f);
+			SingletonManager.InitiatePhase(TelnoFen.Infrastructure.SingletonManagerCore.SingletonPhase.Init);
+
+			// Registered for the server's Init to find; their own phases are not needed here.
+			SingletonManager.Add(new PlayerManager());
+			SingletonManager.Add(new SlotManager());
+			ContentMap.ClientSettings.timeToSaveInterval = saveInterval;
+			ContentMap.ClientSettings.pingTimeInterval = 1000;
+			var server = new LuaClientServerLogic();
+			server.Init();
+			server.OnDataLoaded();
+			return server;
+		}
+
+		void Answer(IAsyncResult result)
+		{
+			HttpListenerContext context;
+			try
+			{
+				context = listener_.EndGetContext(result);
+				listener_.BeginGetContext(Answer, null);
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			var body = new MemoryStream();
+			context.Request.InputStream.CopyTo(body);
+			lock (requests_)
+				requests_.Add((AmfObject)AmfReader.Read(body.ToArray()));
+
+			var reply = new AmfObject();
+			reply.Properties["status"] = 0;
+			byte[] bytes = AmfWriter.Write(reply);
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+
+		List<AmfObject> Sent(string command)
+		{
+			lock (requests_)
+				return requests_.Where(r => (string)r.Properties[HttpService.COMMAND_KEY] == command).ToList();
+		}
+
+		static int Actions(AmfObject request)
+		{
+			return ((AmfArray)request.Properties["actions"]).DenseElements.Count;
+		}
+
+		static void RunFor(float seconds)
+		{
+			for (float t = 0; t < seconds; t += 0.05f)
+			{
+				Engine.Frame(0.05f);
+				Thread.Sleep(2);
+			}
+		}
+
+		void WaitFor(Func<bool> done)
+		{
+			var watch = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+				Engine.Frame(0.01f);
+				Thread.Sleep(5);
+			}
+		}
+
+		[Fact]
+		public void TheTwentyFifthActionSendsTheBatch()
+		{
+			var server = StartServer(1000);
+
+			for (int i = 0; i < 24; i++)
+				server.SendMoveLoot(1, Vector3.one, i);
+			RunFor(0.5f);
+			Assert.Empty(Sent("island_actions"));
+
+			server.SendMoveLoot(1, Vector3.one, 24);
+			WaitFor(() => Sent("island_actions").Count == 1);
+			AmfObject batch = Sent("island_actions")[0];
+			Assert.Equal(25, Actions(batch));
+			Assert.Equal(40, (int)((AmfObject)batch.Properties["position"]).Properties["y"]);
+		}
+
+		[Fact]
+		public void TheSaveIntervalSendsWhatIsQueuedAndNothingWhenEmpty()
+		{
+			var server = StartServer(1);
+
+			server.SendSwapSlot("p0", "p1");
+			server.SendMoveSlot("p1", "b0", 1, 2);
+			RunFor(1.2f);
+			WaitFor(() => Sent("island_actions").Count == 1);
+			Assert.Equal(2, Actions(Sent("island_actions")[0]));
+
+			RunFor(2.2f);
+			Assert.Single(Sent("island_actions"));
+		}
+
+		[Fact]
+		public void QueuedActionsAreSentBeforeACraftResultIsAsked()
+		{
+			var server = StartServer(1000);
+
+			server.SendCraftItemAdd("p0", 1, 2, string.Empty);
+			server.SendCraftGetInstantResult(1, string.Empty, 5, 1, 1, "p1");
+
+			WaitFor(() => Sent("craft_get_instant_result").Count == 1 && Sent("island_actions").Count == 1);
+			Assert.Equal(1, Actions(Sent("island_actions")[0]));
+		}
+
+		[Fact]
+		public void LeavingTheIslandSendsWhatIsQueued()
+		{
+			var server = StartServer(1000);
+
+			server.SendCreateVoxel(new VoxelKey(3, 4, 5), 1, "p0");
+			server.Dispose();
+
+			WaitFor(() => Sent("island_actions").Count == 1);
+			var action = (AmfObject)((AmfArray)Sent("island_actions")[0].Properties["actions"]).DenseElements[0];
+			Assert.Equal("voxel_create", action.Properties["action"]);
+		}
+	}
+}

@@ -1,0 +1,196 @@
+// Account and session jobs (issue 4): guest play, register and sign in, a refused sign-in, and the
+// saved session restored at start, through SessionManager/AutoSessionManager and HttpService
+// against the game server stand-in started in-process.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GameServer;
+using TelnoFen;
+using TelnoFen.Infrastructure;
+using TelnoFen.Infrastructure.SingletonManagerCore;
+using TelnoFen.MagicCraft;
+using TelnoFen.MagicCraft.Authorization;
+using UnityEngine;
+using Xunit;
+
+namespace MagicCraft.Tests
+{
+	[Collection("Engine")]
+	public class SessionTests : IDisposable
+	{
+		readonly string dir_ = Path.Combine(Path.GetTempPath(), "mc-session-" + Guid.NewGuid().ToString("N"));
+		readonly HttpListener server_;
+
+		public SessionTests()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			server_ = Program.Start(port, DeployHost.FindDeployDir());
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+			StartGame();
+		}
+
+		public void Dispose()
+		{
+			SingletonManager.Dispose();
+			Engine.Reset();
+			server_.Stop();
+		}
+
+		AutoSessionManager Session
+		{
+			get { return SingletonManager.Get<AutoSessionManager>(); }
+		}
+
+		/// <summary>
+		/// A (re)start of the game with the services GameStateSwitcher gives the session.
+		/// </summary>
+		void StartGame()
+		{
+			SingletonManager.Dispose();
+			Engine.Reset();
+			Application.persistentDataPath = Path.Combine(dir_, "client");
+			SingletonManager.Init();
+			SingletonManager.Add(new PermanentUnityEvent(), true);
+			SingletonManager.Add(new HttpService(), true);
+			var session = new AutoSessionManager();
+			SingletonManager.Add(session, true);
+			SingletonManager.Add<SessionManager>(session, true);
+			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor());
+			SingletonManager.Add(new QueueManager());
+			SingletonManager.InitiatePhase(SingletonPhase.Init);
+		}
+
+		static void RunUntil(Func<bool> done)
+		{
+			var watch = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
+				Engine.Frame(0.033f);
+				Thread.Sleep(2);
+			}
+		}
+
+		static HttpCommandTask Run(HttpCommandTask task)
+		{
+			bool completed = false;
+			task.Completed += (sender, e) => completed = true;
+			RunUntil(() => completed);
+			return task;
+		}
+
+		bool Restore()
+		{
+			bool completed = false;
+			Session.SessionCheckingCompleted += () => completed = true;
+			Session.TryResoreSession();
+			RunUntil(() => completed);
+			return Session.hasSession;
+		}
+
+		/// <summary>
+		/// What the realm and character windows do: enter the one realm, create a character and
+		/// enter it.
+		/// </summary>
+		CharacterData EnterRealmAndCreate(string name)
+		{
+			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.True(Session.ReadServerEnter(Run(Session.ServerEnter(Session.ServersInfo.realms.Values.Single()))));
+			CharacterData character = Session.ReadPres(Run(Session.PersCreate(name)), name ?? string.Empty);
+			Assert.True(Run(Session.PersEnter(character)).success);
+			return character;
+		}
+
+		/// <summary>
+		/// What the sign-in window does with a remembered e-mail account.
+		/// </summary>
+		void SignIn(string command)
+		{
+			PersistanceUserSettings settings;
+			PersistanceManager.Get(out settings);
+			settings.login = "hero@example.com";
+			settings.password = "secret";
+			settings.remember = true;
+			Assert.True(Session.ReadLogin(Run(Session.SendLogin(settings.login, settings.password, command, true))));
+		}
+
+		[Fact]
+		public void GuestPlayRegistersAGuestAndEntersABlankCharacter()
+		{
+			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			var character = EnterRealmAndCreate(null);
+
+			PersistanceUserSettings saved;
+			PersistanceManager.Get(out saved);
+			Assert.True(saved.guestUser && saved.guestPers && saved.remember);
+			Assert.Equal(character.characterId, saved.persId);
+			Assert.Equal(Session.Data["sid"], saved.sesstionId);
+		}
+
+		[Fact]
+		public void RegisterLogOutAndSignInEntersANamedCharacterWithASkin()
+		{
+			SignIn("registration");
+			Session.DeleteSesstion();
+			SignIn("login");
+			var character = EnterRealmAndCreate("Hero");
+			Assert.True(Run(Session.SetSkin(5)).success);
+
+			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.Equal("Hero", Session.ServersInfo.characters[character.characterId].name);
+		}
+
+		[Fact]
+		public void AWrongPasswordIsRefusedWithTheServersMessage()
+		{
+			SignIn("registration");
+			ErrorEventArguments error = null;
+			SingletonManager.Get<HttpService>().UnhandledError += (sender, e) => error = e;
+
+			var task = Run(Session.SendLogin("hero@example.com", "wrong", "login", false));
+
+			Assert.False(Session.ReadLogin(task));
+			Assert.Equal(task.status, error.ErrorCode);
+			Assert.Contains("password", error.Message);
+		}
+
+		[Fact]
+		public void ARestartRestoresTheSavedSessionWithoutSigningIn()
+		{
+			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			var character = EnterRealmAndCreate(null);
+			object sid = Session.Data["sid"];
+
+			StartGame();
+
+			Assert.True(Restore());
+			Assert.Equal(sid, Session.Data["sid"]);
+			Assert.Equal(character.characterId, Session.character.characterId);
+		}
+
+		[Fact]
+		public void ARestartWithAnEndedSessionSignsInAgainWithTheSavedPassword()
+		{
+			SignIn("registration");
+			var character = EnterRealmAndCreate("Hero");
+			object sid = Session.Data["sid"];
+			// A sign-in elsewhere ends the saved session.
+			Assert.True(Run(Session.SendLogin("hero@example.com", "secret", "login", false)).success);
+
+			StartGame();
+
+			Assert.True(Restore());
+			Assert.NotEqual(sid, Session.Data["sid"]);
+			Assert.Equal(character.characterId, Session.character.characterId);
+		}
+	}
+}
