@@ -2,7 +2,7 @@
  * Localised texts. Get looks a key up in the lang_texts table of the loaded content map (which is
  * already in the chosen language), then in the built-in vocabulary, and gives the key itself when
  * neither has it. The vocabulary holds the few texts needed before content exists (no internet,
- * outdated client), in the saved language or, before one is saved, the system's.
+ * outdated client, failed download), in the saved language or, before one is saved, the system's.
  */
 using System.Collections.Generic;
 using TelnoFen;
@@ -20,12 +20,14 @@ public static class Localisations
 	{
 		{ "Obsolete_Version_Android", "This version of the game is out of date. Please install the new one." },
 		{ "Error_No_Internet_Connection", "No internet connection. Check your network and try again." },
+		{ "Error_DownloadFile", "A game file failed to download:" },
 	};
 
 	private static readonly Dictionary<string, string> russian_ = new Dictionary<string, string>
 	{
 		{ "Obsolete_Version_Android", "Эта версия игры устарела. Установите новую." },
 		{ "Error_No_Internet_Connection", "Нет подключения к интернету. Проверьте сеть и попробуйте снова." },
+		{ "Error_DownloadFile", "Не удалось скачать файл игры:" },
 	};
 
 	public static Dictionary<string, string> vocabulary

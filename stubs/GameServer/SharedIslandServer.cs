@@ -201,11 +201,12 @@ namespace GameServer
 			{
 				var change = message.ReadMessage<VoxelStateChangeMessage>();
 				ushort artikul = change.value;
+				string slotName = change.slotName;
 				ArtikulsEntries entry;
 				if (ContentMap.Artikuls.TryGetValue(artikul, out entry) && entry.voxel_id != 0)
 					change.value = (ushort)entry.voxel_id;
-				player.slots.TryRemoveFromSlot(change.slotName, artikul, 1);
 				AddChange(player.room, change);
+				player.slots.TryRemoveFromSlot(slotName, artikul, 1);
 			});
 		}
 

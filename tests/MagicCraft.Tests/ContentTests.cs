@@ -49,7 +49,7 @@ namespace MagicCraft.Tests
 			Assert.Equal(20f, ContentMap.ClientSettings.gravity);
 			Assert.Equal(2, ContentMap.Artikuls[6].type_id);
 			Assert.Equal("Workbench", ContentMap.Artikuls[6].title);
-			Assert.Equal("content/maps/private_island.mcm", ContentMap.Islands[1].GetFullClientMapPath());
+			Assert.Equal("content/maps/island_1.mcm", ContentMap.Islands[1].GetFullClientMapPath());
 			Assert.Equal("Cancel", Localisations.Get("UI_Cancel"));
 		}
 

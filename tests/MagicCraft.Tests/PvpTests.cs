@@ -37,6 +37,9 @@ namespace MagicCraft.Tests
 		readonly List<string> commands_ = new List<string>();
 		readonly Dictionary<string, Dictionary<string, object>> replies_ = new Dictionary<string, Dictionary<string, object>>();
 
+		readonly string rpc_ = DataStorage.rpc;
+		readonly string deployUrl_ = ServerConfig.DEPLOY_BASE_URL;
+
 		public PvpTests()
 		{
 			SingletonManager.Dispose();
@@ -52,6 +55,8 @@ namespace MagicCraft.Tests
 				lua_.Stop();
 			if (deploy_ != null)
 				deploy_.Stop();
+			DataStorage.rpc = rpc_;
+			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
 		}
 
 		static int FreePort()

@@ -25,6 +25,11 @@ namespace TelnoFen.MagicCraft
 		/// </summary>
 		private const float takeDistance_ = 1.5f;
 		private const float fallSpeed_ = 5f;
+		/// <summary>
+		/// How far below loot the block it rests on is looked for: a little more than half a block,
+		/// as loot rests at the middle of the cell above that block.
+		/// </summary>
+		private const float restHeight_ = 0.51f;
 		private const float viewScale_ = 0.3f;
 
 		private readonly List<LootItem> items_ = new List<LootItem>();
@@ -121,12 +126,12 @@ namespace TelnoFen.MagicCraft
 		/// </summary>
 		private void Fall(LootItem item)
 		{
-			if (!IsFree(item.position.y - 0.5f - 0.01f, item.position))
+			if (!IsFree(item.position.y - restHeight_, item.position))
 				return;
 
 			Vector3 position = item.position;
 			position.y -= fallSpeed_ * Time.deltaTime;
-			float below = position.y - 0.5f;
+			float below = position.y - restHeight_;
 			if (!IsFree(below, position))
 			{
 				position.y = Mathf.Floor(below) + 1.5f;
