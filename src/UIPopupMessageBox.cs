@@ -15,10 +15,13 @@ public class UIPopupMessageBox : MonoBehaviour
     private readonly List<UILabel> messages_ = new List<UILabel>();
     private readonly List<float> shownAt_ = new List<float>();
 
-    public void AddMessage(string text, Color color)
+    private void Awake()
     {
         messageTemplate.gameObject.SetActive(false);
+    }
 
+    public void AddMessage(string text, Color color)
+    {
         var go = (GameObject)Object.Instantiate(messageTemplate.gameObject);
         go.transform.SetParent(transform, false);
         go.SetActive(true);

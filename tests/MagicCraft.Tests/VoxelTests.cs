@@ -238,9 +238,9 @@ namespace MagicCraft.Tests
 				return;
 			var maps = new[]
 			{
-				Tuple.Create("deploy/content/maps/island_1", 64, 0),
-				Tuple.Create("deploy/content/maps/island_other", 64, 1),
-				Tuple.Create("deploy/content/maps/common_1", 96, 2),
+				Tuple.Create("deploy/content/maps/island_1", 128, 0),
+				Tuple.Create("deploy/content/maps/island_other", 128, 1),
+				Tuple.Create("deploy/content/maps/common_1", 128, 2),
 				Tuple.Create("SourceMaps/SmallIsland", 32, 0)
 			};
 			foreach (var map in maps)

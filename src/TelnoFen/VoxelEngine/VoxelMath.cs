@@ -42,9 +42,13 @@ namespace TelnoFen.VoxelEngine
 			return KeyToIndexHex(k.x, k.y, k.z);
 		}
 
+		/// <summary>
+		/// The inverse of KeyToIndexHex; an index outside 0..4095 keeps only its low 12 bits
+		/// (-1 gives (15, 15, 15)).
+		/// </summary>
 		public static VoxelKey IndexToKeyHex(int index)
 		{
-			return IndexLookup.Keys[index];
+			return IndexLookup.Keys[index & 4095];
 		}
 
 		public static void GlobalKeyToIndex3D(VoxelKey global, out int chunkIndex3D, out int index3D)
