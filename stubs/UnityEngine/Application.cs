@@ -22,11 +22,24 @@ namespace UnityEngine
 		/// Every Debug.Log* line, from any thread.
 		public static event LogCallback logMessageReceivedThreaded;
 
-		/// `<current dir>/Assets`, or env UNITY_DATA_PATH; settable.
+		/// `<current dir>/Assets` (else the nearest Assets folder above, as for a run from bin/), or env
+		/// UNITY_DATA_PATH; settable.
 		public static string dataPath
 		{
-			get { return dataPath_ ?? (dataPath_ = Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.Combine(Directory.GetCurrentDirectory(), "Assets")); }
+			get { return dataPath_ ?? (dataPath_ = Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? FindAssets()); }
 			set { dataPath_ = value; }
+		}
+
+		static string FindAssets()
+		{
+			for (DirectoryInfo d = new DirectoryInfo(Directory.GetCurrentDirectory()); d != null; d = d.Parent)
+			{
+				if (Directory.Exists(Path.Combine(d.FullName, "Assets")))
+				{
+					return Path.Combine(d.FullName, "Assets");
+				}
+			}
+			return Path.Combine(Directory.GetCurrentDirectory(), "Assets");
 		}
 
 		/// `<current dir>/Persistent`, or env UNITY_PERSISTENT_PATH; settable; made on first use.

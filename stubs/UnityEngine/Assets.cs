@@ -1,7 +1,9 @@
 // Stand-ins for Unity's Resources and AssetBundle. Art and prefabs are not in the repository, so
 // both hand out blank placeholders (a placeholder prefab for GameObject, blank textures, materials,
-// fonts, clips...) unless the host or a test registered a real asset with Resources.Register. A
-// bundle made from zip bytes holds one asset per entry (a TextAsset gets the entry's text).
+// fonts, clips...) unless the host or a test registered a real asset with Resources.Register; a
+// prefab described by <dataPath>/Resources/<path>.prefab.json is built from that file (see
+// Placeholders.cs). A bundle made from zip bytes holds one asset per entry (a TextAsset gets the
+// entry's text).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +38,16 @@ namespace UnityEngine
 			string key = systemTypeInstance.FullName + ":" + path;
 			if (!placeholders_.TryGetValue(key, out asset) || asset == null)
 			{
-				asset = Placeholders.CreateAsset(systemTypeInstance, Path.GetFileName(path));
+				string file = Path.Combine(Application.dataPath, "Resources", path + ".prefab.json");
+				if ((systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance)) && File.Exists(file))
+				{
+					GameObject prefab = Placeholders.CreatePrefab(Path.GetFileName(path), File.ReadAllText(file));
+					asset = systemTypeInstance == typeof(GameObject) ? prefab : prefab.GetComponent(systemTypeInstance);
+				}
+				else
+				{
+					asset = Placeholders.CreateAsset(systemTypeInstance, Path.GetFileName(path));
+				}
 				placeholders_[key] = asset;
 			}
 			return asset;

@@ -3,16 +3,24 @@
 // concrete component by adding it and filling its serialized reference fields (public or
 // [SerializeField]) with blank children named after the fields: a component field gets a child with
 // that component (filled the same way, a few levels deep), a GameObject field a child, a Transform
-// field a child's transform; arrays and lists are left empty.
+// field a child's transform; arrays and lists are left empty. A prefab described by a file
+// Resources/<name>.prefab.json, e.g. {"components": ["PlayerPanelUISlot"], "arrays": {"toggles": 2}},
+// carries those components (full type names) on its root, and while they are filled an array field
+// of a listed name gets that many elements, children named <field><i> filled like other fields.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
 	internal static class Placeholders
 	{
 		const int MaxDepth = 4;
+
+		/// Element counts of array fields by field name, while a described prefab is built.
+		static Dictionary<string, int> arrayCounts_;
 
 		public static Object CreateAsset(Type type, string name)
 		{
@@ -68,6 +76,52 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// The prefab a Resources/<name>.prefab.json file describes.
+		public static GameObject CreatePrefab(string name, string json)
+		{
+			GameObject go = CreatePrefab(name);
+			using (JsonDocument doc = JsonDocument.Parse(json))
+			{
+				JsonElement e;
+				arrayCounts_ = new Dictionary<string, int>();
+				if (doc.RootElement.TryGetProperty("arrays", out e))
+				{
+					foreach (JsonProperty p in e.EnumerateObject())
+					{
+						arrayCounts_[p.Name] = p.Value.GetInt32();
+					}
+				}
+				try
+				{
+					if (doc.RootElement.TryGetProperty("components", out e))
+					{
+						foreach (JsonElement c in e.EnumerateArray())
+						{
+							AddFilled(go, FindType(c.GetString()) ?? throw new InvalidOperationException("prefab " + name + ": no type " + c.GetString()));
+						}
+					}
+				}
+				finally
+				{
+					arrayCounts_ = null;
+				}
+			}
+			return go;
+		}
+
+		static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t = a.GetType(name);
+				if (t != null)
+				{
+					return t;
+				}
+			}
+			return null;
+		}
+
 		static Type Concrete(Type type)
 		{
 			if (type == typeof(Renderer))
@@ -116,7 +170,17 @@ namespace UnityEngine
 				Type ft = f.FieldType;
 				if (ft.IsArray)
 				{
-					if (value == null)
+					int count;
+					if (arrayCounts_ != null && arrayCounts_.TryGetValue(f.Name, out count) && (value == null || ((Array)value).Length == 0))
+					{
+						Array array = Array.CreateInstance(ft.GetElementType(), count);
+						for (int i = 0; i < count; i++)
+						{
+							array.SetValue(Make(c.gameObject, ft.GetElementType(), f.Name + i, depth), i);
+						}
+						f.SetValue(c, array);
+					}
+					else if (value == null)
 					{
 						f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 					}
@@ -138,27 +202,38 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (ft == typeof(GameObject))
+				object made = Make(c.gameObject, ft, f.Name, depth);
+				if (made != null)
 				{
-					f.SetValue(c, Child(c.gameObject, f.Name));
-				}
-				else if (ft == typeof(Transform))
-				{
-					f.SetValue(c, Child(c.gameObject, f.Name).transform);
-				}
-				else if (ft == typeof(RectTransform))
-				{
-					f.SetValue(c, Child(c.gameObject, f.Name).EnsureRectTransform());
-				}
-				else if (depth < MaxDepth && Concrete(ft) != null)
-				{
-					GameObject child = Child(c.gameObject, f.Name);
-					Component added = child.AddComponentQuiet(Concrete(ft));
-					Fill(added, depth + 1);
-					Engine.ComponentAdded(added);
-					f.SetValue(c, added);
+					f.SetValue(c, made);
 				}
 			}
+		}
+
+		/// A blank child of parent named name giving a value of type ft, or null.
+		static object Make(GameObject parent, Type ft, string name, int depth)
+		{
+			if (ft == typeof(GameObject))
+			{
+				return Child(parent, name);
+			}
+			if (ft == typeof(Transform))
+			{
+				return Child(parent, name).transform;
+			}
+			if (ft == typeof(RectTransform))
+			{
+				return Child(parent, name).EnsureRectTransform();
+			}
+			if (depth < MaxDepth && Concrete(ft) != null)
+			{
+				GameObject child = Child(parent, name);
+				Component added = child.AddComponentQuiet(Concrete(ft));
+				Fill(added, depth + 1);
+				Engine.ComponentAdded(added);
+				return added;
+			}
+			return null;
 		}
 
 		static GameObject Child(GameObject parent, string name)

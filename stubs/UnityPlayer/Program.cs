@@ -5,7 +5,8 @@
 // before it have run. Commands: ui | click W | type W TEXT | toggle W | drag W W | key KEY [SEC] |
 // mouse N [SEC] | axis NAME V [SEC] | wait SEC | scene [PATH] | quit. W is a path in the object
 // tree (whole or its end, e.g. a name), or a label's text; quote it when it holds spaces and more
-// arguments follow ("UI Root/x" or "Some label"). Lines starting with # are skipped.
+// arguments follow ("UI Root/x" or "Some label"); W#N is the N-th (from 1) object W names, in tree
+// order (drag UIInventorySlot#1 UIInventorySlot#2). Lines starting with # are skipped.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -321,6 +322,13 @@ namespace UnityPlayer
 		static GameObject Find(string spec, bool activeOnly = true)
 		{
 			var objects = Objects(activeOnly).ToList();
+			// NAME#N: the N-th (from 1) object that NAME names, in tree order.
+			int index;
+			int hash = spec.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(spec.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out index) && index > 0)
+				spec = spec.Substring(0, hash);
+			else
+				index = 0;
 			var stages = new List<List<GameObject>>
 			{
 				objects.Where(go => PathOf(go) == spec).ToList(),
@@ -330,6 +338,13 @@ namespace UnityPlayer
 			List<GameObject> ambiguous = null;
 			foreach (var found in stages)
 			{
+				if (index > 0 && found.Count > 0)
+				{
+					if (index <= found.Count)
+						return found[index - 1];
+					Console.WriteLine("\"" + spec + "\" names only " + found.Count + " objects");
+					return null;
+				}
 				if (found.Count == 1)
 					return found[0];
 				if (found.Count > 1 && ambiguous == null)
@@ -337,7 +352,7 @@ namespace UnityPlayer
 			}
 			if (ambiguous != null)
 			{
-				Console.WriteLine("ambiguous: \"" + spec + "\" names " + ambiguous.Count + " objects; give one of these paths:");
+				Console.WriteLine("ambiguous: \"" + spec + "\" names " + ambiguous.Count + " objects; give one of these paths, or " + spec + "#N:");
 				foreach (GameObject go in ambiguous.Take(20))
 					Console.WriteLine("  " + PathOf(go));
 			}

@@ -81,7 +81,10 @@ namespace TelnoFen.Infrastructure
 
 		private void Update()
 		{
-			PointerPosition = Input.mousePosition;
+			// A locked cursor (the first-person view) stays at the centre of the screen.
+			PointerPosition = Cursor.lockState == CursorLockMode.Locked
+				? new Vector2(Screen.width * 0.5f, Screen.height * 0.5f)
+				: (Vector2)Input.mousePosition;
 			PressedKey.Alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
 			PressedKey.Ctrl = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
 			PressedKey.Shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);

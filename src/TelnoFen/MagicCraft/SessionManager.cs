@@ -28,7 +28,8 @@ namespace TelnoFen.MagicCraft
 
 		public StringDic Data { get; private set; }
 
-		public string luaServer { get; private set; }
+		public string luaServer { get { return luaServer_ ?? ServerConfig.AUTH_URL; } private set { luaServer_ = value; } }
+		private string luaServer_;
 
 		public RealmData realm { get; private set; }
 
@@ -39,9 +40,9 @@ namespace TelnoFen.MagicCraft
 		public virtual void ClearSesstion()
 		{
 			ServersInfo = null;
-			// Until a realm is entered, requests go to the auth server; ReadServerEnter switches
-			// this to the realm url.
-			luaServer = ServerConfig.AUTH_URL;
+			// Until a realm is entered, requests go to the auth server, read when sending (rpc= is
+			// applied after this Init); ReadServerEnter switches this to the realm url.
+			luaServer = null;
 			Data.Clear();
 		}
 

@@ -173,10 +173,12 @@ namespace TelnoFen.MagicCraft.GameStates
 			SingletonManager.Add(new CameraManager());
 			SingletonManager.Add(new NGUIManager());
 
-			if (Has(type, GameStateType.UseInGameMenu | GameStateType.UseUserInterface))
+			// The NoData states show their error dialogs through WindowsManager too.
+			if (Has(type, GameStateType.UseInGameMenu | GameStateType.UseUserInterface | GameStateType.NoData))
 			{
 				SingletonManager.Add(new CursorManager());
-				SingletonManager.Add(new InputManager());
+				if (Has(type, GameStateType.UseInGameMenu | GameStateType.UseUserInterface))
+					SingletonManager.Add(new InputManager());
 				SingletonManager.Add(new WindowsManager());
 			}
 
