@@ -374,11 +374,6 @@ namespace DG.Tweening
 				t.Rewind();
 		}
 
-		public static void Kill(this Tween t)
-		{
-			t.Kill();
-		}
-
 		public static bool IsPlaying(this Tween t)
 		{
 			return !t.killed_ && t.playing_;

@@ -11,9 +11,9 @@ namespace GameServer
 	public static class Program
 	{
 		/// <summary>
-		/// The folder for the server's state file (--data), the current folder by default.
+		/// The folder for the server's state file (--data), ./server-data by default.
 		/// </summary>
-		public static string DataDir = Directory.GetCurrentDirectory();
+		public static string DataDir = Path.GetFullPath("server-data");
 
 		public static void Main(string[] args)
 		{
@@ -25,6 +25,7 @@ namespace GameServer
 				else if (args[i] == "--data")
 					DataDir = Path.GetFullPath(args[++i]);
 			}
+			Directory.CreateDirectory(DataDir);
 
 			string deployDir = DeployHost.FindDeployDir();
 			if (deployDir == null)

@@ -13,8 +13,6 @@ public class EventDelegate
 		callback_ = callback;
 	}
 
-	public bool isValid { get { return callback_ != null; } }
-
 	public bool Execute()
 	{
 		if (callback_ == null)

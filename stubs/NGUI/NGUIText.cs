@@ -3,10 +3,6 @@ public static class NGUIText
 {
 	public enum Alignment
 	{
-		Automatic,
 		Left,
-		Center,
-		Right,
-		Justified,
 	}
 }

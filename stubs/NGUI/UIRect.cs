@@ -51,8 +51,6 @@ public abstract class UIRect : MonoBehaviour
 		}
 	}
 
-	public bool isAnchored { get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; } }
-
 	/// <summary>Anchors all four sides to t's edges with no offsets.</summary>
 	public void SetAnchor(Transform t)
 	{

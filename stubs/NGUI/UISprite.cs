@@ -7,8 +7,6 @@ using UnityEngine;
 public class UISpriteData
 {
 	public string name = "Sprite";
-	public int x;
-	public int y;
 	public int width;
 	public int height;
 }

@@ -13,8 +13,6 @@ public abstract class UITweener : MonoBehaviour
 	bool started_;
 	float delayLeft_;
 
-	public float tweenFactor { get { return factor_; } }
-
 	/// <summary>Goes back to the start of the current direction and samples it.</summary>
 	public void ResetToBeginning()
 	{
@@ -26,11 +24,6 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward()
 	{
 		Play(true);
-	}
-
-	public void PlayReverse()
-	{
-		Play(false);
 	}
 
 	public void Play(bool forward)

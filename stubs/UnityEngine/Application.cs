@@ -56,20 +56,6 @@ namespace UnityEngine
 			}
 			set { persistentDataPath_ = value; }
 		}
-
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "UnityCache"); } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isFocused { get { return true; } }
-		public static bool runInBackground { get; set; } = true;
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static string version { get { return "1.0"; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static string productName { get { return "MagicCraft"; } }
-		public static string companyName { get { return "DefaultCompany"; } }
-		public static string identifier { get { return "com.DefaultCompany.MagicCraft"; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
@@ -158,8 +144,6 @@ namespace UnityEngine
 			}
 		}
 
-		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
-
 		static string Unescape(string s)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -178,50 +162,8 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
-		static void Set(string key, object value)
-		{
-			Values[key] = value;
-			Save();
-		}
-
-		public static void Save()
-		{
-			StringBuilder sb = new StringBuilder();
-			foreach (KeyValuePair<string, object> pair in Values)
-			{
-				string type = pair.Value is int ? "i" : (pair.Value is float ? "f" : "s");
-				string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
-				sb.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(value)).Append('\n');
-			}
-			File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
-		}
-
-		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value ?? ""); }
-
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key)
-		{
-			if (Values.Remove(key))
-			{
-				Save();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
 
 		internal static void Reset()
 		{
@@ -245,11 +187,7 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static bool fullScreen { get; set; }
-		public static float dpi { get; set; } = 96f;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 
 		public static Resolution[] resolutions
 		{
@@ -280,40 +218,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// The machine's facts; the device id is stable for a machine and user.
-	public static class SystemInfo
-	{
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static string deviceModel { get { return "PC"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static string graphicsDeviceName { get { return "Null Device"; } }
-		public static bool supportsComputeShaders { get { return false; } }
-
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
-				{
-					byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
-					return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
-				}
-			}
-		}
-	}
-
-	public enum DeviceType
-	{
-		Unknown = 0,
-		Handheld = 1,
-		Console = 2,
-		Desktop = 3
-	}
-
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
@@ -329,50 +233,18 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static int vSyncCount { get; set; } = 1;
-		public static int antiAliasing { get; set; }
-		public static float shadowDistance { get; set; } = 150f;
-		static int level_ = 3;
-
-		public static int GetQualityLevel() { return level_; }
-		public static void SetQualityLevel(int index) { level_ = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level_ = index; }
 	}
 
 	public enum CursorLockMode
 	{
 		None = 0,
-		Locked = 1,
-		Confined = 2
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		Locked = 1
 	}
 
 	public enum NetworkReachability
 	{
 		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
 		ReachableViaLocalAreaNetwork = 2
-	}
-
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17
 	}
 
 	public enum SystemLanguage
@@ -387,7 +259,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error = 0,
-		Assert = 1,
 		Warning = 2,
 		Log = 3,
 		Exception = 4

@@ -3,7 +3,7 @@
 // fonts, clips...) unless the host or a test registered a real asset with Resources.Register; a
 // prefab described by <dataPath>/Resources/<path>.prefab.json is built from that file (see
 // Placeholders.cs). A bundle made from zip bytes holds one asset per entry (a TextAsset gets the
-// entry's text).
+// entry's text; an entry <name>.prefab.json describes the prefab <name> the same way).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -185,7 +185,12 @@ namespace UnityEngine
 			{
 				type = data != null && LooksLikeText(data) ? typeof(TextAsset) : typeof(GameObject);
 			}
-			if (data != null && type.IsAssignableFrom(typeof(TextAsset)))
+			byte[] described;
+			if (type == typeof(GameObject) && entries_.TryGetValue(Path.GetFileName(name) + ".prefab.json", out described))
+			{
+				asset = Placeholders.CreatePrefab(assetName, Encoding.UTF8.GetString(described));
+			}
+			else if (data != null && type.IsAssignableFrom(typeof(TextAsset)))
 			{
 				asset = new TextAsset(Encoding.UTF8.GetString(data), data);
 				asset.name = assetName;

@@ -18,63 +18,11 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public RenderTexture targetTexture { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
-		public bool allowHDR { get; set; }
-		public DepthTextureMode depthTextureMode { get; set; }
 
 		public int pixelWidth { get { return Math.Max(1, (int)(Screen.width * rect.width)); } }
 		public int pixelHeight { get { return Math.Max(1, (int)(Screen.height * rect.height)); } }
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
 		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
-
-		/// The enabled camera tagged "MainCamera"; else (no prefab carries tags here) the deepest
-		/// enabled camera that draws the Default layer; else the first enabled camera.
-		public static Camera main
-		{
-			get
-			{
-				Camera first = null, world = null;
-				foreach (Object o in Engine.FindObjects(typeof(Camera), false))
-				{
-					Camera c = (Camera)o;
-					if (!c.enabled)
-					{
-						continue;
-					}
-					if (c.CompareTag("MainCamera"))
-					{
-						return c;
-					}
-					first = first ?? c;
-					if ((c.cullingMask & 1) != 0 && (world == null || c.depth > world.depth))
-					{
-						world = c;
-					}
-				}
-				return world ?? first;
-			}
-		}
-
-		public static Camera current { get { return main; } }
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in Engine.FindObjects(typeof(Camera), false))
-				{
-					if (((Camera)o).enabled)
-					{
-						list.Add((Camera)o);
-					}
-				}
-				return list.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		float TanHalf { get { return (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -111,19 +59,6 @@ namespace UnityEngine
 			return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
 		}
 
-		/// A viewport point with z = distance from the camera, to world space.
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			float sx = position.x * 2f - 1f, sy = position.y * 2f - 1f;
-			if (orthographic)
-			{
-				return FromCamera(new Vector3(sx * orthographicSize * aspect, sy * orthographicSize, position.z));
-			}
-			return FromCamera(new Vector3(sx * TanHalf * aspect * position.z, sy * TanHalf * position.z, position.z));
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
 		public Ray ViewportPointToRay(Vector3 position)
 		{
 			float sx = position.x * 2f - 1f, sy = position.y * 2f - 1f;
@@ -137,46 +72,13 @@ namespace UnityEngine
 		}
 
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
-
-		public void Render() { }
-		public void ResetAspect() { }
 	}
 
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
 		SolidColor = 2,
 		Depth = 3,
 		Nothing = 4
-	}
-
-	[Flags]
-	public enum DepthTextureMode
-	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2
-	}
-
-	public sealed class Light : Behaviour
-	{
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
-		public LightType type { get; set; } = LightType.Directional;
-	}
-
-	public enum LightType
-	{
-		Spot = 0,
-		Directional = 1,
-		Point = 2
-	}
-
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player loop (not a Unity type): the host drives frames with
 // Engine.Frame. It keeps the scene's root objects and live MonoBehaviours, sends their messages
-// (found by reflection on public and private instance methods), steps coroutines, Invoke timers and
-// the frame callbacks of the DOTween/NGUI stand-ins, and runs work posted from other threads
+// (found by reflection on public and private instance methods), runs delayed Destroys and the
+// frame callbacks of the DOTween/NGUI stand-ins, and runs work posted from other threads
 // (network messages) on the main thread.
 using System;
 using System.Collections.Concurrent;
@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> roots_ = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours_ = new List<MonoBehaviour>();
-		static readonly List<Coroutine> coroutines_ = new List<Coroutine>();
 		static readonly List<Scheduled> scheduled_ = new List<Scheduled>();
 		static readonly ConcurrentQueue<Action> posted_ = new ConcurrentQueue<Action>();
 		static readonly ConcurrentDictionary<(Type, string), MethodInfo[]> methods_ = new ConcurrentDictionary<(Type, string), MethodInfo[]>();
@@ -39,8 +38,7 @@ namespace UnityEngine
 		}
 
 		/// Runs one frame: Time advances; posted work (network messages); pending Start; Update;
-		/// coroutines; FixedUpdate (as many steps as fit); frame callbacks; LateUpdate; Invoke
-		/// timers and delayed Destroy.
+		/// FixedUpdate (as many steps as fit); frame callbacks; LateUpdate; delayed Destroy.
 		public static void Frame(float deltaTime)
 		{
 			MainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
@@ -54,7 +52,6 @@ namespace UnityEngine
 			behaviours_.RemoveAll(b => b.destroyed_);
 			RunStarts();
 			Broadcast("Update", true);
-			StepCoroutines();
 			fixedAccumulator_ += Time.deltaTime;
 			int steps = 0;
 			while (fixedAccumulator_ >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
@@ -87,7 +84,6 @@ namespace UnityEngine
 			}
 			roots_.Clear();
 			behaviours_.Clear();
-			coroutines_.Clear();
 			scheduled_.Clear();
 			Action ignored;
 			while (posted_.TryDequeue(out ignored))
@@ -143,8 +139,6 @@ namespace UnityEngine
 		}
 
 		internal static void RemoveRoot(GameObject go) { roots_.Remove(go); }
-
-		internal static int RootIndex(GameObject go) { return roots_.IndexOf(go); }
 
 		internal static void SetRootIndex(GameObject go, int index)
 		{
@@ -318,7 +312,6 @@ namespace UnityEngine
 				if (mb.onEnableSent_ && !mb.gameObject_.activeInHierarchy)
 				{
 					mb.onEnableSent_ = false;
-					StopCoroutines(mb, c => true);
 					SendMessageTo(mb, "OnDisable");
 				}
 			}
@@ -370,8 +363,6 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
-				StopCoroutines(mb, co => true);
-				CancelInvoke(mb, null);
 				if (mb.onEnableSent_)
 				{
 					mb.onEnableSent_ = false;
@@ -479,13 +470,6 @@ namespace UnityEngine
 			return TryInvoke(target, name, arg, true, out result);
 		}
 
-		internal static object InvokeMethod(object target, string name, object arg)
-		{
-			object result;
-			TryInvoke(target, name, arg, true, out result);
-			return result;
-		}
-
 		static bool TryInvoke(object target, string name, object arg, bool passNull, out object result)
 		{
 			result = null;
@@ -511,66 +495,17 @@ namespace UnityEngine
 			return true;
 		}
 
-		// ---- coroutines and timers --------------------------------------------------------
-
-		internal static void StartCoroutine(Coroutine c)
-		{
-			if (c.Step())
-			{
-				coroutines_.Add(c);
-			}
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
-		{
-			foreach (Coroutine c in coroutines_)
-			{
-				if (ReferenceEquals(c.owner_, owner) && match(c))
-				{
-					c.stopped_ = true;
-				}
-			}
-		}
-
-		static void StepCoroutines()
-		{
-			foreach (Coroutine c in coroutines_.ToArray())
-			{
-				if (c.stopped_ || !c.Step())
-				{
-					c.done_ = true;
-					coroutines_.Remove(c);
-				}
-			}
-		}
+		// ---- timers -----------------------------------------------------------------------
 
 		sealed class Scheduled
 		{
 			public float at;
-			public float repeat = -1f;
-			public MonoBehaviour owner;
-			public string method;
 			public Action action;
 		}
 
 		internal static void Schedule(float delay, Action action)
 		{
 			scheduled_.Add(new Scheduled { at = Time.time + delay, action = action });
-		}
-
-		internal static void Schedule(MonoBehaviour owner, string method, float delay, float repeat)
-		{
-			scheduled_.Add(new Scheduled { at = Time.time + delay, repeat = repeat, owner = owner, method = method });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			scheduled_.RemoveAll(s => ReferenceEquals(s.owner, owner) && (method == null || s.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return scheduled_.Exists(s => ReferenceEquals(s.owner, owner) && (method == null || s.method == method));
 		}
 
 		static void RunScheduled()
@@ -581,26 +516,8 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (s.repeat > 0f)
-				{
-					s.at += s.repeat;
-				}
-				else
-				{
-					scheduled_.Remove(s);
-				}
-				if (s.action != null)
-				{
-					Guard(s.action);
-				}
-				else if (s.owner == null)
-				{
-					scheduled_.Remove(s);
-				}
-				else
-				{
-					SendMessageTo(s.owner, s.method);
-				}
+				scheduled_.Remove(s);
+				Guard(s.action);
 			}
 		}
 	}

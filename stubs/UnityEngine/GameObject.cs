@@ -1,5 +1,5 @@
 // Stand-in for Unity's GameObject: a named node with a Transform and a list of components,
-// active flags, layer and tag, SendMessage, Find, CreatePrimitive. Objects made by `new` are in
+// active flags, layer and tag, SendMessage, CreatePrimitive. Objects made by `new` are in
 // the scene; placeholder prefabs (Resources/AssetBundle) are assets outside it, and answer
 // GetComponent for a missing component by adding and filling it (see Placeholders.cs).
 using System;
@@ -21,14 +21,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, false, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false, false)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
-
 		internal GameObject(string name, bool asset, bool rectTransform)
 		{
 			this.name = name;
@@ -45,7 +37,6 @@ namespace UnityEngine
 		public Transform transform { get { return transform_; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelf_; } }
-		public bool isStatic { get; set; }
 		public int layer { get; set; }
 
 		public bool activeInHierarchy
@@ -68,8 +59,6 @@ namespace UnityEngine
 			get { return tag_; }
 			set { tag_ = string.IsNullOrEmpty(value) ? "Untagged" : value; }
 		}
-
-		public bool CompareTag(string tag) { return tag_ == tag; }
 
 		public void SetActive(bool value)
 		{
@@ -179,18 +168,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components_)
-			{
-				if (c.GetType().Name == type)
-				{
-					return c;
-				}
-			}
-			return null;
-		}
-
 		internal Component FindComponent(Type type)
 		{
 			foreach (Component c in components_)
@@ -201,12 +178,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = (T)(object)FindComponent(typeof(T));
-			return component != null;
 		}
 
 		public T[] GetComponents<T>()
@@ -222,16 +193,9 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			return components_.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed_).ToArray();
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -274,12 +238,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			CollectInChildren(this, includeInactive, result);
-		}
-
 		static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
 		{
 			if (!includeInactive && !go.activeInHierarchy)
@@ -310,24 +268,7 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = transform_; t != null; t = t.parent_)
-			{
-				if (includeInactive || t.gameObject_.activeInHierarchy)
-				{
-					list.AddRange(t.gameObject_.GetComponents<T>());
-				}
-			}
-			return list.ToArray();
-		}
-
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -345,31 +286,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!activeInHierarchy)
-			{
-				return;
-			}
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform_.children_.ToArray())
-			{
-				child.gameObject_.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transform_; t != null; t = t.parent_)
-			{
-				t.gameObject_.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
 		internal override void DestroyNow()
 		{
 			if (destroyed_)
@@ -378,62 +294,6 @@ namespace UnityEngine
 			}
 			transform_.AttachTo(null, false);
 			Engine.DestroyHierarchy(this);
-		}
-
-		/// Finds an active scene object by name, or by path ("A/B/C", a leading "/" anchors at a root).
-		public static GameObject Find(string name)
-		{
-			if (name.Contains("/"))
-			{
-				string path = name.TrimStart('/');
-				int slash = path.IndexOf('/');
-				string first = slash < 0 ? path : path.Substring(0, slash);
-				foreach (GameObject root in Engine.RootObjects)
-				{
-					if (root.name == first && root.activeInHierarchy)
-					{
-						if (slash < 0)
-						{
-							return root;
-						}
-						Transform t = root.transform_.Find(path.Substring(slash + 1));
-						if (t != null && t.gameObject_.activeInHierarchy)
-						{
-							return t.gameObject_;
-						}
-					}
-				}
-				return null;
-			}
-			foreach (GameObject go in Engine.AllSceneObjects())
-			{
-				if (go.name == name && go.activeInHierarchy)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.AllSceneObjects())
-			{
-				if (go.tag_ == tag && go.activeInHierarchy)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)
@@ -461,8 +321,6 @@ namespace UnityEngine
 	public enum PrimitiveType
 	{
 		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
 		Cube = 3,
 		Plane = 4,
 		Quad = 5

@@ -18,13 +18,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; set; }
 		public static Vector2 mouseScrollDelta { get; set; }
 		public static string inputString { get; set; } = "";
-		public static bool mousePresent { get { return true; } }
-		public static bool touchSupported { get { return false; } }
-		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled { get; set; }
-
-		public static bool anyKey { get { return held_.Count > 0; } }
-		public static bool anyKeyDown { get { return down_.Count > 0; } }
 
 		// ---- host feed ---------------------------------------------------------------------------
 
@@ -70,24 +63,8 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held_.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down_.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up_.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-
-		static KeyCode KeyFromName(string name)
-		{
-			string n = name.Replace(" ", "");
-			if (n.Length == 1 && char.IsDigit(n[0]))
-			{
-				return KeyCode.Alpha0 + (n[0] - '0');
-			}
-			KeyCode key;
-			return Enum.TryParse(n, true, out key) ? key : KeyCode.None;
-		}
 
 		/// A set axis value, or for the standard axes the keys that drive them.
 		public static float GetAxis(string axisName)
@@ -111,29 +88,7 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
 		static float Keys(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
-
-		static KeyCode ButtonKey(string buttonName)
-		{
-			switch (buttonName)
-			{
-				case "Jump": return KeyCode.Space;
-				case "Fire1": return KeyCode.Mouse0;
-				case "Fire2": return KeyCode.Mouse1;
-				case "Fire3": return KeyCode.Mouse2;
-				case "Submit": return KeyCode.Return;
-				case "Cancel": return KeyCode.Escape;
-				default: return KeyCode.None;
-			}
-		}
-
-		public static bool GetButton(string buttonName) { return GetKey(ButtonKey(buttonName)) || GetAxis(buttonName) != 0f; }
-		public static bool GetButtonDown(string buttonName) { return GetKeyDown(ButtonKey(buttonName)); }
-		public static bool GetButtonUp(string buttonName) { return GetKeyUp(ButtonKey(buttonName)); }
-
-		public static void ResetInputAxes() { axes_.Clear(); }
 	}
 
 	/// Unity's key codes (names and values as Unity has them; KeyCode.ToString() is shown to players).

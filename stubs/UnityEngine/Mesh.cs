@@ -1,5 +1,5 @@
-// Stand-in for Unity's Mesh: keeps its arrays (vertices, normals, colors, colors32, uv, uv2,
-// sub-mesh triangles) as set, hands out copies as Unity does, and computes bounds and normals.
+// Stand-in for Unity's Mesh: keeps its arrays (vertices, normals, colors32, uv, uv2, sub-mesh
+// triangles) as set, hands out copies as Unity does, and computes bounds.
 using System;
 using System.Collections.Generic;
 
@@ -28,18 +28,6 @@ namespace UnityEngine
 		{
 			get { return (Vector3[])normals_.Clone(); }
 			set { normals_ = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-		}
-
-		public Vector4[] tangents
-		{
-			get { return (Vector4[])tangents_.Clone(); }
-			set { tangents_ = value == null ? new Vector4[0] : (Vector4[])value.Clone(); }
-		}
-
-		public Color[] colors
-		{
-			get { return (Color[])colors_.Clone(); }
-			set { colors_ = value == null ? new Color[0] : (Color[])value.Clone(); }
 		}
 
 		public Color32[] colors32
@@ -103,19 +91,11 @@ namespace UnityEngine
 			set { bounds_ = value; }
 		}
 
-		public bool isReadable { get { return true; } }
-
 		internal Vector3[] VerticesNoCopy { get { return vertices_; } }
 		internal List<int[]> SubmeshesNoCopy { get { return submeshes_; } }
 
 		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-		public void SetVertices(Vector3[] inVertices) { vertices = inVertices; }
 		public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-		public void SetNormals(Vector3[] inNormals) { normals = inNormals; }
-		public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
-		public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-		public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-		public void SetColors(Color32[] inColors) { colors32 = inColors; }
 
 		public void SetUVs(int channel, List<Vector2> uvs)
 		{
@@ -128,12 +108,6 @@ namespace UnityEngine
 				uv2 = uvs.ToArray();
 			}
 		}
-
-		public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(vertices_); }
-		public void GetNormals(List<Vector3> result) { result.Clear(); result.AddRange(normals_); }
-		public void GetUVs(int channel, List<Vector2> result) { result.Clear(); result.AddRange(channel == 0 ? uv_ : uv2_); }
-
-		public void SetTriangles(int[] inTriangles, int submesh) { SetTriangles(inTriangles, submesh, true); }
 
 		public void SetTriangles(int[] inTriangles, int submesh, bool calculateBounds)
 		{
@@ -149,12 +123,6 @@ namespace UnityEngine
 		}
 
 		public void SetTriangles(List<int> inTriangles, int submesh) { SetTriangles(inTriangles.ToArray(), submesh, true); }
-		public void SetTriangles(List<int> inTriangles, int submesh, bool calculateBounds) { SetTriangles(inTriangles.ToArray(), submesh, calculateBounds); }
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh, true); }
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds) { SetTriangles(indices, submesh, calculateBounds); }
-
-		public int[] GetTriangles(int submesh) { return (int[])submeshes_[submesh].Clone(); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
 		public void Clear() { Clear(true); }
 
@@ -187,36 +155,6 @@ namespace UnityEngine
 			b.SetMinMax(min, max);
 			bounds_ = b;
 		}
-
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices_.Length];
-			foreach (int[] tris in submeshes_)
-			{
-				for (int i = 0; i + 2 < tris.Length; i += 3)
-				{
-					int a = tris[i], b = tris[i + 1], c = tris[i + 2];
-					if (a >= n.Length || b >= n.Length || c >= n.Length)
-					{
-						continue;
-					}
-					Vector3 face = Vector3.Cross(vertices_[b] - vertices_[a], vertices_[c] - vertices_[a]);
-					n[a] += face;
-					n[b] += face;
-					n[c] += face;
-				}
-			}
-			for (int i = 0; i < n.Length; i++)
-			{
-				n[i] = n[i].normalized;
-			}
-			normals_ = n;
-		}
-
-		public void RecalculateTangents() { }
-		public void MarkDynamic() { }
-		public void UploadMeshData(bool markNoLongerReadable) { }
-		public void Optimize() { }
 
 		internal override Object CloneAsset()
 		{
@@ -254,14 +192,5 @@ namespace UnityEngine
 			m.SetTriangles(tris, 0);
 			return m;
 		}
-	}
-
-	public enum MeshTopology
-	{
-		Triangles = 0,
-		Quads = 2,
-		Lines = 3,
-		LineStrip = 4,
-		Points = 5
 	}
 }

@@ -13,27 +13,17 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		internal virtual Bounds LocalBounds { get { return new Bounds(); } }
 
 		/// World-space axis-aligned bounds.
 		public Bounds bounds { get { return Physics.WorldBounds(transform, LocalBounds); } }
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Physics.RaycastCollider(this, ray, maxDistance, out hitInfo);
-		}
-
-		public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
 
 		internal virtual bool RaycastLocal(Ray ray, float maxDistance, out RaycastHit hit)
 		{
@@ -64,24 +54,6 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 
 		internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
-	}
-
-	public sealed class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		public int direction { get; set; } = 1;
-
-		internal override Bounds LocalBounds
-		{
-			get
-			{
-				Vector3 s = Vector3.one * radius * 2f;
-				s[direction] = Mathf.Max(height, radius * 2f);
-				return new Bounds(center, s);
-			}
-		}
 	}
 
 	public sealed class MeshCollider : Collider
@@ -130,62 +102,9 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class Rigidbody : Component
-	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-		public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-	}
-
-	public sealed class PhysicMaterial : Object
-	{
-	}
-
-	public struct LayerMask
-	{
-		int mask_;
-
-		public int value { get { return mask_; } set { mask_ = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.mask_; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { mask_ = intVal }; }
-
-		static readonly string[] builtIn_ = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-		public static int NameToLayer(string layerName) { return Array.IndexOf(builtIn_, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < builtIn_.Length ? builtIn_[layer] : ""; }
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0)
-				{
-					m |= 1 << l;
-				}
-			}
-			return m;
-		}
-	}
-
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
-		public const int AllLayers = -1;
-		public const int IgnoreRaycastLayer = 4;
-
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		internal static Bounds WorldBounds(Transform t, Bounds local)
 		{
@@ -276,53 +195,11 @@ namespace UnityEngine
 			return hits.ToArray();
 		}
 
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-		}
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-		{
-			Vector3 d = end - start;
-			return Raycast(new Ray(start, d), out hitInfo, d.magnitude, layerMask);
-		}
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-		{
-			List<Collider> list = new List<Collider>();
-			foreach (Object o in Engine.FindObjects(typeof(Collider), false))
-			{
-				Collider c = (Collider)o;
-				if (c.enabled && ((1 << c.gameObject.layer) & layerMask) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
-				{
-					list.Add(c);
-				}
-			}
-			return list.ToArray();
 		}
 	}
 }

@@ -6,7 +6,8 @@
 // field a child's transform; arrays and lists are left empty. A prefab described by a file
 // Resources/<name>.prefab.json, e.g. {"components": ["PlayerPanelUISlot"], "arrays": {"toggles": 2}},
 // carries those components (full type names) on its root, and while they are filled an array field
-// of a listed name gets that many elements, children named <field><i> filled like other fields.
+// (or public array property, as a renderer's sharedMaterials) of a listed name gets that many
+// elements, children named <field><i> filled like other fields (other assets: blank ones).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -160,6 +161,17 @@ namespace UnityEngine
 
 		static void Fill(Component c, int depth)
 		{
+			if (arrayCounts_ != null)
+			{
+				foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+				{
+					int count;
+					if (p.PropertyType.IsArray && p.CanWrite && arrayCounts_.TryGetValue(p.Name, out count))
+					{
+						p.SetValue(c, Elements(c.gameObject, p.PropertyType.GetElementType(), p.Name, count, depth));
+					}
+				}
+			}
 			foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
@@ -173,12 +185,7 @@ namespace UnityEngine
 					int count;
 					if (arrayCounts_ != null && arrayCounts_.TryGetValue(f.Name, out count) && (value == null || ((Array)value).Length == 0))
 					{
-						Array array = Array.CreateInstance(ft.GetElementType(), count);
-						for (int i = 0; i < count; i++)
-						{
-							array.SetValue(Make(c.gameObject, ft.GetElementType(), f.Name + i, depth), i);
-						}
-						f.SetValue(c, array);
+						f.SetValue(c, Elements(c.gameObject, ft.GetElementType(), f.Name, count, depth));
 					}
 					else if (value == null)
 					{
@@ -208,6 +215,17 @@ namespace UnityEngine
 					f.SetValue(c, made);
 				}
 			}
+		}
+
+		static Array Elements(GameObject parent, Type type, string name, int count, int depth)
+		{
+			Array array = Array.CreateInstance(type, count);
+			for (int i = 0; i < count; i++)
+			{
+				object element = Make(parent, type, name + i, depth);
+				array.SetValue(element ?? (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) ? CreateAsset(type, name + i) : null), i);
+			}
+			return array;
 		}
 
 		/// A blank child of parent named name giving a value of type ft, or null.

@@ -12,15 +12,11 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float timeSinceLevelLoad { get; private set; }
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static int captureFramerate { get; set; }
 		public static float realtimeSinceStartup { get { return (float)clock_.Elapsed.TotalSeconds; } }
 
 		internal static void Advance(float dt)

@@ -90,52 +90,11 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.parent_ != null)
-				{
-					t = t.parent_;
-				}
-				return t;
-			}
-		}
-
 		public int childCount { get { return children_.Count; } }
 
 		public Transform GetChild(int index) { return children_[index]; }
 
 		public IEnumerator GetEnumerator() { return children_.ToArray().GetEnumerator(); }
-
-		/// Finds a child by name, or a descendant by a path of names separated by '/'.
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				if (part.Length == 0)
-				{
-					continue;
-				}
-				Transform next = null;
-				foreach (Transform child in t.children_)
-				{
-					if (child.name == part)
-					{
-						next = child;
-						break;
-					}
-				}
-				if (next == null)
-				{
-					return null;
-				}
-				t = next;
-			}
-			return t;
-		}
 
 		public bool IsChildOf(Transform parent)
 		{
@@ -220,23 +179,9 @@ namespace UnityEngine
 			hasChanged = true;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in children_.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
 		List<Transform> Siblings()
 		{
 			return parent_ != null ? parent_.children_ : null;
-		}
-
-		public int GetSiblingIndex()
-		{
-			List<Transform> s = Siblings();
-			return s != null ? s.IndexOf(this) : Engine.RootIndex(gameObject_);
 		}
 
 		public void SetSiblingIndex(int index)
@@ -251,8 +196,6 @@ namespace UnityEngine
 			s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
 		}
 
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -261,8 +204,6 @@ namespace UnityEngine
 			return parent_ == null ? v : parent_.TransformPoint(v);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = parent_ == null ? p : parent_.InverseTransformPoint(p);
@@ -270,30 +211,7 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, localScale_.x), Div(v.y, localScale_.y), Div(v.z, localScale_.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 TransformVector(Vector3 v)
-		{
-			Vector3 r = localRotation_ * Vector3.Scale(localScale_, v);
-			return parent_ == null ? r : parent_.TransformVector(r);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			Vector3 r = parent_ == null ? v : parent_.InverseTransformVector(v);
-			r = Quaternion.Inverse(localRotation_) * r;
-			return new Vector3(Div(r.x, localScale_.x), Div(r.y, localScale_.y), Div(r.z, localScale_.z));
-		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
@@ -301,15 +219,6 @@ namespace UnityEngine
 		}
 
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo != null ? relativeTo.TransformDirection(translation) : translation;
-		}
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -326,8 +235,6 @@ namespace UnityEngine
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
 
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -340,38 +247,6 @@ namespace UnityEngine
 			{
 				rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 1E-12f)
-			{
-				rotation = Quaternion.LookRotation(d, worldUp);
-			}
-		}
-
-		public Matrix4x4 localToWorldMatrix
-		{
-			get { return Matrix4x4.TRS(position, rotation, lossyScale); }
-		}
-
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
 		}
 	}
 
@@ -391,22 +266,6 @@ namespace UnityEngine
 		{
 			get { return new Vector2(localPosition_.x, localPosition_.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition_.z); }
-		}
-
-		public Rect rect
-		{
-			get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-		}
-
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
 		}
 	}
 }

@@ -2,8 +2,9 @@
 // game's Executer; the command line is left to the game. Frames run about 30 times a second of
 // real time, and typed commands read from standard input (one a line) stand in for the screen,
 // keyboard and mouse; each runs between two frames, and end of input quits once the commands read
-// before it have run. Commands: ui | click W | type W TEXT | toggle W | drag W W | key KEY [SEC] |
-// mouse N [SEC] | axis NAME V [SEC] | wait SEC | scene [PATH] | quit. W is a path in the object
+// before it have run. Commands: ui | click W | type W TEXT | toggle W | drag W W |
+// key KEY [SEC|down|up] | mouse N [SEC] | axis NAME V [SEC] | wait SEC | scene [PATH] | quit (key
+// KEY down keeps it held while the next commands run, until key KEY up). W is a path in the object
 // tree (whole or its end, e.g. a name), or a label's text; quote it when it holds spaces and more
 // arguments follow ("UI Root/x" or "Some label"); W#N is the N-th (from 1) object W names, in tree
 // order (drag UIInventorySlot#1 UIInventorySlot#2). Lines starting with # are skipped.
@@ -180,7 +181,15 @@ namespace UnityPlayer
 						Console.WriteLine("no such key: " + name);
 						break;
 					}
-					float? sec = Seconds(OptionalArg(ref rest));
+					string how = OptionalArg(ref rest);
+					// "down" keeps the key held while later commands run (Shift while dragging), "up" lets it go.
+					if (how == "down" || how == "up")
+					{
+						Input.SetKey(key, how == "down");
+						Hold(null, null);
+						break;
+					}
+					float? sec = Seconds(how);
 					Input.SetKey(key, true);
 					Hold(sec, () => Input.SetKey(key, false));
 					break;
@@ -458,9 +467,11 @@ namespace UnityPlayer
 			if (go == null)
 				return;
 			GameObject target = Receiver(go, "OnClick");
+			// The path is taken first: the click may destroy the widget (a form rebuilding itself).
+			string path = PathOf(target);
 			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			UIButton button = Get<UIButton>(target);
-			Console.WriteLine("clicked " + PathOf(target) + (button != null && !button.isEnabled ? " (button disabled)" : ""));
+			Console.WriteLine("clicked " + path + (button != null && !button.isEnabled ? " (button disabled)" : ""));
 		}
 
 		static void TypeText(string spec, string text)

@@ -1,6 +1,8 @@
-// Play on one's own island (issue 6): the dig time of a block (InstrumentInteraction), the checks
-// of placing a block (BlockLogicManager.CanBuildBlock), and how LuaClientServer batches the
-// player's actions into island_actions, against a recording HTTP endpoint.
+// Play on one's own island (issue 6): the entry through PrivateIslandGameState's tasks and a dig
+// kept by the game server stand-in (started in-process), the dig time of a block
+// (InstrumentInteraction), the checks of placing a block (BlockLogicManager.CanBuildBlock), and how
+// LuaClientServer batches the player's actions into island_actions, against a recording HTTP
+// endpoint.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,6 +16,7 @@ using Interlace.Amf;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Actors;
+using TelnoFen.MagicCraft.Authorization;
 using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Managers;
@@ -33,6 +36,9 @@ namespace MagicCraft.Tests
 
 		readonly List<AmfObject> requests_ = new List<AmfObject>();
 		HttpListener listener_;
+		readonly string rpc_ = DataStorage.rpc;
+		readonly string deployUrl_ = ServerConfig.DEPLOY_BASE_URL;
+		readonly string dir_ = Path.Combine(Path.GetTempPath(), "mc-island-" + Guid.NewGuid().ToString("N"));
 
 		public IslandTests()
 		{
@@ -50,11 +56,110 @@ namespace MagicCraft.Tests
 			Engine.Reset();
 			if (listener_ != null)
 				listener_.Close();
+			DataStorage.rpc = rpc_;
+			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
+			if (Directory.Exists(dir_))
+				Directory.Delete(dir_, true);
 		}
 
 		static void EnterState(GameStateType type)
 		{
 			SingletonManager.Add(typeof(GameState), new GameState { type = type });
+		}
+
+		// ---- entry and a dig, against the game server stand-in ----------------------------------
+
+		static HttpCommandTask Run(HttpCommandTask task)
+		{
+			bool completed = false;
+			task.Completed += (sender, e) => completed = true;
+			WaitUntil(() => completed);
+			return task;
+		}
+
+		static int FreePort()
+		{
+			var socket = new TcpListener(IPAddress.Loopback, 0);
+			socket.Start();
+			int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+			socket.Stop();
+			return port;
+		}
+
+		static void WaitUntil(Func<bool> done)
+		{
+			var watch = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+				Engine.Frame(0.033f);
+				Thread.Sleep(2);
+			}
+		}
+
+		/// <summary>
+		/// Switches to the private island and runs frames until its queued tasks are done.
+		/// </summary>
+		static void EnterIsland()
+		{
+			GameState before;
+			SingletonManager.TryGet(out before);
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.PrivateIsland);
+			WaitUntil(() => SingletonManager.Get<GameState>() != before
+				&& SingletonManager.Get<PlayerManager>().PlayerController != null
+				&& SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle);
+		}
+
+		[Fact]
+		public void EnteringMeshesTheChunksAroundThePlayerAndADugBlockIsGoneAfterReEntry()
+		{
+			int port = FreePort();
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			listener_ = GameServer.Program.Start(port, DeployHost.FindDeployDir());
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			Application.persistentDataPath = Path.Combine(dir_, "client");
+
+			// What the main menu's Play does: a guest enters the one realm with a new character.
+			SingletonManager.Reset();
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+			var session = SingletonManager.Get<AutoSessionManager>();
+			Assert.True(session.ReadGuestRegistration(Run(session.SendRegistrationGuest())));
+			Assert.True(session.ReadServers(Run(session.GetServers())));
+			Assert.True(session.ReadServerEnter(Run(session.ServerEnter(session.ServersInfo.realms.Values.Single()))));
+			Assert.True(Run(session.PersEnter(session.ReadPres(Run(session.PersCreate(null)), string.Empty))).success);
+			EnterIsland();
+
+			// Look straight down and hold the button until the block under the player gives way.
+			VoxelKey? dug = null;
+			SingletonManager.Get<VoxelSandbox>().VoxelInteraction.LootManager.LootStatusChanged += (sender, e) =>
+			{
+				if (e.type == LootEventType.SpawnLoot)
+					dug = e.loot.sourceVoxelGlobalKey;
+			};
+			Input.SetAxis(InputAxisName.MOUSE_Y, -90f);
+			Engine.Frame(0.033f);
+			Input.SetAxis(InputAxisName.MOUSE_Y, 0f);
+			Input.SetMouseButton(0, true);
+			WaitUntil(() => dug.HasValue);
+			Input.SetMouseButton(0, false);
+			var manager = SingletonManager.Get<VoxelManager>();
+			var ground = new VoxelKey(SingletonManager.Get<PlayerManager>().PlayerActor.GameObject.transform.position + Vector3.down);
+			for (int dx = -1; dx <= 1; dx++)
+				for (int dz = -1; dz <= 1; dz++)
+				{
+					VoxelChunk chunk = manager.map[VoxelMath.KeyToIndexHex((ground.x >> 4) + dx, ground.y >> 4, (ground.z >> 4) + dz)];
+					Assert.True(chunk.views.Sum(v => v.Mesh.vertices.Length) > 0);
+				}
+			// The save interval sends the batch.
+			RunFor(ContentMap.ClientSettings.timeToSaveInterval + 0.5f);
+
+			EnterIsland();
+
+			var wrap = new VoxelWrap();
+			SingletonManager.Get<VoxelManager>().GetVoxel(wrap, dug.Value);
+			Assert.NotNull(wrap.byteArray);
+			Assert.Equal(0, wrap.Value);
 		}
 
 		[Fact]
@@ -158,10 +263,7 @@ namespace MagicCraft.Tests
 		/// </summary>
 		LuaClientServerLogic StartServer(int saveInterval)
 		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
+			int port = FreePort();
 			listener_ = new HttpListener();
 			listener_.Prefixes.Add(string.Format("http://127.0.0.1:{0}/lua/", port));
 			listener_.Start();

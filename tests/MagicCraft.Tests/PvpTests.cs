@@ -80,16 +80,6 @@ namespace MagicCraft.Tests
 		}
 
 		/// <summary>
-		/// Downloads that fail (a missing host or file) give up after their retries; their
-		/// reports must come in this test, not in a later one.
-		/// </summary>
-		static void Drain()
-		{
-			var watch = Stopwatch.StartNew();
-			RunUntil(() => watch.Elapsed > TimeSpan.FromSeconds(2.5));
-		}
-
-		/// <summary>
 		/// The Lua backend double at DataStorage.rpc: it records each command and answers status 0
 		/// with the reply set for the command.
 		/// </summary>
@@ -212,7 +202,6 @@ namespace MagicCraft.Tests
 			RunUntil(() => remote.ContainsKey(11));
 			Assert.Equal(new[] { 9, 11 }, remote.Keys.OrderBy(k => k));
 			Assert.True(left.GameObject == null);
-			Drain();
 		}
 
 		static ActorsCountMessage PlayerList(params int[] userIds)
@@ -265,7 +254,6 @@ namespace MagicCraft.Tests
 
 			Assert.Equal(4, Count("pvp_check"));
 			Assert.Equal(0, Count("pvp_entry"));
-			Drain();
 		}
 	}
 }

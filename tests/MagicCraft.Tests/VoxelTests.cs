@@ -20,7 +20,7 @@ namespace MagicCraft.Tests
 	[Collection("Engine")]
 	public class VoxelTests : IDisposable
 	{
-		// Block ids of the test tables, as in the content: 1..6 and 11 opaque (3 stone), 7 a
+		// Block ids of the test tables, as in the content: 1..6, 9 and 11 opaque (3 stone), 7 a
 		// transparent red lamp, 8 transparent (glass here).
 		const ushort Stone = 3, Lamp = 7, Glass = 8;
 
@@ -75,16 +75,16 @@ namespace MagicCraft.Tests
 		}
 
 		/// <summary>
-		/// A flat island of size x size columns (content block ids): stone to y 27, dirt to 30,
-		/// grass on 31; on it a planks hut, a rotated wood pillar, a torch and flowers. kind 1 adds a
-		/// stone tower, kind 2 a stair of stone blocks.
+		/// A flat island of size x size columns (content block ids): bedrock (indestructible) on y 0,
+		/// stone to y 27, dirt to 30, grass on 31; on it a planks hut, a rotated wood pillar, a torch
+		/// and flowers. kind 1 adds a stone tower, kind 2 a stair of stone blocks.
 		/// </summary>
 		static void BuildIsland(VoxelManager manager, int size, int kind)
 		{
 			for (int x = 0; x < size; x++)
 				for (int z = 0; z < size; z++)
 					for (int y = 0; y < 32; y++)
-						Set(manager, x, y, z, (ushort)(y < 28 ? 3 : y < 31 ? 1 : 2));
+						Set(manager, x, y, z, (ushort)(y == 0 ? 9 : y < 28 ? 3 : y < 31 ? 1 : 2));
 			for (int x = 8; x <= 12; x++)
 				for (int z = 8; z <= 12; z++)
 					for (int y = 32; y < 35; y++)

@@ -29,7 +29,7 @@ namespace TelnoFen.Utils
 
         public void ExtractFile(byte[] data, string destination)
         {
-            MainThreadPump.Ensure();
+            var pump = MainThreadPump.Current;
             Task.Run(() =>
             {
                 try
@@ -57,7 +57,7 @@ namespace TelnoFen.Utils
                         }
                     }
                     progress_ = 1f;
-                    MainThreadPump.Post(() =>
+                    pump.Post(() =>
                     {
                         if (Progressed != null)
                             Progressed(this, new ProgressEventArguments(1f));
@@ -67,7 +67,7 @@ namespace TelnoFen.Utils
                 }
                 catch (Exception e)
                 {
-                    MainThreadPump.Post(() =>
+                    pump.Post(() =>
                     {
                         if (ErrorHappened != null)
                             ErrorHappened(this, new ErrorEventArguments(e.Message, -1));

@@ -40,16 +40,6 @@ namespace UnityEngine
 			set { keys_ = (Keyframe[])value.Clone(); Array.Sort(keys_, (a, b) => a.time.CompareTo(b.time)); }
 		}
 
-		public int length { get { return keys_.Length; } }
-
-		public Keyframe this[int index] { get { return keys_[index]; } }
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-		}
-
 		public float Evaluate(float time)
 		{
 			if (keys_.Length == 0)

@@ -21,17 +21,10 @@ namespace UnityEngine.Networking
 			allClients_.Add(this);
 		}
 
-		public static List<NetworkClient> allClients { get { return allClients_; } }
-		public static bool active { get { return allClients_.Count > 0; } }
-
 		public NetworkConnection connection { get { return connection_; } }
-		public Dictionary<short, NetworkMessageDelegate> handlers { get { return handlers_; } }
 		public string serverIp { get; private set; } = "";
 		public int serverPort { get; private set; }
 		public bool isConnected { get { return connection_ != null && connection_.isConnected; } }
-
-		public bool Configure(ConnectionConfig config, int maxConnections) { return true; }
-		public bool Configure(HostTopology topology) { return true; }
 
 		public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers_[msgType] = handler; }
 
@@ -106,10 +99,6 @@ namespace UnityEngine.Networking
 			}
 			return connection_.Send(msgType, msg);
 		}
-
-		public bool SendByChannel(short msgType, MessageBase msg, int channelId) { return Send(msgType, msg); }
-
-		public bool SendUnreliable(short msgType, MessageBase msg) { return Send(msgType, msg); }
 
 		public void Disconnect()
 		{

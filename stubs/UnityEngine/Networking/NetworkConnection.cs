@@ -23,7 +23,6 @@ namespace UnityEngine.Networking
 		public string address;
 		public bool isReady;
 		public float lastMessageTime;
-		public bool logNetworkMessages;
 
 		public NetworkConnection() { }
 
@@ -50,8 +49,6 @@ namespace UnityEngine.Networking
 		}
 
 		public virtual bool Send(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, Channels.DefaultReliable); }
-
-		public virtual bool SendUnreliable(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, Channels.DefaultUnreliable); }
 
 		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
 		{

@@ -14,10 +14,6 @@ namespace UnityEngine.Networking
 		public int networkPort { get; set; } = 7777;
 		public string serverBindAddress { get; set; } = "";
 		public bool serverBindToIP { get; set; }
-		public int maxConnections { get; set; } = 4;
-		public bool dontDestroyOnLoad { get; set; } = true;
-		public bool runInBackground { get; set; } = true;
-		public ConnectionConfig connectionConfig { get; } = new ConnectionConfig();
 
 		void Awake()
 		{
@@ -51,16 +47,6 @@ namespace UnityEngine.Networking
 			return true;
 		}
 
-		public NetworkClient StartHost()
-		{
-			if (!StartServer())
-			{
-				return null;
-			}
-			OnStartHost();
-			return StartClient();
-		}
-
 		public void StopClient()
 		{
 			OnStopClient();
@@ -83,13 +69,6 @@ namespace UnityEngine.Networking
 			isNetworkActive = client != null;
 		}
 
-		public void StopHost()
-		{
-			OnStopHost();
-			StopServer();
-			StopClient();
-		}
-
 		/// Shuts the clients down (a server running in the same process keeps running).
 		public static void Shutdown()
 		{
@@ -104,9 +83,7 @@ namespace UnityEngine.Networking
 		public virtual void OnServerDisconnect(NetworkConnection conn) { }
 		public virtual void OnStartClient(NetworkClient client) { }
 		public virtual void OnStartServer() { }
-		public virtual void OnStartHost() { }
 		public virtual void OnStopClient() { }
 		public virtual void OnStopServer() { }
-		public virtual void OnStopHost() { }
 	}
 }

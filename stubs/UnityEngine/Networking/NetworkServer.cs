@@ -22,19 +22,6 @@ namespace UnityEngine.Networking
 
 		public static bool active { get { return listener_ != null; } }
 		public static int listenPort { get; private set; }
-		public static Dictionary<short, NetworkMessageDelegate> handlers { get { return handlers_; } }
-
-		public static ReadOnlyCollection<NetworkConnection> connections
-		{
-			get
-			{
-				connections_.RemoveAll(c => !c.isConnected);
-				return new List<NetworkConnection>(connections_).AsReadOnly();
-			}
-		}
-
-		public static bool Configure(ConnectionConfig config, int maxConnections) { return true; }
-		public static bool Configure(HostTopology topology) { return true; }
 
 		public static bool Listen(int serverPort) { return Listen("127.0.0.1", serverPort); }
 
@@ -100,31 +87,6 @@ namespace UnityEngine.Networking
 		public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers_[msgType] = handler; }
 
 		public static void UnregisterHandler(short msgType) { handlers_.Remove(msgType); }
-
-		public static void ClearHandlers() { handlers_.Clear(); }
-
-		public static bool SendToAll(short msgType, MessageBase msg)
-		{
-			bool ok = true;
-			foreach (NetworkConnection c in connections)
-			{
-				ok &= c.Send(msgType, msg);
-			}
-			return ok;
-		}
-
-		public static void SendToClient(int connectionId, short msgType, MessageBase msg)
-		{
-			foreach (NetworkConnection c in connections)
-			{
-				if (c.connectionId == connectionId)
-				{
-					c.Send(msgType, msg);
-					return;
-				}
-			}
-			Debug.LogError("Failed to send message to connection ID '" + connectionId + "', not found in connection list");
-		}
 
 		public static void DisconnectAll()
 		{

@@ -15,29 +15,10 @@ namespace UnityEngine.Networking
 
 		public NetworkWriter() { writer_ = new BinaryWriter(stream_, Encoding.UTF8, true); }
 
-		public NetworkWriter(byte[] buffer) : this() { }
-
-		public short Position { get { return (short)stream_.Position; } }
-
-		public void SeekZero() { stream_.Position = 0; stream_.SetLength(0); }
-
 		public byte[] ToArray() { return stream_.ToArray(); }
-
-		public byte[] AsArray() { return stream_.ToArray(); }
-
-		public void Write(byte value) { writer_.Write(value); }
-		public void Write(sbyte value) { writer_.Write(value); }
-		public void Write(char value) { writer_.Write((ushort)value); }
 		public void Write(bool value) { writer_.Write(value); }
-		public void Write(short value) { writer_.Write(value); }
 		public void Write(ushort value) { writer_.Write(value); }
-		public void Write(int value) { writer_.Write(value); }
-		public void Write(uint value) { writer_.Write(value); }
-		public void Write(long value) { writer_.Write(value); }
-		public void Write(ulong value) { writer_.Write(value); }
 		public void Write(float value) { writer_.Write(value); }
-		public void Write(double value) { writer_.Write(value); }
-		public void Write(decimal value) { writer_.Write(value); }
 
 		public void Write(string value)
 		{
@@ -48,28 +29,8 @@ namespace UnityEngine.Networking
 
 		public void Write(Vector2 value) { Write(value.x); Write(value.y); }
 		public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
-		public void Write(Vector4 value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
 		public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
 		public void Write(Color value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
-		public void Write(Color32 value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
-		public void Write(Rect value) { Write(value.x); Write(value.y); Write(value.width); Write(value.height); }
-		public void Write(MessageBase msg) { msg.Serialize(this); }
-
-		public void Write(byte[] buffer, int count) { writer_.Write(buffer, 0, count); }
-		public void Write(byte[] buffer, int offset, int count) { writer_.Write(buffer, offset, count); }
-
-		public void WriteBytesAndSize(byte[] buffer, int count)
-		{
-			if (buffer == null || count == 0)
-			{
-				WritePackedUInt32(0);
-				return;
-			}
-			WritePackedUInt32((uint)count);
-			writer_.Write(buffer, 0, count);
-		}
-
-		public void WriteBytesFull(byte[] buffer) { WriteBytesAndSize(buffer, buffer == null ? 0 : buffer.Length); }
 
 		public void WritePackedUInt32(uint value) { WritePackedUInt64(value); }
 
@@ -98,13 +59,6 @@ namespace UnityEngine.Networking
 
 		public NetworkReader(byte[] buffer) { buffer_ = buffer ?? new byte[0]; }
 
-		public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
-
-		public uint Position { get { return (uint)position_; } }
-		public int Length { get { return buffer_.Length; } }
-
-		public void SeekZero() { position_ = 0; }
-
 		byte[] Take(int count)
 		{
 			if (count < 0 || position_ + count > buffer_.Length)
@@ -129,23 +83,9 @@ namespace UnityEngine.Networking
 		}
 
 		public byte ReadByte() { return buffer_[Advance(1)]; }
-		public sbyte ReadSByte() { return (sbyte)buffer_[Advance(1)]; }
-		public char ReadChar() { return (char)ReadUInt16(); }
 		public bool ReadBoolean() { return buffer_[Advance(1)] != 0; }
-		public short ReadInt16() { return BitConverter.ToInt16(buffer_, Advance(2)); }
 		public ushort ReadUInt16() { return BitConverter.ToUInt16(buffer_, Advance(2)); }
-		public int ReadInt32() { return BitConverter.ToInt32(buffer_, Advance(4)); }
-		public uint ReadUInt32() { return BitConverter.ToUInt32(buffer_, Advance(4)); }
-		public long ReadInt64() { return BitConverter.ToInt64(buffer_, Advance(8)); }
-		public ulong ReadUInt64() { return BitConverter.ToUInt64(buffer_, Advance(8)); }
 		public float ReadSingle() { return BitConverter.ToSingle(buffer_, Advance(4)); }
-		public double ReadDouble() { return BitConverter.ToDouble(buffer_, Advance(8)); }
-
-		public decimal ReadDecimal()
-		{
-			int[] bits = { ReadInt32(), ReadInt32(), ReadInt32(), ReadInt32() };
-			return new decimal(bits);
-		}
 
 		public string ReadString()
 		{
@@ -155,19 +95,8 @@ namespace UnityEngine.Networking
 
 		public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
 		public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Vector4 ReadVector4() { return new Vector4(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
 		public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
 		public Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Color32 ReadColor32() { return new Color32(ReadByte(), ReadByte(), ReadByte(), ReadByte()); }
-		public Rect ReadRect() { return new Rect(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-
-		public byte[] ReadBytes(int count) { return Take(count); }
-
-		public byte[] ReadBytesAndSize()
-		{
-			int count = (int)ReadPackedUInt32();
-			return count == 0 ? null : Take(count);
-		}
 
 		public uint ReadPackedUInt32() { return (uint)ReadPackedUInt64(); }
 

@@ -40,7 +40,7 @@ namespace TelnoFen.Infrastructure.FileSystem
         {
             if (Loaded)
             {
-                MainThreadPump.Post(() => done(bytes_));
+                MainThreadPump.Current.Post(() => done(bytes_));
                 return;
             }
 
@@ -49,10 +49,11 @@ namespace TelnoFen.Infrastructure.FileSystem
                 return;
 
             started_ = true;
-            Task.Run(Fetch);
+            var pump = MainThreadPump.Current;
+            Task.Run(() => Fetch(pump));
         }
 
-        private async Task Fetch()
+        private async Task Fetch(MainThreadPump pump)
         {
             Exception error = null;
             for (int attempt = 0; attempt < DataStorage.RETRY_COUNT; attempt++)
@@ -60,9 +61,9 @@ namespace TelnoFen.Infrastructure.FileSystem
                 try
                 {
                     byte[] bytes = Address.StartsWith("file://", StringComparison.OrdinalIgnoreCase)
-                        ? File.ReadAllBytes(new Uri(Address).LocalPath)
+                        ? File.ReadAllBytes(Address.Substring("file://".Length))
                         : await http_.GetByteArrayAsync(Address);
-                    MainThreadPump.Post(() => Finish(bytes));
+                    pump.Post(() => Finish(bytes));
                     return;
                 }
                 catch (Exception e)
@@ -71,7 +72,7 @@ namespace TelnoFen.Infrastructure.FileSystem
                     await Task.Delay(500);
                 }
             }
-            MainThreadPump.Post(() => Fail(error));
+            pump.Post(() => Fail(error));
         }
 
         private void Finish(byte[] bytes)

@@ -28,7 +28,6 @@ namespace TelnoFen.Infrastructure.FileSystem
             }
 
             // The queues belong to the running state, so the state's QueueManager is asked each time.
-            MainThreadPump.Ensure();
             var holder = new FileHolder(getter, type);
             SingletonManager.Get<QueueManager>().AddTask(holder, queue);
             return holder;

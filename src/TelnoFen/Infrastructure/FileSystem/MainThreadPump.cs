@@ -1,7 +1,8 @@
 /*
  * Runs work handed over from worker threads (finished downloads, finished unzips) on the main
- * thread, in the next frame's Update of one hidden, permanent object. Ensure must be called from
- * the main thread before work is posted.
+ * thread, in the next frame's Update of one hidden, permanent object. The worker posts to the pump
+ * that Current gave on the main thread when the work began, so work of a scene that has been torn
+ * down since (the pump destroyed with it) never runs in the next one.
  */
 using System;
 using System.Collections.Concurrent;
@@ -11,20 +12,24 @@ namespace TelnoFen.Infrastructure.FileSystem
 {
     internal class MainThreadPump : MonoBehaviour
     {
-        private static readonly ConcurrentQueue<Action> pending_ = new ConcurrentQueue<Action>();
+        private readonly ConcurrentQueue<Action> pending_ = new ConcurrentQueue<Action>();
         private static MainThreadPump instance_;
 
-        public static void Ensure()
+        public static MainThreadPump Current
         {
-            if (instance_ != null)
-                return;
-
-            var holder = new GameObject("MainThreadPump");
-            DontDestroyOnLoad(holder);
-            instance_ = holder.AddComponent<MainThreadPump>();
+            get
+            {
+                if (instance_ == null)
+                {
+                    var holder = new GameObject("MainThreadPump");
+                    DontDestroyOnLoad(holder);
+                    instance_ = holder.AddComponent<MainThreadPump>();
+                }
+                return instance_;
+            }
         }
 
-        public static void Post(Action action)
+        public void Post(Action action)
         {
             pending_.Enqueue(action);
         }

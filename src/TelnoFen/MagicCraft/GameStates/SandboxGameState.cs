@@ -50,6 +50,7 @@ namespace TelnoFen.MagicCraft.GameStates
             SingletonManager.Get(out playerManager_);
             SingletonManager.Get(out voxelSandbox_);
             SingletonManager.Get(out voxelEnviroment_);
+            SingletonManager.Get<InputManager>().ButtonPressed += HandleButtonPressed;
 
             // Replace removes every "Assets" in the path, not only the last folder, so a path like
             // /x/Game/Assets becomes /x/Game/ before SourceMaps is added. GetFiles throws when the
