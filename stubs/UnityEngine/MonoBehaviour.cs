@@ -12,9 +12,8 @@ namespace UnityEngine
 		internal bool registered_;
 	}
 
-	/// Stand-in for Unity's AsyncOperation: done when isDone (stand-in operations finish at once).
+	/// Stand-in for Unity's AsyncOperation (stand-in operations finish at once).
 	public class AsyncOperation
 	{
-		public bool isDone { get; internal set; } = true;
 	}
 }

@@ -1,13 +1,9 @@
-// Stand-in for Unity's Time: advanced by Engine.Frame (scaled and unscaled clocks, frame count);
-// realtimeSinceStartup is the process's real clock.
-using System.Diagnostics;
+// Stand-in for Unity's Time: advanced by Engine.Frame (scaled and unscaled clocks, frame count).
 
 namespace UnityEngine
 {
 	public static class Time
 	{
-		static readonly Stopwatch clock_ = Stopwatch.StartNew();
-
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
@@ -17,7 +13,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)clock_.Elapsed.TotalSeconds; } }
 
 		internal static void Advance(float dt)
 		{

@@ -143,6 +143,7 @@ namespace MagicCraft.Tests
 			Input.SetMouseButton(0, true);
 			WaitUntil(() => dug.HasValue);
 			Input.SetMouseButton(0, false);
+			// The chunks around the player, who now stands on the island, have meshes.
 			var manager = SingletonManager.Get<VoxelManager>();
 			var ground = new VoxelKey(SingletonManager.Get<PlayerManager>().PlayerActor.GameObject.transform.position + Vector3.down);
 			for (int dx = -1; dx <= 1; dx++)
