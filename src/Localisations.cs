@@ -2,7 +2,8 @@
  * Localised texts. Get looks a key up in the lang_texts table of the loaded content map (which is
  * already in the chosen language), then in the built-in vocabulary, and gives the key itself when
  * neither has it. The vocabulary holds the few texts needed before content exists (no internet,
- * outdated client, failed download), in the saved language or, before one is saved, the system's.
+ * outdated client, failed download, a lost guest session, the restart button), in the saved
+ * language or, before one is saved, the system's.
  */
 using System.Collections.Generic;
 using TelnoFen;
@@ -21,6 +22,8 @@ public static class Localisations
 		{ "Obsolete_Version_Android", "This version of the game is out of date. Please install the new one." },
 		{ "Error_No_Internet_Connection", "No internet connection. Check your network and try again." },
 		{ "Error_DownloadFile", "A game file failed to download:" },
+		{ "Error_GuestSessionRestore", "Your guest session could not be restored." },
+		{ "UI_RestartButton", "Restart" },
 	};
 
 	private static readonly Dictionary<string, string> russian_ = new Dictionary<string, string>
@@ -28,6 +31,8 @@ public static class Localisations
 		{ "Obsolete_Version_Android", "Эта версия игры устарела. Установите новую." },
 		{ "Error_No_Internet_Connection", "Нет подключения к интернету. Проверьте сеть и попробуйте снова." },
 		{ "Error_DownloadFile", "Не удалось скачать файл игры:" },
+		{ "Error_GuestSessionRestore", "Не удалось восстановить гостевую сессию." },
+		{ "UI_RestartButton", "Перезапуск" },
 	};
 
 	public static Dictionary<string, string> vocabulary

@@ -19,8 +19,6 @@ namespace GameServer
 		const string PVP_HOST = "127.0.0.1";
 		const int PVP_PORT = 10002;
 
-		static readonly int startTime_ = Now();
-
 		static Dictionary<string, object> Sync(Call call)
 		{
 			var character = RequirePers(call);
@@ -222,7 +220,7 @@ namespace GameServer
 
 		/// <summary>
 		/// One instance per common island of the content (or of the asked island), all served by
-		/// the shared-island server; an island with a lifetime restarts every ttl seconds.
+		/// the shared-island server, with its players and lifetime there.
 		/// </summary>
 		static Dictionary<string, object> PvpInstances(Call call)
 		{
@@ -235,13 +233,12 @@ namespace GameServer
 				if (filtered && pair.Key != islandId)
 					continue;
 				int ttl = ContentInt(pair.Value, "ttl");
-				int now = Now();
 				string forkId = ForkId(pair.Key);
 				list.Add(new Dictionary<string, object>
 				{
 					{ "client_ip", PVP_HOST }, { "client_port", PVP_PORT }, { "fork_id", forkId }, { "island_id", pair.Key },
-					{ "players", state_.characters.Count(c => c.forkId == forkId) },
-					{ "start_time", ttl > 0 ? now - (now - startTime_) % ttl : startTime_ },
+					{ "players", SharedIslandServer.PlayerCount(forkId) },
+					{ "start_time", SharedIslandServer.StartTime(ttl) },
 				});
 			}
 			return new Dictionary<string, object> { { "list", list } };
@@ -264,6 +261,43 @@ namespace GameServer
 		{
 			RequirePers(call);
 			return new Dictionary<string, object>();
+		}
+
+		/// <summary>
+		/// For the shared-island server: the character of the session's account that has entered
+		/// an instance, as {pers_id, name, skin_id, fork_id, slots: [{slot_id, artikul_id, cnt}]};
+		/// null for an unknown session or when no character of the account has entered one.
+		/// </summary>
+		public static AmfObject PvpPlayer(int userId, string sid)
+		{
+			lock (lock_)
+			{
+				if (state_ == null)
+					state_ = State.Load(DataDir);
+				int sessionUser;
+				if (sid == null || !state_.sessions.TryGetValue(sid, out sessionUser) || sessionUser != userId)
+					return null;
+				var character = state_.characters.FirstOrDefault(c => c.userId == userId && c.forkId != null);
+				if (character == null)
+					return null;
+
+				var slots = new AmfArray();
+				foreach (var pair in character.slots)
+				{
+					var slot = new AmfObject();
+					slot.Properties["slot_id"] = pair.Key;
+					slot.Properties["artikul_id"] = pair.Value.artikulId;
+					slot.Properties["cnt"] = pair.Value.count;
+					slots.DenseElements.Add(slot);
+				}
+				var player = new AmfObject();
+				player.Properties["pers_id"] = character.persId;
+				player.Properties["name"] = character.name;
+				player.Properties["skin_id"] = character.skinId;
+				player.Properties["fork_id"] = character.forkId;
+				player.Properties["slots"] = slots;
+				return player;
+			}
 		}
 
 		static string ForkId(int islandId)

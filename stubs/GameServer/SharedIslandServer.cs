@@ -2,15 +2,13 @@
 // a UNet server on 127.0.0.1 that answers the messages of the client's UNetClientServerLogic. The
 // project's server-side classes (ServerHighLevelNetworkConductor, UnityServerManager, ...) handle
 // no game message, so this holds the rules; it reuses the project's messages, PlayerSlotsData,
-// PlayerLootData, LootLogic and content. Players come from the Lua API's state file (session,
-// character, slots, the instance last entered); every instance (fork) has its own players and
+// PlayerLootData, LootLogic and content. Players come from the Lua API (LuaApi.PvpPlayer: session,
+// character, slots, the instance entered); every instance (fork) has its own players and
 // voxel changes. Handlers run on the main thread, in Engine.Frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
-using Interlace.Amf;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Content;
@@ -151,7 +149,6 @@ namespace GameServer
 
 			CommonIslandsEntries island;
 			int ttl = ContentMap.CommonIslands.TryGetValue(room.islandId, out island) ? island.ttl : 0;
-			int now = Now();
 			message.conn.Send(ServerToClientMessageId.SEND_INITIAL_DATA, new InitialMessage
 			{
 				spawnPosition = player.status.position,
@@ -160,7 +157,7 @@ namespace GameServer
 				playerLooksMessage = new PlayerLooksMessage { userId = player.userId, hand = player.hand },
 				slots = SlotLogic.SlotsToArray(player.slots.slots),
 				loot = LootLogic.LootToArray(player.loot.lootItems),
-				startTime = ttl > 0 ? now - (now - startTime_) % ttl : startTime_,
+				startTime = StartTime(ttl),
 			});
 
 			var voxels = room.voxels.Values.ToArray();
@@ -339,47 +336,23 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The character of the session's account that entered an instance last, with its
-		/// panel and backpack slots; null for an unknown session.
+		/// The session's character that entered an instance (LuaApi.PvpPlayer), with its slots;
+		/// null for an unknown session.
 		/// </summary>
 		static Player LoadPlayer(int userId, string sid)
 		{
-			string path = Path.Combine(LuaApi.DataDir, "lua-state.json");
-			if (sid == null || !File.Exists(path))
+			var character = LuaApi.PvpPlayer(userId, sid);
+			if (character == null)
 				return null;
-			using (var state = JsonDocument.Parse(File.ReadAllText(path)))
+			return new Player
 			{
-				JsonElement sessionUser;
-				if (!state.RootElement.GetProperty("sessions").TryGetProperty(sid, out sessionUser) || sessionUser.GetInt32() != userId)
-					return null;
-				var characters = state.RootElement.GetProperty("characters").EnumerateArray()
-					.Where(c => c.GetProperty("userId").GetInt32() == userId).ToList();
-				var character = characters.FirstOrDefault(c => c.GetProperty("forkId").ValueKind == JsonValueKind.String);
-				if (character.ValueKind == JsonValueKind.Undefined)
-					return null;
-
-				var slots = new AmfArray();
-				foreach (var slot in character.GetProperty("slots").EnumerateObject())
-				{
-					var amfSlot = new AmfObject();
-					amfSlot.Properties["slot_id"] = slot.Name;
-					amfSlot.Properties["artikul_id"] = slot.Value.GetProperty("artikulId").GetInt32();
-					amfSlot.Properties["cnt"] = slot.Value.GetProperty("count").GetInt32();
-					slots.DenseElements.Add(amfSlot);
-				}
-				var amfPlayer = new AmfObject();
-				amfPlayer.Properties["slots"] = slots;
-
-				return new Player
-				{
-					userId = userId,
-					persId = character.GetProperty("persId").GetString(),
-					name = character.GetProperty("name").GetString(),
-					skinId = character.GetProperty("skinId").GetInt32(),
-					slots = new PlayerSlotsData(amfPlayer),
-					room = RoomOf(character.GetProperty("forkId").GetString()),
-				};
-			}
+				userId = userId,
+				persId = (string)character.Properties["pers_id"],
+				name = (string)character.Properties["name"],
+				skinId = (int)character.Properties["skin_id"],
+				slots = new PlayerSlotsData(character),
+				room = RoomOf((string)character.Properties["fork_id"]),
+			};
 		}
 
 		/// <summary>
@@ -387,13 +360,38 @@ namespace GameServer
 		/// </summary>
 		static Room RoomOf(string forkId)
 		{
-			Room room;
-			if (!rooms_.TryGetValue(forkId, out room))
+			lock (rooms_)
 			{
-				room = new Room { islandId = ContentMap.CommonIslands.Keys.FirstOrDefault(id => "fork" + id == forkId) };
-				rooms_[forkId] = room;
+				Room room;
+				if (!rooms_.TryGetValue(forkId, out room))
+				{
+					room = new Room { islandId = ContentMap.CommonIslands.Keys.FirstOrDefault(id => "fork" + id == forkId) };
+					rooms_[forkId] = room;
+				}
+				return room;
 			}
-			return room;
+		}
+
+		/// <summary>
+		/// The players on an instance now, for the Lua API's instance list (asked from its threads).
+		/// </summary>
+		public static int PlayerCount(string forkId)
+		{
+			lock (rooms_)
+			{
+				Room room;
+				return rooms_.TryGetValue(forkId, out room) ? room.players.Count : 0;
+			}
+		}
+
+		/// <summary>
+		/// The start of an instance's current lifetime: an island with a lifetime of ttl seconds
+		/// restarts every ttl seconds from the server's start.
+		/// </summary>
+		public static int StartTime(int ttl)
+		{
+			int now = Now();
+			return ttl > 0 ? now - (now - startTime_) % ttl : startTime_;
 		}
 
 		static int Now()

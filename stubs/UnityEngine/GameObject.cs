@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal bool activeSelf_ = true;
 		internal bool isAsset_;
 		internal bool placeholder_;
-		internal bool dontDestroyOnLoad_;
 		string tag_ = "Untagged";
 
 		public GameObject() : this("New Game Object") { }

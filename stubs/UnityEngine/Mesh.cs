@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		Vector3[] vertices_ = new Vector3[0];
 		Vector3[] normals_ = new Vector3[0];
-		Vector4[] tangents_ = new Vector4[0];
 		Color[] colors_ = new Color[0];
 		Vector2[] uv_ = new Vector2[0];
 		Vector2[] uv2_ = new Vector2[0];
@@ -130,7 +129,6 @@ namespace UnityEngine
 		{
 			vertices_ = new Vector3[0];
 			normals_ = new Vector3[0];
-			tangents_ = new Vector4[0];
 			colors_ = new Color[0];
 			uv_ = new Vector2[0];
 			uv2_ = new Vector2[0];

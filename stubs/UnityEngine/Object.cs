@@ -82,11 +82,6 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-			if (go != null)
-			{
-				go.dontDestroyOnLoad_ = true;
-			}
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }

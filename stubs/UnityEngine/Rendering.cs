@@ -8,18 +8,17 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] materials_ = new Material[0];
-		bool instanced_;
 
 		public Material sharedMaterial
 		{
 			get { return materials_.Length > 0 ? materials_[0] : null; }
-			set { materials_ = new[] { value }; instanced_ = false; }
+			set { materials_ = new[] { value }; }
 		}
 
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])materials_.Clone(); }
-			set { materials_ = value == null ? new Material[0] : (Material[])value.Clone(); instanced_ = false; }
+			set { materials_ = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
 	}
 
@@ -145,25 +144,18 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		string text_ = "";
-		byte[] bytes_ = new byte[0];
-
-		public TextAsset() { }
 
 		public TextAsset(string text)
 		{
 			text_ = text ?? "";
-			bytes_ = System.Text.Encoding.UTF8.GetBytes(text_);
 		}
 
 		internal TextAsset(string text, byte[] bytes)
 		{
 			text_ = text;
-			bytes_ = bytes;
 		}
 
 		public string text { get { return text_; } }
-
-		public override string ToString() { return text_; }
 	}
 
 	public sealed class Font : Object

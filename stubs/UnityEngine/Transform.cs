@@ -2,12 +2,11 @@
 // world values derived from them (world = parent's TransformPoint of the local values). Setting a
 // world value converts it back into the parent's space, so world and local stay consistent.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Vector3 localPosition_;
 		internal Quaternion localRotation_ = Quaternion.identity;
@@ -93,8 +92,6 @@ namespace UnityEngine
 		public int childCount { get { return children_.Count; } }
 
 		public Transform GetChild(int index) { return children_[index]; }
-
-		public IEnumerator GetEnumerator() { return children_.ToArray().GetEnumerator(); }
 
 		public bool IsChildOf(Transform parent)
 		{

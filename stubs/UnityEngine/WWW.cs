@@ -9,14 +9,12 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient http_ = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
 		volatile bool isDone_;
 		byte[] bytes_ = new byte[0];
-		string error_;
-		Dictionary<string, string> responseHeaders_ = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 
@@ -29,8 +27,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public byte[] bytes { get { return isDone_ ? bytes_ : new byte[0]; } }
 		public AudioClip GetAudioClip(bool threeD, bool stream) { return AudioClip.FromBytes(Path.GetFileNameWithoutExtension(url), bytes); }
-
-		public void Dispose() { }
 
 		async Task Run(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -47,10 +43,6 @@ namespace UnityEngine
 					if (File.Exists(path))
 					{
 						bytes_ = File.ReadAllBytes(path);
-					}
-					else
-					{
-						error_ = "Couldn't open file " + path;
 					}
 					return;
 				}
@@ -79,27 +71,11 @@ namespace UnityEngine
 					using (HttpResponseMessage response = await http_.SendAsync(request).ConfigureAwait(false))
 					{
 						bytes_ = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-						Dictionary<string, string> rh = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-						rh["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
-						foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-						{
-							rh[h.Key] = string.Join(",", h.Value);
-						}
-						foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-						{
-							rh[h.Key] = string.Join(",", h.Value);
-						}
-						responseHeaders_ = rh;
-						if (!response.IsSuccessStatusCode)
-						{
-							error_ = (int)response.StatusCode + " " + response.ReasonPhrase;
-						}
 					}
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				error_ = e.InnerException != null ? e.InnerException.Message : e.Message;
 			}
 			finally
 			{

@@ -22,8 +22,6 @@ namespace UnityEngine
 
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
-
-		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
 
 	[Serializable]
@@ -86,12 +84,6 @@ namespace UnityEngine
 			distance = tMin;
 			return true;
 		}
-
-		public static bool operator ==(Bounds a, Bounds b) { return a.center_ == b.center_ && a.extents_ == b.extents_; }
-		public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
-		public override bool Equals(object other) { return other is Bounds && this == (Bounds)other; }
-		public override int GetHashCode() { return center_.GetHashCode() ^ (extents_.GetHashCode() << 2); }
-		public override string ToString() { return "Center: " + center_ + ", Extents: " + extents_; }
 	}
 
 	public struct Ray
@@ -105,7 +97,5 @@ namespace UnityEngine
 		public Vector3 direction { get { return direction_; } set { direction_ = value.normalized; } }
 
 		public Vector3 GetPoint(float distance) { return origin_ + direction_ * distance; }
-
-		public override string ToString() { return "Origin: " + origin_ + ", Dir: " + direction_; }
 	}
 }

@@ -26,7 +26,7 @@ namespace UnityEngine.Networking
 		}
 	}
 
-	/// Built-in message ids (UNet's values); game messages use their own ids above Highest.
+	/// Built-in message ids (UNet's values); game messages use their own, higher ids.
 	public class MsgType
 	{
 		public const short Connect = 32;

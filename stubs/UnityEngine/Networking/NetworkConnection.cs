@@ -24,8 +24,6 @@ namespace UnityEngine.Networking
 		public bool isReady;
 		public float lastMessageTime;
 
-		public NetworkConnection() { }
-
 		internal NetworkConnection(int connectionId, string address)
 		{
 			this.connectionId = connectionId;

@@ -18,8 +18,6 @@ namespace UnityEngine.Networking
 		static readonly List<NetworkConnection> connections_ = new List<NetworkConnection>();
 		static int nextConnectionId_ = 1;
 
-		NetworkServer() { }
-
 		public static bool active { get { return listener_ != null; } }
 		public static int listenPort { get; private set; }
 

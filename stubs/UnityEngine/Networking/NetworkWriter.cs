@@ -55,8 +55,6 @@ namespace UnityEngine.Networking
 		readonly byte[] buffer_;
 		int position_;
 
-		public NetworkReader() : this(new byte[0]) { }
-
 		public NetworkReader(byte[] buffer) { buffer_ = buffer ?? new byte[0]; }
 
 		byte[] Take(int count)
@@ -123,7 +121,5 @@ namespace UnityEngine.Networking
 			msg.Deserialize(this);
 			return msg;
 		}
-
-		public override string ToString() { return "NetBuf sz:" + buffer_.Length + " pos:" + position_; }
 	}
 }
