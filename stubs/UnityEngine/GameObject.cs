@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal bool activeSelf_ = true;
 		internal bool isAsset_;
 		internal bool placeholder_;
+		internal bool keptOnLoad_;
 		string tag_ = "Untagged";
 
 		public GameObject() : this("New Game Object") { }

@@ -80,8 +80,16 @@ namespace UnityEngine
 			obj.DestroyNow();
 		}
 
+		/// The object's root stays when a scene is loaded (SceneManager.LoadScene).
 		public static void DontDestroyOnLoad(Object target)
 		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go == null)
+				return;
+			Transform root = go.transform;
+			while (root.parent != null)
+				root = root.parent;
+			root.gameObject.keptOnLoad_ = true;
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }

@@ -1,12 +1,14 @@
-// Account and session jobs (issue 4): guest play, register and sign in, a refused sign-in, and the
-// saved session restored at start, through SessionManager/AutoSessionManager and HttpService
-// against the game server stand-in started in-process.
+// Account and session jobs (issue 4): guest play, register and sign in, a refused sign-in, the
+// saved session restored at start, and the character window (a new named character with a skin,
+// the empty name refused, a guest renamed), through SessionManager/AutoSessionManager, HttpService
+// and CreateCharacterWindow against the game server stand-in started in-process.
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Threading;
 using GameServer;
 using TelnoFen;
@@ -14,6 +16,8 @@ using TelnoFen.Infrastructure;
 using TelnoFen.Infrastructure.SingletonManagerCore;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Authorization;
+using TelnoFen.MagicCraft.Content;
+using TelnoFen.MagicCraft.GameStates;
 using UnityEngine;
 using Xunit;
 
@@ -24,12 +28,14 @@ namespace MagicCraft.Tests
 	{
 		readonly string dir_ = Path.Combine(Path.GetTempPath(), "mc-session-" + Guid.NewGuid().ToString("N"));
 		readonly HttpListener server_;
+		readonly int port_;
+		readonly string deployUrl_ = ServerConfig.DEPLOY_BASE_URL;
 
 		public SessionTests()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			int port = port_ = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
 
 			LuaApi.DataDir = Path.Combine(dir_, "server");
@@ -43,6 +49,7 @@ namespace MagicCraft.Tests
 			SingletonManager.Dispose();
 			Engine.Reset();
 			server_.Stop();
+			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
 		}
 
 		AutoSessionManager Session
@@ -67,6 +74,59 @@ namespace MagicCraft.Tests
 			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor());
 			SingletonManager.Add(new QueueManager());
 			SingletonManager.InitiatePhase(SingletonPhase.Init);
+		}
+
+		/// <summary>
+		/// The main menu state with the services and content the character window uses.
+		/// </summary>
+		void EnterMainMenu()
+		{
+			SingletonManager.Dispose();
+			Engine.Reset();
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port_);
+			bool loaded = false;
+			Action<SingletonPhase> phaseStarted = phase => loaded |= phase == SingletonPhase.LogicLoaded;
+			SingletonManager.PhaseStarted += phaseStarted;
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+			RunUntil(() => loaded);
+			SingletonManager.PhaseStarted -= phaseStarted;
+		}
+
+		/// <summary>
+		/// Opens the character window in the given mode; completed turns true when it reports.
+		/// </summary>
+		CreateCharacterWindowHierarchy OpenCharacterWindow(CreateCharacterWindow.Mode mode, Action completed)
+		{
+			var window = new CreateCharacterWindow { mode = mode };
+			window.Completed += (sender, e) => completed();
+			window.Start();
+			return window.hierarchy.gameObject.GetComponentsInChildren<CreateCharacterWindowHierarchy>().Single();
+		}
+
+		static void Click(Component widget)
+		{
+			widget.gameObject.SendMessage("OnClick");
+		}
+
+		/// <summary>
+		/// The text of the dialog the splash screen shows, or null while none is shown.
+		/// </summary>
+		static string DialogText()
+		{
+			return Engine.RootObjects.SelectMany(root => root.GetComponentsInChildren<UIDialogWindowHierarchy>())
+				.Select(dialog => dialog.message.text).SingleOrDefault();
+		}
+
+		/// <summary>
+		/// The skin the server keeps for a character, read from its state file.
+		/// </summary>
+		int ServerSkin(string persId)
+		{
+			using (var state = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir_, "server", "lua-state.json"))))
+			{
+				return state.RootElement.GetProperty("characters").EnumerateArray()
+					.Single(c => c.GetProperty("persId").GetString() == persId).GetProperty("skinId").GetInt32();
+			}
 		}
 
 		static void RunUntil(Func<bool> done)
@@ -191,6 +251,67 @@ namespace MagicCraft.Tests
 			Assert.True(Restore());
 			Assert.NotEqual(sid, Session.Data["sid"]);
 			Assert.Equal(character.characterId, Session.character.characterId);
+		}
+
+		[Fact]
+		public void TheCharacterWindowCreatesANamedCharacterWithTheChosenSkin()
+		{
+			EnterMainMenu();
+			SignIn("registration");
+			EnterRealmAndCreate("Hero");
+			bool completed = false;
+
+			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.CreateNormalCharacter, () => completed = true);
+			// One toggle per selectable skin, each with its preview actor.
+			UIToggle[] cells = view.GetComponentsInChildren<UIToggle>();
+			Assert.Equal(ContentMap.Skins.Values.Count(skin => skin.selectable == 1), cells.Length);
+			Assert.True(cells.Length > 1);
+			Assert.All(cells, cell => Assert.NotEmpty(cell.GetComponentsInChildren<PlayerHierarchy>()));
+			view.input.value = "Knight";
+			Click(cells[1]);
+			Click(view.submit);
+			RunUntil(() => completed);
+
+			Assert.Equal("Knight", Session.character.name);
+			Assert.Equal(ContentMap.Skins.Values.Where(skin => skin.selectable == 1).ElementAt(1).id, ServerSkin(Session.character.characterId));
+		}
+
+		[Fact]
+		public void AnEmptyNameIsRefusedWithTheGamesOwnMessage()
+		{
+			EnterMainMenu();
+			SignIn("registration");
+			EnterRealmAndCreate("Hero");
+
+			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.CreateNormalCharacter, () => { });
+			Click(view.GetComponentsInChildren<UIToggle>()[0]);
+			Click(view.submit);
+			RunUntil(() => DialogText() != null);
+
+			Assert.Equal(Localisations.Get("Error_" + ErrorCode.ERR_INPUT_NAME_LENGTH), DialogText());
+			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.Equal(new[] { "Hero" }, Session.ServersInfo.characters.Values.Select(c => c.name));
+		}
+
+		[Fact]
+		public void AGuestIsRenamedOnlyWithASkinChosen()
+		{
+			EnterMainMenu();
+			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			var guest = EnterRealmAndCreate(null);
+			bool completed = false;
+			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.SetNameAndSkin, () => completed = true);
+			view.input.value = "Ranger";
+
+			Click(view.submit);
+			Assert.Equal(Localisations.Get("Error_" + ErrorCode.SkinNotSelected), DialogText());
+
+			Click(view.GetComponentsInChildren<UIToggle>()[1]);
+			Click(view.submit);
+			RunUntil(() => completed);
+			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.Equal("Ranger", Session.ServersInfo.characters[guest.characterId].name);
+			Assert.Equal(ContentMap.Skins.Values.Where(skin => skin.selectable == 1).ElementAt(1).id, ServerSkin(guest.characterId));
 		}
 	}
 }

@@ -4,8 +4,8 @@
  * state itself under its own type and under GameState, and Slowpoke last. It runs Init; then
  * DataLoaded at once for the NoData states, or when ContentManager has loaded for the others;
  * Slowpoke turns DataLoaded into LogicLoaded. Switching away from a running state waits for the
- * next frame (it is mostly asked for from the state's own handlers), runs ThreadStop and disposes
- * the state's services before the next state starts.
+ * next frame (it is mostly asked for from the state's own handlers), runs ThreadStop, disposes
+ * the state's services and loads the next state's scene before the next state starts.
  */
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,7 @@ using TelnoFen.MagicCraft.Sound;
 using TelnoFen.ShapeEngine;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace TelnoFen.MagicCraft.GameStates
 {
@@ -90,6 +91,8 @@ namespace TelnoFen.MagicCraft.GameStates
 
 			SingletonManager.InitiatePhase(SingletonPhase.ThreadStop);
 			SingletonManager.Reset();
+			// Each state has a scene of its own; objects kept by DontDestroyOnLoad stay.
+			SceneManager.LoadScene(type.ToString());
 			Start(type);
 		}
 
@@ -160,6 +163,8 @@ namespace TelnoFen.MagicCraft.GameStates
 			SingletonManager.TryAddPermanentSingleton<SplashScreenManager>();
 			SingletonManager.TryAddPermanentSingleton<DialogueManager>();
 			SingletonManager.TryAddPermanentSingleton<RateManager>();
+			// The server clock set by sync on the private island is read on the shared islands too.
+			SingletonManager.TryAddPermanentSingleton<TimeManager>();
 		}
 
 		/// <summary>
@@ -207,7 +212,6 @@ namespace TelnoFen.MagicCraft.GameStates
 
 			if (Has(type, GameStateType.UsePlayer | GameStateType.UseUserInterface))
 			{
-				SingletonManager.Add(new TimeManager());
 				SingletonManager.Add(new CraftManager());
 				SingletonManager.Add(new SlotManager());
 				SingletonManager.Add(new BuildingsManager());
