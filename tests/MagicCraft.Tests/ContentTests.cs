@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GameServer;
 using Interlace.Amf;
@@ -17,6 +16,7 @@ using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Content;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -132,11 +132,8 @@ namespace MagicCraft.Tests
 				Application.persistentDataPath = persistent_;
 				PersistanceManager.Save(new PersistanceUserSettings { lang = "ru" });
 
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				server_ = Program.Start(port, DeployHost.FindDeployDir());
+				int port;
+				server_ = StartGameServer(out port);
 
 				SingletonManager.Dispose();
 				SingletonManager.Init("ContentTests");

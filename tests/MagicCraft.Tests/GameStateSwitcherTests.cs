@@ -10,6 +10,7 @@ using TelnoFen.MagicCraft.EnterGame;
 using TelnoFen.MagicCraft.GameStates;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -20,16 +21,14 @@ namespace MagicCraft.Tests
 
 		public GameStateSwitcherTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			SingletonManager.PhaseStarted += Record;
 		}
 
 		public void Dispose()
 		{
 			SingletonManager.PhaseStarted -= Record;
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 		}
 
 		void Record(SingletonPhase phase)

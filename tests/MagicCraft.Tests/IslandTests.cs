@@ -9,7 +9,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GameServer;
 using Interlace.Amf;
@@ -24,6 +23,7 @@ using TelnoFen.MagicCraft.Network.Server;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -33,6 +33,7 @@ namespace MagicCraft.Tests
 		// Shipped content: voxel 1 dirt (durability 2, type 1), 3 stone (durability 6, type 2);
 		// artikul 7 the pickaxe (damage 4 on type 2, 1 otherwise).
 		const ushort Dirt = 1, Stone = 3, Pickaxe = 7;
+		const int TimeoutSeconds = 30;
 
 		readonly List<AmfObject> requests_ = new List<AmfObject>();
 		HttpListener listener_;
@@ -42,8 +43,7 @@ namespace MagicCraft.Tests
 
 		public IslandTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			SingletonManager.Init();
 			AmfArray map = (AmfArray)AmfReader.Read(AmfWriter.Write(
 				DeployHost.ReadContentMap(Path.Combine(DeployHost.FindDeployDir(), "content_map"), "en")));
@@ -52,8 +52,7 @@ namespace MagicCraft.Tests
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			if (listener_ != null)
 				listener_.Close();
 			DataStorage.rpc = rpc_;
@@ -69,34 +68,6 @@ namespace MagicCraft.Tests
 
 		// ---- entry and a dig, against the game server stand-in ----------------------------------
 
-		static HttpCommandTask Run(HttpCommandTask task)
-		{
-			bool completed = false;
-			task.Completed += (sender, e) => completed = true;
-			WaitUntil(() => completed);
-			return task;
-		}
-
-		static int FreePort()
-		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
-			return port;
-		}
-
-		static void WaitUntil(Func<bool> done)
-		{
-			var watch = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
-				Engine.Frame(0.033f);
-				Thread.Sleep(2);
-			}
-		}
-
 		/// <summary>
 		/// Switches to the private island and runs frames until its queued tasks are done.
 		/// </summary>
@@ -105,17 +76,17 @@ namespace MagicCraft.Tests
 			GameState before;
 			SingletonManager.TryGet(out before);
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.PrivateIsland);
-			WaitUntil(() => SingletonManager.Get<GameState>() != before
+			RunFramesUntil(() => SingletonManager.Get<GameState>() != before
 				&& SingletonManager.Get<PlayerManager>().PlayerController != null
-				&& SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle);
+				&& SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle, TimeoutSeconds);
 		}
 
 		[Fact]
 		public void EnteringMeshesTheChunksAroundThePlayerAndADugBlockIsGoneAfterReEntry()
 		{
-			int port = FreePort();
+			int port;
 			LuaApi.DataDir = Path.Combine(dir_, "server");
-			listener_ = GameServer.Program.Start(port, DeployHost.FindDeployDir());
+			listener_ = StartGameServer(out port);
 			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
 			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
 			Application.persistentDataPath = Path.Combine(dir_, "client");
@@ -124,10 +95,11 @@ namespace MagicCraft.Tests
 			SingletonManager.Reset();
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
 			var session = SingletonManager.Get<AutoSessionManager>();
-			Assert.True(session.ReadGuestRegistration(Run(session.SendRegistrationGuest())));
-			Assert.True(session.ReadServers(Run(session.GetServers())));
-			Assert.True(session.ReadServerEnter(Run(session.ServerEnter(session.ServersInfo.realms.Values.Single()))));
-			Assert.True(Run(session.PersEnter(session.ReadPres(Run(session.PersCreate(null)), string.Empty))).success);
+			Assert.True(session.ReadGuestRegistration(Completed(session.SendRegistrationGuest(), TimeoutSeconds)));
+			Assert.True(session.ReadServers(Completed(session.GetServers(), TimeoutSeconds)));
+			Assert.True(session.ReadServerEnter(Completed(session.ServerEnter(session.ServersInfo.realms.Values.Single()), TimeoutSeconds)));
+			var character = session.ReadPres(Completed(session.PersCreate(null), TimeoutSeconds), string.Empty);
+			Assert.True(Completed(session.PersEnter(character), TimeoutSeconds).success);
 			EnterIsland();
 
 			// Look straight down and hold the button until the block under the player gives way.
@@ -141,7 +113,7 @@ namespace MagicCraft.Tests
 			Engine.Frame(0.033f);
 			Input.SetAxis(InputAxisName.MOUSE_Y, 0f);
 			Input.SetMouseButton(0, true);
-			WaitUntil(() => dug.HasValue);
+			RunFramesUntil(() => dug.HasValue, TimeoutSeconds);
 			Input.SetMouseButton(0, false);
 			// The chunks around the player, who now stands on the island, have meshes.
 			var manager = SingletonManager.Get<VoxelManager>();

@@ -4,11 +4,9 @@
 // here is a small HTTP double, because the game server stand-in always has room (no pvp_info).
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GameServer;
 using Interlace.Amf;
@@ -26,12 +24,15 @@ using TelnoFen.MagicCraft.Network.Server;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
 	[Collection("Engine")]
 	public class PvpTests : IDisposable
 	{
+		const int TimeoutSeconds = 20;
+
 		HttpListener lua_;
 		HttpListener deploy_;
 		readonly List<string> commands_ = new List<string>();
@@ -42,41 +43,19 @@ namespace MagicCraft.Tests
 
 		public PvpTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			new ContentMap().SetValues(DeployHost.ReadContentMap(Path.Combine(DeployHost.FindDeployDir(), "content_map"), "en").AssociativeElements);
 		}
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			if (lua_ != null)
 				lua_.Stop();
 			if (deploy_ != null)
 				deploy_.Stop();
 			DataStorage.rpc = rpc_;
 			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
-		}
-
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
-		static void RunUntil(Func<bool> done)
-		{
-			var watch = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
-				Engine.Frame(0.033f);
-				Thread.Sleep(2);
-			}
 		}
 
 		/// <summary>
@@ -188,18 +167,18 @@ namespace MagicCraft.Tests
 			bool connected = false;
 			server.Connected += (s, e) => connected = true;
 			server.Connect();
-			RunUntil(() => client != null && connected);
+			RunFramesUntil(() => client != null && connected, TimeoutSeconds);
 
 			client.Send(ServerToClientMessageId.SEND_INITIAL_DATA, new InitialMessage { player = new PlayerInfo { userId = 5 }, playerLooksMessage = new PlayerLooksMessage() });
 			client.Send(ServerToClientMessageId.ACTORS_COUNT_CHANGED, PlayerList(5, 7, 9));
 			var remote = SingletonManager.Get<PlayerManager>().RemotePlayerActors;
-			RunUntil(() => remote.Count == 2);
+			RunFramesUntil(() => remote.Count == 2, TimeoutSeconds);
 			Assert.Equal(new[] { 7, 9 }, remote.Keys.OrderBy(k => k));
 			Assert.Equal("player 7", remote[7].Nickname);
 			var left = remote[7];
 
 			client.Send(ServerToClientMessageId.ACTORS_COUNT_CHANGED, PlayerList(5, 9, 11));
-			RunUntil(() => remote.ContainsKey(11));
+			RunFramesUntil(() => remote.ContainsKey(11), TimeoutSeconds);
 			Assert.Equal(new[] { 9, 11 }, remote.Keys.OrderBy(k => k));
 			Assert.True(left.GameObject == null);
 		}
@@ -232,7 +211,7 @@ namespace MagicCraft.Tests
 			pvp.PVPInstancesReceived += (s, e) => received = true;
 
 			pvp.GetPVPInstances(1);
-			RunUntil(() => received);
+			RunFramesUntil(() => received, TimeoutSeconds);
 
 			PVPInstanceModel model = pvp.PVPInstances.Values.Single();
 			Assert.Equal(("fork1", 1, "127.0.0.1", 10002, 3), (model.forkId, model.islandId, model.clientIp, model.port, model.players));
@@ -244,13 +223,13 @@ namespace MagicCraft.Tests
 		{
 			StartLua();
 			replies_["pvp_check"] = new Dictionary<string, object> { { "pvp_info", new Dictionary<string, object>() } };
-			int deployPort = FreePort();
-			deploy_ = Program.Start(deployPort, DeployHost.FindDeployDir());
+			int deployPort;
+			deploy_ = StartGameServer(out deployPort);
 			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", deployPort);
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "mc-pvp-" + Guid.NewGuid().ToString("N"));
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.LimboIsland);
 
-			RunUntil(() => SingletonManager.TryGet(out GameState state) && state.type == GameStateType.PrivateIsland);
+			RunFramesUntil(() => SingletonManager.TryGet(out GameState state) && state.type == GameStateType.PrivateIsland, TimeoutSeconds);
 
 			Assert.Equal(4, Count("pvp_check"));
 			Assert.Equal(0, Count("pvp_entry"));

@@ -4,12 +4,9 @@
 // deploy host of the game server stand-in (started in-process) serves the content.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using GameServer;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
@@ -18,6 +15,7 @@ using TelnoFen.MagicCraft.Managers;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -25,6 +23,7 @@ namespace MagicCraft.Tests
 	public class SandboxTests : IDisposable
 	{
 		const ushort Stone = 3;
+		const int TimeoutSeconds = 30;
 
 		readonly string dir_ = Path.Combine(Path.GetTempPath(), "mc-sandbox-" + Guid.NewGuid().ToString("N"));
 		readonly string dataPath_ = Application.dataPath;
@@ -33,35 +32,16 @@ namespace MagicCraft.Tests
 
 		public SandboxTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 		}
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			listener_.Close();
 			Application.dataPath = dataPath_;
 			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
 			Directory.Delete(dir_, true);
-		}
-
-		static void WaitUntil(Func<bool> done)
-		{
-			var watch = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
-				Engine.Frame(0.033f);
-				Thread.Sleep(2);
-			}
-		}
-
-		static void Frames(int count)
-		{
-			for (int i = 0; i < count; i++)
-				Engine.Frame(0.033f);
 		}
 
 		/// <summary>
@@ -72,13 +52,13 @@ namespace MagicCraft.Tests
 		{
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.OfflineSandbox);
 			UILabel button = null;
-			WaitUntil(() => (button = Engine.RootObjects.SelectMany(o => o.GetComponentsInChildren<UILabel>())
-				.FirstOrDefault(l => l.text == name)) != null);
+			RunFramesUntil(() => (button = Engine.RootObjects.SelectMany(o => o.GetComponentsInChildren<UILabel>())
+				.FirstOrDefault(l => l.text == name)) != null, TimeoutSeconds);
 			button.gameObject.SendMessage("OnClick");
 			var manager = SingletonManager.Get<VoxelManager>();
-			WaitUntil(() => SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle
+			RunFramesUntil(() => SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle
 				&& manager.map[VoxelMath.KeyToIndexHex(1, 1, 1)].State == VoxelChunkState.Rendered
-				&& manager.map[VoxelMath.KeyToIndexHex(1, 2, 1)].State == VoxelChunkState.Rendered);
+				&& manager.map[VoxelMath.KeyToIndexHex(1, 2, 1)].State == VoxelChunkState.Rendered, TimeoutSeconds);
 			return manager;
 		}
 
@@ -102,18 +82,15 @@ namespace MagicCraft.Tests
 			input(true);
 			Engine.Frame(0.033f);
 			input(false);
-			Frames(2);
+			RunFrames(2);
 		}
 
 		[Fact]
 		public void MapSavedWithTheSaveKeyLoadsAgainWithARemovedAndAPlacedBlock()
 		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
+			int port;
+			listener_ = StartGameServer(out port);
 			string deploy = DeployHost.FindDeployDir();
-			listener_ = GameServer.Program.Start(port, deploy);
 			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
 			// The repo's prefab views and shipped map, beside a data folder of the test's own.
 			string root = Path.GetDirectoryName(deploy);
@@ -129,7 +106,7 @@ namespace MagicCraft.Tests
 			// Fly a second back and left, look straight down and remove the block below.
 			Input.SetAxis(InputAxisName.VERTICAL, -1f);
 			Input.SetAxis(InputAxisName.HORIZONTAL, -1f);
-			Frames(30);
+			RunFrames(30);
 			Input.SetAxis(InputAxisName.VERTICAL, 0f);
 			Input.SetAxis(InputAxisName.HORIZONTAL, 0f);
 			Press(on => Input.SetAxis(InputAxisName.MOUSE_Y, on ? -45f : 0f));

@@ -3,13 +3,10 @@
 // the empty name refused, a guest renamed), through SessionManager/AutoSessionManager, HttpService
 // and CreateCharacterWindow against the game server stand-in started in-process.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.Json;
-using System.Threading;
 using GameServer;
 using TelnoFen;
 using TelnoFen.Infrastructure;
@@ -20,12 +17,15 @@ using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
 	[Collection("Engine")]
 	public class SessionTests : IDisposable
 	{
+		const int TimeoutSeconds = 20;
+
 		readonly string dir_ = Path.Combine(Path.GetTempPath(), "mc-session-" + Guid.NewGuid().ToString("N"));
 		readonly HttpListener server_;
 		readonly int port_;
@@ -33,21 +33,15 @@ namespace MagicCraft.Tests
 
 		public SessionTests()
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = port_ = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-
 			LuaApi.DataDir = Path.Combine(dir_, "server");
-			server_ = Program.Start(port, DeployHost.FindDeployDir());
-			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+			server_ = StartGameServer(out port_);
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port_);
 			StartGame();
 		}
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			server_.Stop();
 			ServerConfig.DEPLOY_BASE_URL = deployUrl_;
 		}
@@ -62,8 +56,7 @@ namespace MagicCraft.Tests
 		/// </summary>
 		void StartGame()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			Application.persistentDataPath = Path.Combine(dir_, "client");
 			SingletonManager.Init();
 			SingletonManager.Add(new PermanentUnityEvent(), true);
@@ -81,14 +74,13 @@ namespace MagicCraft.Tests
 		/// </summary>
 		void EnterMainMenu()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port_);
 			bool loaded = false;
 			Action<SingletonPhase> phaseStarted = phase => loaded |= phase == SingletonPhase.LogicLoaded;
 			SingletonManager.PhaseStarted += phaseStarted;
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
-			RunUntil(() => loaded);
+			RunFramesUntil(() => loaded, TimeoutSeconds);
 			SingletonManager.PhaseStarted -= phaseStarted;
 		}
 
@@ -129,31 +121,12 @@ namespace MagicCraft.Tests
 			}
 		}
 
-		static void RunUntil(Func<bool> done)
-		{
-			var watch = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), "timed out");
-				Engine.Frame(0.033f);
-				Thread.Sleep(2);
-			}
-		}
-
-		static HttpCommandTask Run(HttpCommandTask task)
-		{
-			bool completed = false;
-			task.Completed += (sender, e) => completed = true;
-			RunUntil(() => completed);
-			return task;
-		}
-
 		bool Restore()
 		{
 			bool completed = false;
 			Session.SessionCheckingCompleted += () => completed = true;
 			Session.TryResoreSession();
-			RunUntil(() => completed);
+			RunFramesUntil(() => completed, TimeoutSeconds);
 			return Session.hasSession;
 		}
 
@@ -163,10 +136,10 @@ namespace MagicCraft.Tests
 		/// </summary>
 		CharacterData EnterRealmAndCreate(string name)
 		{
-			Assert.True(Session.ReadServers(Run(Session.GetServers())));
-			Assert.True(Session.ReadServerEnter(Run(Session.ServerEnter(Session.ServersInfo.realms.Values.Single()))));
-			CharacterData character = Session.ReadPres(Run(Session.PersCreate(name)), name ?? string.Empty);
-			Assert.True(Run(Session.PersEnter(character)).success);
+			Assert.True(Session.ReadServers(Completed(Session.GetServers(), TimeoutSeconds)));
+			Assert.True(Session.ReadServerEnter(Completed(Session.ServerEnter(Session.ServersInfo.realms.Values.Single()), TimeoutSeconds)));
+			CharacterData character = Session.ReadPres(Completed(Session.PersCreate(name), TimeoutSeconds), name ?? string.Empty);
+			Assert.True(Completed(Session.PersEnter(character), TimeoutSeconds).success);
 			return character;
 		}
 
@@ -180,13 +153,13 @@ namespace MagicCraft.Tests
 			settings.login = "hero@example.com";
 			settings.password = "secret";
 			settings.remember = true;
-			Assert.True(Session.ReadLogin(Run(Session.SendLogin(settings.login, settings.password, command, true))));
+			Assert.True(Session.ReadLogin(Completed(Session.SendLogin(settings.login, settings.password, command, true), TimeoutSeconds)));
 		}
 
 		[Fact]
 		public void GuestPlayRegistersAGuestAndEntersABlankCharacter()
 		{
-			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			Assert.True(Session.ReadGuestRegistration(Completed(Session.SendRegistrationGuest(), TimeoutSeconds)));
 			var character = EnterRealmAndCreate(null);
 
 			PersistanceUserSettings saved;
@@ -203,9 +176,9 @@ namespace MagicCraft.Tests
 			Session.DeleteSesstion();
 			SignIn("login");
 			var character = EnterRealmAndCreate("Hero");
-			Assert.True(Run(Session.SetSkin(5)).success);
+			Assert.True(Completed(Session.SetSkin(5), TimeoutSeconds).success);
 
-			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.True(Session.ReadServers(Completed(Session.GetServers(), TimeoutSeconds)));
 			Assert.Equal("Hero", Session.ServersInfo.characters[character.characterId].name);
 		}
 
@@ -216,7 +189,7 @@ namespace MagicCraft.Tests
 			ErrorEventArguments error = null;
 			SingletonManager.Get<HttpService>().UnhandledError += (sender, e) => error = e;
 
-			var task = Run(Session.SendLogin("hero@example.com", "wrong", "login", false));
+			var task = Completed(Session.SendLogin("hero@example.com", "wrong", "login", false), TimeoutSeconds);
 
 			Assert.False(Session.ReadLogin(task));
 			Assert.Equal(task.status, error.ErrorCode);
@@ -226,7 +199,7 @@ namespace MagicCraft.Tests
 		[Fact]
 		public void ARestartRestoresTheSavedSessionWithoutSigningIn()
 		{
-			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			Assert.True(Session.ReadGuestRegistration(Completed(Session.SendRegistrationGuest(), TimeoutSeconds)));
 			var character = EnterRealmAndCreate(null);
 			object sid = Session.Data["sid"];
 
@@ -244,7 +217,7 @@ namespace MagicCraft.Tests
 			var character = EnterRealmAndCreate("Hero");
 			object sid = Session.Data["sid"];
 			// A sign-in elsewhere ends the saved session.
-			Assert.True(Run(Session.SendLogin("hero@example.com", "secret", "login", false)).success);
+			Assert.True(Completed(Session.SendLogin("hero@example.com", "secret", "login", false), TimeoutSeconds).success);
 
 			StartGame();
 
@@ -270,7 +243,7 @@ namespace MagicCraft.Tests
 			view.input.value = "Knight";
 			Click(cells[1]);
 			Click(view.submit);
-			RunUntil(() => completed);
+			RunFramesUntil(() => completed, TimeoutSeconds);
 
 			Assert.Equal("Knight", Session.character.name);
 			Assert.Equal(ContentMap.Skins.Values.Where(skin => skin.selectable == 1).ElementAt(1).id, ServerSkin(Session.character.characterId));
@@ -286,10 +259,10 @@ namespace MagicCraft.Tests
 			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.CreateNormalCharacter, () => { });
 			Click(view.GetComponentsInChildren<UIToggle>()[0]);
 			Click(view.submit);
-			RunUntil(() => DialogText() != null);
+			RunFramesUntil(() => DialogText() != null, TimeoutSeconds);
 
 			Assert.Equal(Localisations.Get("Error_" + ErrorCode.ERR_INPUT_NAME_LENGTH), DialogText());
-			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			Assert.True(Session.ReadServers(Completed(Session.GetServers(), TimeoutSeconds)));
 			Assert.Equal(new[] { "Hero" }, Session.ServersInfo.characters.Values.Select(c => c.name));
 		}
 
@@ -297,7 +270,7 @@ namespace MagicCraft.Tests
 		public void AGuestIsRenamedOnlyWithASkinChosen()
 		{
 			EnterMainMenu();
-			Assert.True(Session.ReadGuestRegistration(Run(Session.SendRegistrationGuest())));
+			Assert.True(Session.ReadGuestRegistration(Completed(Session.SendRegistrationGuest(), TimeoutSeconds)));
 			var guest = EnterRealmAndCreate(null);
 			bool completed = false;
 			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.SetNameAndSkin, () => completed = true);
@@ -308,8 +281,8 @@ namespace MagicCraft.Tests
 
 			Click(view.GetComponentsInChildren<UIToggle>()[1]);
 			Click(view.submit);
-			RunUntil(() => completed);
-			Assert.True(Session.ReadServers(Run(Session.GetServers())));
+			RunFramesUntil(() => completed, TimeoutSeconds);
+			Assert.True(Session.ReadServers(Completed(Session.GetServers(), TimeoutSeconds)));
 			Assert.Equal("Ranger", Session.ServersInfo.characters[guest.characterId].name);
 			Assert.Equal(ContentMap.Skins.Values.Where(skin => skin.selectable == 1).ElementAt(1).id, ServerSkin(guest.characterId));
 		}

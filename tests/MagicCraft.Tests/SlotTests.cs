@@ -8,6 +8,7 @@ using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Models;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -22,8 +23,7 @@ namespace MagicCraft.Tests
 
 		public SlotTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			SingletonManager.Init();
 
 			ContentMap.Artikuls = new Dictionary<int, ArtikulsEntries>
@@ -43,8 +43,7 @@ namespace MagicCraft.Tests
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 		}
 
 		SlotModel Slot(int i, ushort artikul = 0, int count = 0)

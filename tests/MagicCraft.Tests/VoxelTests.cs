@@ -2,7 +2,6 @@
 // (initial load on worker threads, then an edit re-meshed by the runtime). BuildIsland also makes
 // the shipped maps: run the map round-trip test with VOXEL_MAKE_MAPS=<repo root> to rewrite them.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,6 +13,7 @@ using TelnoFen.VoxelEngine.MapFile;
 using TelnoFen.VoxelGenerator.GenerationComponents;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -23,21 +23,20 @@ namespace MagicCraft.Tests
 		// Block ids of the test tables, as in the content: 1..6, 9 and 11 opaque (3 stone), 7 a
 		// transparent red lamp, 8 transparent (glass here).
 		const ushort Stone = 3, Lamp = 7, Glass = 8;
+		const int TimeoutSeconds = 30;
 
 		readonly string dir_ = Path.Combine(Path.GetTempPath(), "voxel-tests-" + Guid.NewGuid().ToString("N"));
 
 		public VoxelTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			SingletonManager.Init();
 			Directory.CreateDirectory(dir_);
 		}
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			Directory.Delete(dir_, true);
 		}
 
@@ -279,7 +278,7 @@ namespace MagicCraft.Tests
 			bool loaded = false;
 			load.Completed += (s, e) => loaded = true;
 			load.Start();
-			RunFrames(() => loaded);
+			RunFramesUntil(() => loaded, TimeoutSeconds);
 
 			VoxelChunk ground = manager.map[VoxelMath.KeyToIndexHex(0, 1, 0)];
 			Assert.Equal(VoxelChunkState.Rendered, ground.State);
@@ -291,7 +290,7 @@ namespace MagicCraft.Tests
 			typeof(VoxelEnviromentRuntime).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(runtime, null);
 			ground.SetVoxel(VoxelMath.KeyToIndexHex(5, 15, 5), 0, true, true);
 			Assert.Equal(VoxelChunkState.ReadyToUpdate, ground.State);
-			RunFrames(() => ground.State == VoxelChunkState.Rendered);
+			RunFramesUntil(() => ground.State == VoxelChunkState.Rendered, TimeoutSeconds);
 
 			// The hole loses its top face and shows four sides and the floor below it.
 			Assert.Equal(before + 4, ground.views.Sum(v => v.Mesh.vertices.Length) / 4);
@@ -318,17 +317,6 @@ namespace MagicCraft.Tests
 			Assert.Equal(flat.LiquidBlock, flat.GetVoxel(new VoxelKey(0, -2, 0)));
 			Assert.Equal(flat.BottomBlock, flat.GetVoxel(new VoxelKey(37, -1, 0)));
 			Assert.Equal(0, flat.GetVoxel(new VoxelKey(0, 3, 0)));
-		}
-
-		static void RunFrames(Func<bool> done)
-		{
-			var clock = Stopwatch.StartNew();
-			while (!done())
-			{
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "timed out");
-				Engine.Frame(0.033f);
-				System.Threading.Thread.Sleep(5);
-			}
 		}
 	}
 }

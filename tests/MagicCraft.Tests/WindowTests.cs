@@ -12,6 +12,7 @@ using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Models;
 using UnityEngine;
 using Xunit;
+using static MagicCraft.Tests.TestGame;
 
 namespace MagicCraft.Tests
 {
@@ -24,8 +25,7 @@ namespace MagicCraft.Tests
 
 		public WindowTests()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 			SingletonManager.Init();
 
 			ContentMap.ClientSettings = new ClientSettingsEntries { backpackCraftSize = 9, workbenchCraftSize = 9 };
@@ -60,8 +60,7 @@ namespace MagicCraft.Tests
 
 		public void Dispose()
 		{
-			SingletonManager.Dispose();
-			Engine.Reset();
+			ResetGame();
 		}
 
 		CraftMediator Grid { get { return craftManager_.currentMediator; } }
