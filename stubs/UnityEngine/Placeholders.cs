@@ -5,7 +5,8 @@
 // that component (filled the same way, a few levels deep), a GameObject field a child, a Transform
 // field a child's transform; arrays and lists are left empty. A prefab described by a file
 // Resources/<name>.prefab.json, e.g. {"components": ["PlayerPanelUISlot"], "arrays": {"toggles": 2}},
-// carries those components (full type names) on its root, and while they are filled an array field
+// carries those components (full type names) on its root (a root component's field of the type of
+// another root component refers to it), and while they are filled an array field
 // (or public array property, as a renderer's sharedMaterials) of a listed name gets that many
 // elements, children named <field><i> filled like other fields (other assets: blank ones).
 using System;
@@ -209,7 +210,9 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				object made = Make(c.gameObject, ft, f.Name, depth);
+				// On a described prefab's root, a component field takes the root's own component of that type.
+				object made = (arrayCounts_ != null && depth == 0 && typeof(MonoBehaviour).IsAssignableFrom(ft) ? c.gameObject.FindComponent(ft) : null)
+					?? Make(c.gameObject, ft, f.Name, depth);
 				if (made != null)
 				{
 					f.SetValue(c, made);

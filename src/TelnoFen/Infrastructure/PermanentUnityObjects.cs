@@ -1,6 +1,6 @@
 /*
- * Keeps the scene objects registered with it alive across game state switches and destroys them
- * when the service is disposed.
+ * Keeps the scene objects registered with it alive through a scene load and destroys them when the
+ * service is disposed.
  */
 using System.Collections.Generic;
 using UnityEngine;

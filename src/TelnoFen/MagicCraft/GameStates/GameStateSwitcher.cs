@@ -149,7 +149,6 @@ namespace TelnoFen.MagicCraft.GameStates
 		static void AddPermanentServices()
 		{
 			SingletonManager.TryAddPermanentSingleton<PermanentUnityEvent>();
-			SingletonManager.TryAddPermanentSingleton<PermanentUnityObjects>();
 			SingletonManager.TryAddPermanentSingleton<PrefabsManager>();
 			SingletonManager.TryAddPermanentSingleton<FilesManager>();
 			SingletonManager.TryAddPermanentSingleton<HttpService>();
@@ -175,6 +174,8 @@ namespace TelnoFen.MagicCraft.GameStates
 		{
 			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor());
 			SingletonManager.Add(new QueueManager());
+			// The state's actors and cameras, kept through its scene load and destroyed when it ends.
+			SingletonManager.Add(new PermanentUnityObjects());
 			SingletonManager.Add(new CameraManager());
 			SingletonManager.Add(new NGUIManager());
 
