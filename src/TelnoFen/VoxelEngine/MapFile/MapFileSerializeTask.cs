@@ -38,13 +38,26 @@ namespace TelnoFen.VoxelEngine.MapFile
 				writer.Write(VERSION);
 				writer.Write(chunks.Count);
 
+				// The channels are written first and the headers after them, from the lengths
+				// actually written: worker threads may still change a chunk (its light) meanwhile.
 				int offset = 16 + chunks.Count * ChunkHeader.SIZE;
-				foreach (VoxelChunk chunk in chunks)
+				writer.Seek(offset, SeekOrigin.Begin);
+				var lengths = new int[chunks.Count * 3];
+				for (int i = 0; i < chunks.Count; i++)
 				{
-					int value = GetLength(GetVoxelValue, 2, chunk);
-					int rotation = GetLength(GetVoxelRotation, 1, chunk);
-					int color = GetLength(GetVoxelColor, 4, chunk);
-					writer.Write(chunk.Index3D);
+					lengths[i * 3] = Serialize(GetVoxelValue, 2, chunks[i], writer);
+					lengths[i * 3 + 1] = Serialize(GetVoxelRotation, 1, chunks[i], writer);
+					lengths[i * 3 + 2] = Serialize(GetVoxelColor, 4, chunks[i], writer);
+					Report((i + 1) / (float)chunks.Count);
+				}
+
+				writer.Seek(16, SeekOrigin.Begin);
+				for (int i = 0; i < chunks.Count; i++)
+				{
+					int value = lengths[i * 3];
+					int rotation = lengths[i * 3 + 1];
+					int color = lengths[i * 3 + 2];
+					writer.Write(chunks[i].Index3D);
 					writer.Write(offset);
 					writer.Write(value);
 					writer.Write(offset + value);
@@ -52,14 +65,6 @@ namespace TelnoFen.VoxelEngine.MapFile
 					writer.Write(offset + value + rotation);
 					writer.Write(color);
 					offset += value + rotation + color;
-				}
-
-				for (int i = 0; i < chunks.Count; i++)
-				{
-					Serialize(GetVoxelValue, 2, chunks[i], writer);
-					Serialize(GetVoxelRotation, 1, chunks[i], writer);
-					Serialize(GetVoxelColor, 4, chunks[i], writer);
-					Report((i + 1) / (float)chunks.Count);
 				}
 			}
 			Complete();
