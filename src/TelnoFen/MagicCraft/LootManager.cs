@@ -126,6 +126,14 @@ namespace TelnoFen.MagicCraft
 		/// </summary>
 		private void Fall(LootItem item)
 		{
+			// Loot inside a loaded block (a drop aimed into the ground or a wall) comes up onto it.
+			if (!IsFree(item.position.y, item.position) && wrap_.byteArray != null)
+			{
+				item.position.y = Mathf.Floor(item.position.y) + 1.5f;
+				item.GameObject.transform.position = item.position;
+				Report(LootEventType.MoveLoot, item);
+				return;
+			}
 			if (!IsFree(item.position.y - restHeight_, item.position))
 				return;
 
