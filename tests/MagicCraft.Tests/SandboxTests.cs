@@ -1,7 +1,7 @@
-// The offline sandbox (issue 9): the shipped map picked from the SourceMaps list, a block removed
+// The offline sandbox (issues 9, 12): the shipped map picked from the SourceMaps list, a block removed
 // (creative right click) and one placed, the sandbox's save key writing SavedMaps/NewMap_<time>
-// through the map serializer, and that file picked from the list again with both changes. The
-// deploy host of the game server stand-in (started in-process) serves the content.
+// through the map serializer, and that file picked from the list again with both changes; flight
+// into the ground. The deploy host of the game server stand-in (started in-process) serves the content.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,7 @@ using System.Net;
 using GameServer;
 using TelnoFen.Infrastructure;
 using TelnoFen.MagicCraft;
+using TelnoFen.MagicCraft.Actors;
 using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.VoxelEngine;
@@ -85,8 +86,10 @@ namespace MagicCraft.Tests
 			RunFrames(2);
 		}
 
-		[Fact]
-		public void MapSavedWithTheSaveKeyLoadsAgainWithARemovedAndAPlacedBlock()
+		/// <summary>
+		/// Starts the game server stand-in and gives the game a data folder of the test's own.
+		/// </summary>
+		void StartServerAndData()
 		{
 			int port;
 			listener_ = StartGameServer(out port);
@@ -100,7 +103,12 @@ namespace MagicCraft.Tests
 			Directory.CreateDirectory(Path.Combine(dir_, "SourceMaps"));
 			File.Copy(Path.Combine(root, "SourceMaps", "SmallIsland.mcm"), Path.Combine(dir_, "SourceMaps", "SmallIsland.mcm"));
 			Application.dataPath = Path.Combine(dir_, "Assets");
+		}
 
+		[Fact]
+		public void MapSavedWithTheSaveKeyLoadsAgainWithARemovedAndAPlacedBlock()
+		{
+			StartServerAndData();
 			var manager = OpenMap("SmallIsland");
 			var before = Values(manager);
 			// Fly a second back and left, look straight down and remove the block below.
@@ -129,6 +137,30 @@ namespace MagicCraft.Tests
 
 			var reloaded = Values(OpenMap(Path.GetFileNameWithoutExtension(saved)));
 			Assert.All(changed, k => Assert.Equal(edited[k], reloaded[k]));
+		}
+
+		[Fact]
+		public void FlyingDownIntoTheGroundStopsOnItsTop()
+		{
+			StartServerAndData();
+			var manager = OpenMap("SmallIsland");
+			Input.SetAxis(InputAxisName.VERTICAL, -1f);
+			Input.SetAxis(InputAxisName.HORIZONTAL, -1f);
+			RunFrames(30);
+			Input.SetAxis(InputAxisName.HORIZONTAL, 0f);
+			Press(on => Input.SetAxis(InputAxisName.MOUSE_Y, on ? -45f : 0f));
+			Transform player = SingletonManager.Get<PlayerManager>().PlayerActor.GameObject.transform;
+			Vector3 start = player.position;
+			// Flight follows the view: straight down into the ground.
+			Input.SetAxis(InputAxisName.VERTICAL, 1f);
+			RunFrames(60);
+			Input.SetAxis(InputAxisName.VERTICAL, 0f);
+			Vector3 end = player.position;
+			Assert.True(Mathf.Abs(end.x - start.x) < 0.5f && Mathf.Abs(end.z - start.z) < 0.5f, end.ToString());
+			Assert.True(end.y < start.y - 1 && end.y == Mathf.Floor(end.y), end.ToString());
+			var wrap = new VoxelWrap();
+			manager.GetVoxel(wrap, new VoxelKey(end + Vector3.down * 0.5f));
+			Assert.NotEqual(0, wrap.Value);
 		}
 	}
 }

@@ -4,8 +4,8 @@
  * empty and not transparent (torches and plants let it through). Gravity pulls the vertical speed
  * down to the maximum fall speed while nothing is underfoot; landing stops the fall and raises
  * FellOnGround. The checks work on the position the controller is about to take: height checks
- * put the feet on a floor the body has fallen into or the head under a ceiling it has jumped
- * into; side checks push the body out of walls one axis at a time. CheckShapeTrigger hands the
+ * put the feet on a floor the body has moved down into (falling or flying) or the head under a
+ * ceiling it has moved up into; side checks push the body out of walls one axis at a time. CheckShapeTrigger hands the
  * body's middle to the island objects, which report entering and leaving them.
  */
 using System;
@@ -34,6 +34,12 @@ namespace TelnoFen.MagicCraft.Actors
         /// ceilings, so the body can stand on the edge of a block.
         /// </summary>
         public bool checkExtraPoins;
+
+        /// <summary>
+        /// The feet's height that the last height check left, so that a vertical move that is not
+        /// the fall speed's (flight follows the camera's pitch) is known too.
+        /// </summary>
+        private float lastY_;
 
         public event Action FellOnGround;
 
@@ -78,10 +84,11 @@ namespace TelnoFen.MagicCraft.Actors
 
         public void CheckHeightCollisions(ref Vector3 position)
         {
-            // Only a block entered within this step's vertical move counts; a block beside the
-            // feet is a wall, left to the side checks.
-            float step = Mathf.Abs(FallSpeed * Time.fixedDeltaTime) + skin_;
-            if (FallSpeed <= 0)
+            // Only a block entered within this step's vertical move (the fall speed's, or the move
+            // since the last check) counts; a block beside the feet is a wall, left to the side checks.
+            float move = position.y - lastY_;
+            float step = Mathf.Max(Mathf.Abs(FallSpeed * Time.fixedDeltaTime), Mathf.Abs(move)) + skin_;
+            if (move < 0 || (move == 0 && FallSpeed <= 0))
             {
                 float floor = Mathf.Floor(position.y) + 1;
                 if (floor - position.y <= step && IsSolidLevel(position, position.y))
@@ -99,6 +106,7 @@ namespace TelnoFen.MagicCraft.Actors
                     FallSpeed = 0;
                 }
             }
+            lastY_ = position.y;
         }
 
         public void CheckSideCollisions(ref Vector3 position)
