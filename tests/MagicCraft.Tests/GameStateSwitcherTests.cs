@@ -1,7 +1,13 @@
 // The start of the game: GameStateSwitcher maps states to classes, registers their services and
-// runs the phases; the frame loop of the engine stand-in runs in-process.
+// runs the phases, every state's with no service failing (issue 13); the frame loop of the engine
+// stand-in runs in-process.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using GameServer;
 using TelnoFen.Infrastructure;
 using TelnoFen.Infrastructure.SingletonManagerCore;
 using TelnoFen.MagicCraft;
@@ -70,6 +76,49 @@ namespace MagicCraft.Tests
 			Assert.True(SingletonManager.Contains<PlayerManagerBase>());
 			Assert.False(SingletonManager.Contains<PlayerManager>());
 			Assert.True(SingletonManager.Contains<WindowsManager>());
+		}
+
+		[Fact]
+		public void EveryStateRunsItsPhasesWithNoServiceFailing()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "mc-states-" + Guid.NewGuid().ToString("N"));
+			string deployUrl = ServerConfig.DEPLOY_BASE_URL, rpc = DataStorage.rpc, persistent = Application.persistentDataPath;
+			var failures = new List<string>();
+			Application.LogCallback logged = (condition, stackTrace, type) =>
+			{
+				if (type == LogType.Error && condition.Contains("failed in phase"))
+					failures.Add(SingletonManager.Get<GameState>().type + ": " + condition);
+			};
+			int port;
+			LuaApi.DataDir = Path.Combine(dir, "server");
+			HttpListener listener = StartGameServer(out port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			DataStorage.rpc = ServerConfig.DEPLOY_BASE_URL + "lua/";
+			Application.persistentDataPath = Path.Combine(dir, "client");
+			Application.logMessageReceived += logged;
+			try
+			{
+				var states = (IDictionary)typeof(GameStateSwitcher)
+					.GetField("states_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				foreach (GameStateType type in states.Keys)
+				{
+					ResetGame();
+					DataStorage.unetPort = FreePort();
+					GameStateSwitcher.LoadGameStateAsync(type);
+					RunFramesUntil(() => phases_.Contains(type + " LogicLoaded"), 30);
+				}
+			}
+			finally
+			{
+				Application.logMessageReceived -= logged;
+				ResetGame();
+				listener.Close();
+				ServerConfig.DEPLOY_BASE_URL = deployUrl;
+				DataStorage.rpc = rpc;
+				Application.persistentDataPath = persistent;
+				Directory.Delete(dir, true);
+			}
+			Assert.Empty(failures);
 		}
 	}
 }

@@ -218,6 +218,11 @@ namespace TelnoFen.MagicCraft.GameStates
 				SingletonManager.Add(new BuildingsManager());
 				SingletonManager.Add(new SideMenuManager());
 			}
+			else if (Has(type, GameStateType.UseVoxels))
+			{
+				// The headless server's VoxelSandbox fetches the slots too.
+				SingletonManager.Add(new SlotManager());
+			}
 
 			if (Has(type, GameStateType.UseUserInterface))
 			{
