@@ -64,6 +64,11 @@ namespace TelnoFen.MagicCraft.EnterGame
             inGameAuthManager_.Completed += StartGame;
         }
 
+        public override void Dispose()
+        {
+            httpService_.UnhandledError -= HandleError;
+        }
+
         void HandleError(object sender, ErrorEventArguments e)
         {
             dialogueManager_.HandleError(e.ErrorCode, e.Message);
