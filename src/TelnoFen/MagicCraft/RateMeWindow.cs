@@ -1,7 +1,8 @@
 /*
- * Asks the player to rate the game. A star sets the rating: below 4 a comment form appears whose
- * send button reports the rating with the comment; from 4 up the hierarchy's animation ends in
- * SendExternal, which opens the store page and reports the rating. Refusing reports a refusal.
+ * Asks the player to rate the game. A star sets the rating, from 1, and lights the stars up to its
+ * index, from 0: up to the fourth star a comment form appears whose send button reports the rating
+ * with the comment; after the fifth the hierarchy's animation ends in SendExternal, which opens the
+ * store page and reports the rating. Refusing reports a refusal.
  * Each answer turns the prompt off for this run and closes the window.
  */
 using TelnoFen.Infrastructure;
@@ -46,7 +47,7 @@ namespace TelnoFen.MagicCraft
 		private void SetRating(int rating)
 		{
 			rating_ = rating;
-			windowHierarchy_.UpdateStars(rating);
+			windowHierarchy_.UpdateStars(rating - 1);
 		}
 
 		private void SendExternal()
