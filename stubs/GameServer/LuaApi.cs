@@ -26,6 +26,12 @@ namespace GameServer
 		const int ERR_BAD_REQUEST = 400;
 
 		const string REALM_ID = "1";
+		const string SECOND_REALM_ID = "2";
+
+		/// <summary>
+		/// Serve a second realm too (--second-realm), at /lua/2/; the first is at /lua/.
+		/// </summary>
+		public static bool SecondRealm;
 
 		static readonly object lock_ = new object();
 		static readonly Dictionary<string, Func<Call, Dictionary<string, object>>> commands_ =
@@ -86,7 +92,8 @@ namespace GameServer
 				ctx.Request.InputStream.CopyTo(input);
 				var request = (AmfObject)AmfReader.Read(input.ToArray());
 				string realmUrl = string.Format("http://{0}/lua/", ctx.Request.Url.Authority);
-				body = AmfWriter.Write(Answer(request, realmUrl));
+				string realm = ctx.Request.Url.AbsolutePath.Substring("/lua/".Length).Trim('/');
+				body = AmfWriter.Write(Answer(request, realmUrl, realm.Length == 0 ? REALM_ID : realm));
 			}
 			catch (Exception e)
 			{
@@ -100,9 +107,9 @@ namespace GameServer
 			ctx.Response.Close();
 		}
 
-		static Dictionary<string, object> Answer(AmfObject request, string realmUrl)
+		static Dictionary<string, object> Answer(AmfObject request, string realmUrl, string realm)
 		{
-			var call = new Call { args = request, realmUrl = realmUrl };
+			var call = new Call { args = request, realmUrl = realmUrl, realm = realm };
 			string command = call.Str("cmd");
 			lock (lock_)
 			{
@@ -211,19 +218,22 @@ namespace GameServer
 		static Dictionary<string, object> Servers(Call call)
 		{
 			var account = RequireUser(call);
-			var realm = new Dictionary<string, object> { { "id", REALM_ID }, { "name", "Local" }, { "location", "127.0.0.1" } };
+			var realms = new List<object> { new Dictionary<string, object> { { "id", REALM_ID }, { "name", "Local" }, { "location", "127.0.0.1" } } };
+			if (SecondRealm)
+				realms.Add(new Dictionary<string, object> { { "id", SECOND_REALM_ID }, { "name", "Second" }, { "location", "127.0.0.1" } });
 			var characters = state_.characters.Where(c => c.userId == account.userId)
-				.Select(c => (object)new Dictionary<string, object> { { "server_id", REALM_ID }, { "pers_id", c.persId }, { "name", c.name } })
+				.Select(c => (object)new Dictionary<string, object> { { "server_id", c.realmId ?? REALM_ID }, { "pers_id", c.persId }, { "name", c.name } })
 				.ToList();
-			return new Dictionary<string, object> { { "server_list", new List<object> { realm } }, { "pers_list", characters } };
+			return new Dictionary<string, object> { { "server_list", realms }, { "pers_list", characters } };
 		}
 
 		static Dictionary<string, object> ServerEnter(Call call)
 		{
 			RequireUser(call);
-			if (call.Str("server_id") != REALM_ID)
-				throw new Refusal(ERR_BAD_REQUEST, "Unknown realm " + call.Str("server_id"));
-			return new Dictionary<string, object> { { "url", call.realmUrl } };
+			string realm = call.Str("server_id");
+			if (realm != REALM_ID && !(SecondRealm && realm == SECOND_REALM_ID))
+				throw new Refusal(ERR_BAD_REQUEST, "Unknown realm " + realm);
+			return new Dictionary<string, object> { { "url", realm == REALM_ID ? call.realmUrl : call.realmUrl + realm + "/" } };
 		}
 
 		/// <summary>
@@ -241,6 +251,7 @@ namespace GameServer
 			{
 				persId = (state_.nextPersId++).ToString(),
 				userId = account.userId,
+				realmId = call.realm,
 				name = name ?? string.Empty,
 				skinId = DEFAULT_SKIN,
 			};
@@ -323,6 +334,10 @@ namespace GameServer
 		{
 			public AmfObject args;
 			public string realmUrl;
+			/// <summary>
+			/// The realm whose address the request came to.
+			/// </summary>
+			public string realm;
 
 			public string Str(string key)
 			{

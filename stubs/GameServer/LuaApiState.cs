@@ -55,6 +55,10 @@ namespace GameServer
 		{
 			public string persId;
 			public int userId;
+			/// <summary>
+			/// The realm the character was made on; null (older state files) is the first.
+			/// </summary>
+			public string realmId;
 			public string name;
 			public int skinId;
 			/// <summary>

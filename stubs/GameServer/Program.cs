@@ -1,6 +1,7 @@
 // Stand-in for the game's servers, as one program on 127.0.0.1: the deploy host (GET, the repo's
 // deploy/ folder) and the Lua HTTP API (POST /lua/...), both on one HttpListener.
-// Usage: GameServer [--port N] [--data DIR]   (default port 8780; DIR holds the server's state file)
+// Usage: GameServer [--port N] [--data DIR] [--second-realm]   (default port 8780; DIR holds the
+// server's state file; --second-realm serves two realms instead of one)
 using System;
 using System.IO;
 using System.Net;
@@ -18,6 +19,7 @@ namespace GameServer
 		public static void Main(string[] args)
 		{
 			int port = 8780;
+			LuaApi.SecondRealm = Array.IndexOf(args, "--second-realm") >= 0;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--port")
