@@ -1,8 +1,10 @@
-// Account and session jobs (issue 4): guest play, register and sign in, a refused sign-in, the
-// saved session restored at start, and the character window (a new named character with a skin,
-// the empty name refused, a guest renamed), through SessionManager/AutoSessionManager, HttpService
-// and CreateCharacterWindow against the game server stand-in started in-process.
+// Account and session jobs (issues 4, 14): guest play, register and sign in, a refused sign-in shown
+// once after the main menu's restart, two realms listed and the picked one entered, the saved
+// session restored at start, the character window (a new named character with a skin, the empty
+// name refused, a guest renamed) and the rate window's stars, through SessionManager/AutoSessionManager,
+// HttpService and the windows against the game server stand-in started in-process.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -110,15 +112,20 @@ namespace MagicCraft.Tests
 		}
 
 		/// <summary>
-		/// The skin the server keeps for a character, read from its state file.
+		/// A character as the server keeps it, read from its state file.
 		/// </summary>
-		int ServerSkin(string persId)
+		JsonElement ServerCharacter(string persId)
 		{
 			using (var state = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir_, "server", "lua-state.json"))))
 			{
 				return state.RootElement.GetProperty("characters").EnumerateArray()
-					.Single(c => c.GetProperty("persId").GetString() == persId).GetProperty("skinId").GetInt32();
+					.Single(c => c.GetProperty("persId").GetString() == persId).Clone();
 			}
+		}
+
+		int ServerSkin(string persId)
+		{
+			return ServerCharacter(persId).GetProperty("skinId").GetInt32();
 		}
 
 		bool Restore()
@@ -194,6 +201,68 @@ namespace MagicCraft.Tests
 			Assert.False(Session.ReadLogin(task));
 			Assert.Equal(task.status, error.ErrorCode);
 			Assert.Contains("password", error.Message);
+		}
+
+		[Fact]
+		public void AfterARestartOfTheMainMenuAnErrorIsShownOnce()
+		{
+			EnterMainMenu();
+			GameState first = SingletonManager.Get<GameState>();
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+			RunFramesUntil(() => SingletonManager.Get<GameState>() != first, TimeoutSeconds);
+			int shown = 0;
+			Application.LogCallback count = (condition, stackTrace, type) =>
+				shown += type == LogType.Error && condition == "Wrong e-mail or password" ? 1 : 0;
+			Application.logMessageReceived += count;
+			Completed(Session.SendLogin("nobody@example.com", "wrong", "login", false), TimeoutSeconds);
+			Application.logMessageReceived -= count;
+			Assert.Equal(1, shown);
+			Assert.Equal("Wrong e-mail or password", DialogText());
+		}
+
+		[Fact]
+		public void WithTwoRealmsTheRealmWindowListsThemAndEntersThePickedOne()
+		{
+			LuaApi.SecondRealm = true;
+			try
+			{
+				EnterMainMenu();
+				SignIn("registration");
+				new SelectRealmWindow().Start();
+				List<UILabel> buttons = null;
+				RunFramesUntil(() => (buttons = Engine.RootObjects.SelectMany(o => o.GetComponentsInChildren<UILabel>())
+					.Where(l => l.text.EndsWith("(0)")).ToList()).Count == 2, TimeoutSeconds);
+				Click(buttons[1]);
+				RunFramesUntil(() => Session.luaServer.EndsWith("/lua/2/"), TimeoutSeconds);
+				Session.ReadPres(Completed(Session.PersCreate("Nova"), TimeoutSeconds), "Nova");
+
+				Assert.True(Session.ReadServers(Completed(Session.GetServers(), TimeoutSeconds)));
+				Assert.Equal(new[] { 0, 1 }, Session.ServersInfo.realms.Values.Select(r => r.Characters.Count));
+				Assert.Equal("Nova", Session.ServersInfo.realms["2"].Characters.Single().name);
+			}
+			finally
+			{
+				LuaApi.SecondRealm = false;
+			}
+		}
+
+		[Fact]
+		public void TheSecondStarLightsTwoStarsAndSendsRatingTwo()
+		{
+			EnterMainMenu();
+			SignIn("registration");
+			var character = EnterRealmAndCreate("Hero");
+			var window = new RateMeWindow();
+			SingletonManager.Get<WindowsManager>().ToggleWindow(window);
+			var view = Engine.RootObjects.SelectMany(o => o.GetComponentsInChildren<RateMeWindowHierarchy>()).Single();
+			RunFrames(1);
+
+			Click(view.Stars[1]);
+			RunFrames(30);
+			Assert.Equal(new[] { true, true, false, false, false }, view.Sprites.Select(sprite => sprite.color.a > 0.5f));
+			view.MessageInput.value = "fine";
+			Click(view.ButtonSend);
+			RunFramesUntil(() => ServerCharacter(character.characterId).GetProperty("rating").GetProperty("rating").GetInt32() == 2, TimeoutSeconds);
 		}
 
 		[Fact]
