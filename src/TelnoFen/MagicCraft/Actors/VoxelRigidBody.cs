@@ -5,8 +5,9 @@
  * down to the maximum fall speed while nothing is underfoot; landing stops the fall and raises
  * FellOnGround. The checks work on the position the controller is about to take: height checks
  * put the feet on a floor the body has moved down into (falling or flying) or the head under a
- * ceiling it has moved up into; side checks push the body out of walls one axis at a time. CheckShapeTrigger hands the
- * body's middle to the island objects, which report entering and leaving them.
+ * ceiling it has moved up into; side checks push the body out of walls one axis at a time.
+ * CheckShapeTrigger hands the body's middle to the island objects, which report entering and
+ * leaving them.
  */
 using System;
 using TelnoFen.MagicCraft.GameStates;
@@ -85,7 +86,8 @@ namespace TelnoFen.MagicCraft.Actors
         public void CheckHeightCollisions(ref Vector3 position)
         {
             // Only a block entered within this step's vertical move (the fall speed's, or the move
-            // since the last check) counts; a block beside the feet is a wall, left to the side checks.
+            // since the last check) counts; a block beside the feet is a wall, left to the side
+            // checks.
             float move = position.y - lastY_;
             float step = Mathf.Max(Mathf.Abs(FallSpeed * Time.fixedDeltaTime), Mathf.Abs(move)) + skin_;
             if (move < 0 || (move == 0 && FallSpeed <= 0))
