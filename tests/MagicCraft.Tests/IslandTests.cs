@@ -175,18 +175,19 @@ namespace MagicCraft.Tests
 
 		// ---- placing -------------------------------------------------------------------------
 
-		const ushort Ground = 1, Carpet = 2, Lamp = 3, Torch = 4;
+		const ushort Ground = 1, Carpet = 2, Lamp = 3, Torch = 4, Stair = 5;
 
 		static VoxelManager AddWorld()
 		{
 			var manager = SingletonManager.Add(new VoxelManager());
 			var settings = manager.Settings;
-			settings.dataMap = new VoxelData[5];
-			foreach (ushort id in new[] { Ground, Carpet, Lamp, Torch })
+			settings.dataMap = new VoxelData[6];
+			foreach (ushort id in new[] { Ground, Carpet, Lamp, Torch, Stair })
 				settings.GetVoxelData(id, id == Torch);
 			settings.dataMap[Carpet].NotBuildOnWallOrCeil = true;
 			settings.dataMap[Lamp].NotBuildOnGround = true;
 			settings.dataMap[Torch].TorchRotation = true;
+			settings.dataMap[Stair].StairRotation = true;
 			manager.Init();
 
 			// One ground block at (4,4,4).
@@ -226,6 +227,45 @@ namespace MagicCraft.Tests
 
 			Assert.False(logic.CanBuildBlock(Torch, new VoxelKey(4, 5, 4), new VoxelKey(4, 4, 4), 2));
 			Assert.True(logic.CanBuildBlock(Torch, new VoxelKey(4, 4, 5), new VoxelKey(4, 4, 4), 4));
+		}
+
+		/// <summary>
+		/// Places a stair beside the ground block at (4,4,4), clicked on the given face at the given
+		/// height, and returns the rotation it is stored with.
+		/// </summary>
+		static byte PlaceStair(VoxelManager manager, byte side, float clickY)
+		{
+			var full = new VoxelEventArgs();
+			var free = new VoxelEventArgs();
+			var ground = new VoxelKey(4, 4, 4);
+			var target = ground + BoxSide.GetDirection(side);
+			var wrap = new VoxelWrap();
+			manager.GetVoxel(wrap, ground);
+			full.UpdateGlobal(wrap, 0, ground);
+			wrap = new VoxelWrap();
+			manager.GetVoxel(wrap, target);
+			free.UpdateGlobal(wrap, 0, target);
+
+			Assert.True(manager.BlockLogic.BuildVoxelLogic(free, full, Stair, side, new Vector3(10, 10, 10), new Vector3(4.5f, clickY, 4.5f)));
+			var placed = new VoxelWrap();
+			manager.GetVoxel(placed, target);
+			Assert.Equal(Stair, placed.Value);
+			return placed.Rotation;
+		}
+
+		[Fact]
+		public void AStairIsTurnedOneOfFourWaysByTheClickedFaceAndHalf()
+		{
+			var manager = AddWorld();
+			// Only SendVoxelValueChanged is called on it, which needs no state.
+			manager.BlockLogic.SetVoxelInteraction((VoxelInteraction)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(VoxelInteraction)));
+
+			// The lower half keeps the stair upright (direction 0), turned by the clicked face; the
+			// face below gives the last turn.
+			Assert.Equal(VoxelMath.PackRotation(0, 3), PlaceStair(manager, 3, 4f));
+			// The upper half turns it upside down (direction 5).
+			Assert.Equal(VoxelMath.PackRotation(5, 3), PlaceStair(manager, 5, 4.7f));
+			Assert.Equal(VoxelMath.PackRotation(5, 2), PlaceStair(manager, 1, 4.7f));
 		}
 
 		// ---- batching of island actions --------------------------------------------------------

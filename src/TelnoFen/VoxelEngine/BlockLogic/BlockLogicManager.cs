@@ -261,17 +261,14 @@ namespace TelnoFen.VoxelEngine.BlockLogic
                         if (tempClickPoint < 0.5f)
                         {
                             // Wraps the direction into 0..3, so 0 becomes 3.
-                            mirroredClickedDir--;
-                            if (mirroredClickedDir < 0)
-                                mirroredClickedDir += 4;
+                            mirroredClickedDir = (byte)((mirroredClickedDir + 3) % 4);
 
                             mirroredClickedDir = VoxelMath.PackRotation(0, mirroredClickedDir);
                         }
                         else
                         {
                             mirroredClickedDir = (byte)(3 - mirroredClickedDir);
-                            mirroredClickedDir -= 2;
-                            if (mirroredClickedDir < 0) mirroredClickedDir += 4;
+                            mirroredClickedDir = (byte)((mirroredClickedDir + 2) % 4);
 
                             mirroredClickedDir = VoxelMath.PackRotation(5, mirroredClickedDir);
                         }
