@@ -172,6 +172,29 @@ namespace MagicCraft.Tests
 		}
 
 		[Fact]
+		public void StairFacesGetTheNormalsOfTheBoxFacesTheyLieAlong()
+		{
+			var data = new VoxelData();
+			foreach (byte side in BoxSide.sides)
+				data.TexUVs[side] = new TextureUV(new Vector2(0, 0), 0);
+			var mesh = new UnityEngine.Mesh();
+			new StairBuilder(Vector2.one).BuildSingleVoxel(data, mesh);
+
+			// Both treads face up, the riser and the lower outer face -X; every normal is a unit
+			// vector across its quad.
+			Assert.Equal(10, mesh.vertices.Length / 4);
+			for (int v = 0; v < mesh.vertices.Length; v += 4)
+			{
+				Vector3 normal = mesh.normals[v];
+				Assert.Equal(1f, normal.magnitude, 3);
+				Assert.Equal(0f, Vector3.Dot(normal, mesh.vertices[v + 1] - mesh.vertices[v]), 3);
+				Assert.Equal(0f, Vector3.Dot(normal, mesh.vertices[v + 3] - mesh.vertices[v]), 3);
+			}
+			Assert.Equal(new[] { new Vector3(-1, 0, 0), new Vector3(-1, 0, 0), Vector3.up, Vector3.up },
+				new[] { mesh.normals[4], mesh.normals[8], mesh.normals[12], mesh.normals[16] });
+		}
+
+		[Fact]
 		public void LightSpreadsFromASourceAndFromTheSky()
 		{
 			var manager = AddWorld();

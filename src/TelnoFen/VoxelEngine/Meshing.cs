@@ -283,7 +283,7 @@ namespace TelnoFen.VoxelEngine
       quadData.vertices[1] = new Vector3(0.5f, 1, 1);
       quadData.vertices[2] = new Vector3(0.5f, 0.5f, 1);
       quadData.vertices[3] = new Vector3(0.5f, 0.5f, 0);
-      quadData.normal = new Vector3(-1, 0, 1);
+      quadData.normal = normalesBySide_[side];
 
       QuadBuilder.PushQuad(boxData, quadData);
 
@@ -301,7 +301,7 @@ namespace TelnoFen.VoxelEngine
         quadData.vertices[1] = new Vector3(0f, 0.5f, 1);
         quadData.vertices[2] = new Vector3(0f, 0f, 1);
         quadData.vertices[3] = new Vector3(0f, 0f, 0);
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
 
         QuadBuilder.PushQuad(boxData, quadData);
       }
@@ -341,7 +341,7 @@ namespace TelnoFen.VoxelEngine
       quadData.vertices[1] = new Vector3(0.5f, 0.5f, 0);
       quadData.vertices[2] = new Vector3(0.5f, 0.5f, 1);
       quadData.vertices[3] = new Vector3(0, 0.5f, 1);
-      quadData.normal = new Vector3(-1, 0, 1);
+      quadData.normal = normalesBySide_[side];
 
       QuadBuilder.PushQuad(boxData, quadData);
 
@@ -360,7 +360,7 @@ namespace TelnoFen.VoxelEngine
         quadData.vertices[1] = new Vector3(1, 1, 0);
         quadData.vertices[2] = new Vector3(1, 1, 1);
         quadData.vertices[3] = new Vector3(0.5f, 1, 1);
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
 
         QuadBuilder.PushQuad(boxData, quadData);
       }
@@ -405,7 +405,7 @@ namespace TelnoFen.VoxelEngine
         quadData.uv[2] = uvRB;
         quadData.uv[3] = uvLB;
 
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
         QuadBuilder.PushQuad(boxData, quadData);
 
         quadData = QuadDataPool.Get();
@@ -423,7 +423,7 @@ namespace TelnoFen.VoxelEngine
         // (0.5, 0.5); with unit corners it is (0.5, 0.5).
         quadData.uv[3] = (uvLT + uvRT + uvRB + uvLB) / 4;
 
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
         QuadBuilder.PushQuad(boxData, quadData);
       }
     }
@@ -458,7 +458,7 @@ namespace TelnoFen.VoxelEngine
         quadData.uv[2] = uvRB;
         quadData.uv[3] = uvLB;
 
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
         QuadBuilder.PushQuad(boxData, quadData);
 
         quadData = QuadDataPool.Get();
@@ -474,7 +474,7 @@ namespace TelnoFen.VoxelEngine
         quadData.uv[2] = (uvLT + uvRT + uvRB + uvLB) / 4;
         quadData.uv[3] = (uvLT + uvLB) / 2;
 
-        quadData.normal = new Vector3(-1, 0, 1);
+        quadData.normal = normalesBySide_[side];
         QuadBuilder.PushQuad(boxData, quadData);
       }
     }
