@@ -341,5 +341,16 @@ namespace MagicCraft.Tests
 			Assert.Equal(flat.BottomBlock, flat.GetVoxel(new VoxelKey(37, -1, 0)));
 			Assert.Equal(0, flat.GetVoxel(new VoxelKey(0, 3, 0)));
 		}
+
+		[Fact]
+		public void ACaveWithoutBevelHasASharpEdge()
+		{
+			// A new cave component's Bevel is 0, which Validate keeps: 1 inside the radius and 0
+			// outside, give or take the noise.
+			var cave = new CaveGenerator { Radius = 5 };
+			cave.Validate();
+			Assert.InRange(cave.GetValue(new VoxelKey(3, 0, 0)), 0.89f, 1.11f);
+			Assert.InRange(cave.GetValue(new VoxelKey(6, 0, 0)), -0.11f, 0.11f);
+		}
 	}
 }

@@ -60,8 +60,8 @@ namespace TelnoFen.VoxelGenerator.GenerationComponents
 			float Rmax = Radius;
 			float Rmin = Radius + Bevel;
 			// Radius 5, Bevel 2: distance 5 gives 1, distance 7 gives 0, distance 3 gives 2. With
-			// Bevel 0 this divides by zero.
-			float value = (Rmin - pos.magnitude) / (Rmin - Rmax);
+			// Bevel 0 the edge is sharp: 1 inside the radius, 0 outside.
+			float value = Rmin > Rmax ? (Rmin - pos.magnitude) / (Rmin - Rmax) : (pos.magnitude < Rmax ? 1 : 0);
 			return value + GetNoise(key.ToVector3());
 		}
 		/// <summary>

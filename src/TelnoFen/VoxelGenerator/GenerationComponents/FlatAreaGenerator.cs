@@ -61,8 +61,9 @@ namespace TelnoFen.VoxelGenerator.GenerationComponents
 			// Stretching y by Radius / ValueHeight squashes the shape vertically: with 30 and 5, y
 			// = 5 counts as 30.
 			pos.y *= Radius / ValueHeight;
-			float value = (Radius + Bevel - pos.magnitude) / Bevel;
-			// Radius 30, Bevel 10: distance 30 gives 1.2 and distance 40 gives 0, before noise.
+			float value = Bevel > 0 ? (Radius + Bevel - pos.magnitude) / Bevel : (pos.magnitude < Radius ? 1 : 0);
+			// Radius 30, Bevel 10: distance 30 gives 1.2 and distance 40 gives 0, before noise;
+			// with Bevel 0, 1.2 inside the radius and 0 outside.
 			return (1.2f * value) + GetNoise(key.ToVector3());
 		}
 		/// <summary>
