@@ -18,7 +18,10 @@ namespace TelnoFen.VoxelEngine
         private VoxelManager voxelManager_;
         private PlayerManager playerManager_;
         private ThreadManager threadManager_;
-        private List<VoxelChunkTask> tasks_;
+        /// <summary>
+        /// Created with the task, so that Dispose can lock it before the worker fills it.
+        /// </summary>
+        private List<VoxelChunkTask> tasks_ = new List<VoxelChunkTask>();
         private int tasksCompleted_;
         private int tasksCount_;
         private Vector2 playerPosition2D_;
@@ -60,6 +63,7 @@ namespace TelnoFen.VoxelEngine
                     {
                         unityEvent_.Unsubscribe(UnityEventType.Update, Flush);
                     }
+                    VoxelChunkTask.SomethingWentWrong -= HandleSomethingWentWrong;
 
                     threadManager_.ReleaseAll();
 
@@ -135,7 +139,6 @@ namespace TelnoFen.VoxelEngine
             var playerVoxelIndex = (int)playerPosition2D_.x / voxelManager_.Settings.ChunkSize;
             var playerVoxelIndex2 = (int)playerPosition2D_.y / voxelManager_.Settings.ChunkSize;
 
-            tasks_ = new List<VoxelChunkTask>();
             // Flush runs every frame meanwhile and ends the load once both lists are empty, so
             // flush_ is set only when filled.
             var flush = new List<VoxelChunkTask>();
@@ -254,7 +257,7 @@ namespace TelnoFen.VoxelEngine
                             Monitor.Exit(tasks_);
                     }
 
-                    tasksCompleted_++;
+                    Interlocked.Increment(ref tasksCompleted_);
                     var progress = tasksCompleted_ / (float)tasksCount_;
 
                     // if we came to end already - goodbye
