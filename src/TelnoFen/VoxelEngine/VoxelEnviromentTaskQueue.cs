@@ -303,7 +303,7 @@ namespace TelnoFen.VoxelEngine
 				}
 				// The count must drop before TryStart below, or the slot freed by this task would
 				// not be reused.
-				currentLocalTaskCount_--;
+				System.Threading.Interlocked.Decrement(ref currentLocalTaskCount_);
 				ReleaseTask(task);
 				if (allowAutoStart)
 				{
@@ -361,7 +361,7 @@ namespace TelnoFen.VoxelEngine
 			}
 			task.tryPassToNextQueue = item.tryPassToNextQueue;
 			task.background = item.background;
-			currentLocalTaskCount_++;
+			System.Threading.Interlocked.Increment(ref currentLocalTaskCount_);
 
 			if (item.background && allowBackground)
 			{
