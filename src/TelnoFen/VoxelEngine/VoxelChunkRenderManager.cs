@@ -33,16 +33,18 @@ namespace TelnoFen.VoxelEngine
 
     public bool HasRenderer(VoxelChunk chunk)
     {
-      return renderers_.ContainsKey(chunk.Index3D);
+      lock (renderers_)
+      {
+        return renderers_.ContainsKey(chunk.Index3D);
+      }
     }
 
     public bool TryAddRenderer(VoxelChunk chunk)
     {
       lock (renderers_)
       {
-        // The check is strict, so with the default of 4, a fifth renderer can still be added
-        // before this returns false.
-        if (renderers_.Count > maxRenderersCount)
+        // With the default of 4, a fifth renderer is refused.
+        if (renderers_.Count >= maxRenderersCount)
           return false;
 
         GetRenderer(chunk);
