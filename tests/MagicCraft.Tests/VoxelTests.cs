@@ -253,6 +253,17 @@ namespace MagicCraft.Tests
 					}
 		}
 
+		[Fact]
+		public void AMapReadInTheBackgroundEndsWithAnErrorWhenTheBytesAreNoMap()
+		{
+			AddWorld();
+			var task = new MapFileDeserializeTask(new MemoryStream(new byte[16]), false);
+			var failed = new System.Threading.ManualResetEventSlim();
+			task.Error += (sender, e) => failed.Set();
+			task.Start();
+			Assert.True(failed.Wait(TimeSpan.FromSeconds(TimeoutSeconds)));
+		}
+
 		static void WriteShippedMaps()
 		{
 			string root = Environment.GetEnvironmentVariable("VOXEL_MAKE_MAPS");

@@ -74,6 +74,12 @@ namespace TelnoFen.VoxelEngine.MapFile
                 {
                     Perform();
                 };
+                // The worker keeps an exception from Perform; it ends the task with Error.
+                b.RunWorkerCompleted += (s, a) =>
+                {
+                    if (a.Error != null)
+                        CompleteWithError(a.Error.Message, -1);
+                };
                 b.RunWorkerAsync();
             }
         }
