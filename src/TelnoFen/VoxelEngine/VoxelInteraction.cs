@@ -277,7 +277,7 @@ namespace TelnoFen.VoxelEngine
                             // warning.
                             if (playerVoxel.GlobalKey.y >= 255)
                                 this.CantBuildBlockHeightForbidden = true;
-                            Log.Warning("Unable to change voxel - chunk not Rendered! " + playerVoxel.Voxel.parent.ToString());
+                            Log.Warning("Unable to change voxel - chunk not Rendered! " + playerVoxel.Voxel.parent);
                         }
                         else if (this.voxelManager_.BlockLogic.BuildVoxelLogic(playerVoxel, created, buildArtikulID, sideIndex, this.cameraManager_.PlayerCamera.transform.position, point))
                         {
