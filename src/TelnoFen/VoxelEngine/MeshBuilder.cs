@@ -95,12 +95,12 @@ namespace TelnoFen.VoxelEngine
       if (txtUV.FlipY && (rnd & 2) == 0)
       {
         tmp = uvLT;
-        uvLT = uvRB;
-        uvRB = tmp;
+        uvLT = uvLB;
+        uvLB = tmp;
 
         tmp = uvRT;
-        uvRT = uvLB;
-        uvLB = tmp;
+        uvRT = uvRB;
+        uvRB = tmp;
       }
 
       if (txtUV.Rotate && (rnd & 4) == 0)
