@@ -149,14 +149,14 @@ namespace TelnoFen.VoxelGenerator.GenerationComponents
 					{
 						// Neighbours past the last column or row are clamped to the edge, so the
 						// outer cells repeat edge values.
-						float a = data[Mathf.Min(key.x - minX, max - 1)
-							, Mathf.Min(key.z - minZ, max - 1)];
-						float b = data[Mathf.Min(key.x + 1 - minX, max - 1)
-							, Mathf.Min(key.z - minZ, max - 1)];
-						float c = data[Mathf.Min(key.x - minX, max - 1)
-							, Mathf.Min(key.z + 1 - minZ, max - 1)];
-						float d = data[Mathf.Min(key.x + 1 - minX, max - 1)
-							, Mathf.Min(key.z + 1 - minZ, max - 1)];
+						float a = data[Mathf.Min(key.x - minX, maxX - minX - 1)
+							, Mathf.Min(key.z - minZ, maxZ - minZ - 1)];
+						float b = data[Mathf.Min(key.x + 1 - minX, maxX - minX - 1)
+							, Mathf.Min(key.z - minZ, maxZ - minZ - 1)];
+						float c = data[Mathf.Min(key.x - minX, maxX - minX - 1)
+							, Mathf.Min(key.z + 1 - minZ, maxZ - minZ - 1)];
+						float d = data[Mathf.Min(key.x + 1 - minX, maxX - minX - 1)
+							, Mathf.Min(key.z + 1 - minZ, maxZ - minZ - 1)];
 
 						// Fraction along each cell edge where the value crosses Liquid: a 0, b 0.4
 						// gives 0.5.
