@@ -25,7 +25,11 @@ namespace TelnoFen.VoxelEngine {
         Vector3 playerPosition3D_;
         VoxelEnviromentTaskQueue[] queues_;
         Timer updateStatusInterval_;
-        bool updatingStatus_;
+        /// <summary>
+        /// 1 while a status update runs; taken with Interlocked, as the timer and failing workers
+        /// both start updates.
+        /// </summary>
+        int updatingStatus_;
         PlayerManager playerManager_;
         Vector2 playerPosition2D_;
         ThreadManager threadManager_;
@@ -321,14 +325,14 @@ namespace TelnoFen.VoxelEngine {
             try {
                 
                 // Skips a tick while an update is still running, since timer ticks can overlap.
-                if (!updatingStatus_) {
+                if (updatingStatus_ == 0) {
                     Monitor.Enter(this, ref lockTaken);
                     UpdateStatus();
                 }
 
             } catch (Exception ex) {
                 Log.Exception(ex);
-                updatingStatus_ = false;
+                updatingStatus_ = 0;
             } finally {
                 if (lockTaken) {
                     Monitor.Exit(this);
@@ -474,9 +478,8 @@ namespace TelnoFen.VoxelEngine {
         }
 
         void UpdateStatus(bool force) {
-            if (!updatingStatus_) {
+            if (Interlocked.CompareExchange(ref updatingStatus_, 1, 0) == 0) {
                 threadManager_.inProgressBy.SetEnable(this, true);
-                updatingStatus_ = true;
 
                 float distance = Vector3.Distance(lastPlayerPosition_, playerPosition3D_);
                 // Visibility and sorting run only after the player moves more than 4 units or when
@@ -506,7 +509,7 @@ namespace TelnoFen.VoxelEngine {
                         }
                     }
                 }
-                updatingStatus_ = false;
+                updatingStatus_ = 0;
                 threadManager_.inProgressBy.SetEnable(this, false);
             }
         }
