@@ -87,7 +87,11 @@ public class GridPanel
     {
         while (gameObject.transform.childCount > 0)
         {
-            Object.Destroy(gameObject.transform.GetChild(0).gameObject);
+            // Destroy waits for the end of the frame, so each child leaves the grid first for the
+            // count to drop.
+            Transform child = gameObject.transform.GetChild(0);
+            child.SetParent(null);
+            Object.Destroy(child.gameObject);
         }
     }
 }
