@@ -73,8 +73,8 @@ public class SingletonManager {
 
     public static bool Contains<T>() where T : Singleton
         {
-            return permanentSingletons.ContainsKey(typeof(T))
-                || currentSingletons.ContainsKey(typeof(T));
+            return (permanentSingletons != null && permanentSingletons.ContainsKey(typeof(T)))
+                || (currentSingletons != null && currentSingletons.ContainsKey(typeof(T)));
         }
 
         public static void Get<T>(out T singlton) where T : Singleton {

@@ -79,6 +79,18 @@ namespace MagicCraft.Tests
 		}
 
 		[Fact]
+		public void ContainsIsFalseForAServiceWhoseScopeIsGone()
+		{
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+
+			SingletonManager.Reset();
+			Assert.True(SingletonManager.Contains<HttpService>());
+			Assert.False(SingletonManager.Contains<WindowsManager>());
+			SingletonManager.Dispose();
+			Assert.False(SingletonManager.Contains<HttpService>());
+		}
+
+		[Fact]
 		public void EveryStateRunsItsPhasesWithNoServiceFailing()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "mc-states-" + Guid.NewGuid().ToString("N"));
