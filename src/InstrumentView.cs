@@ -51,6 +51,8 @@ public class InstrumentView : IDisposable
     /// </summary>
     private void UpdateModel()
     {
+        // A view disposed or destroyed before the task ran gets no model.
+        if (View == null) return;
         GameObject modelTemp = (GameObject)fileHolder_.GetBundle();
         model_ = GameObject.Instantiate(modelTemp);
         model_.transform.SetParent(View.transform);

@@ -13,6 +13,7 @@ using System.Threading;
 using GameServer;
 using Interlace.Amf;
 using TelnoFen.Infrastructure;
+using TelnoFen.Infrastructure.FileSystem;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Actors;
 using TelnoFen.MagicCraft.Authorization;
@@ -171,6 +172,36 @@ namespace MagicCraft.Tests
 			Assert.Equal(3f, dig.GetDigTime(Stone, 0), 3);
 			dig.MinimumTime = 5f;
 			Assert.Equal(5f, dig.GetDigTime(Stone, 0), 3);
+		}
+
+		[Fact]
+		public void AnInstrumentViewDisposedBeforeItsModelTaskRunsGetsNoModel()
+		{
+			int port;
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			listener_ = StartGameServer(out port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor()).Init();
+			var queue = SingletonManager.Add(new QueueManager());
+			queue.Init();
+			SingletonManager.Add(new FilesManager());
+			var thrown = new List<string>();
+			Application.LogCallback logged = (condition, stackTrace, type) =>
+			{
+				if (type == LogType.Exception)
+					thrown.Add(condition);
+			};
+			Application.logMessageReceived += logged;
+			try
+			{
+				new InstrumentView(ContentMap.Artikuls[Pickaxe].model_id).Dispose();
+				RunFramesUntil(() => queue.DefaultQueue.IsIdle, TimeoutSeconds);
+			}
+			finally
+			{
+				Application.logMessageReceived -= logged;
+			}
+			Assert.Empty(thrown);
 		}
 
 		// ---- placing -------------------------------------------------------------------------
