@@ -21,6 +21,7 @@ using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Network.Server;
+using TelnoFen.MagicCraft.Sound;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
 using Xunit;
@@ -172,6 +173,21 @@ namespace MagicCraft.Tests
 			Assert.Equal(3f, dig.GetDigTime(Stone, 0), 3);
 			dig.MinimumTime = 5f;
 			Assert.Equal(5f, dig.GetDigTime(Stone, 0), 3);
+		}
+
+		[Fact]
+		public void ADigSoundPlaysWhereTheBlockWas()
+		{
+			SingletonManager.Add(new QueueManager());
+			SingletonManager.Add(new FilesManager());
+			var soundManager = new SoundManager();
+			var sound = new Sound { filename = "dig.wav" };
+			sound.UpdateData();
+			soundManager.groups[SoundGroup.HitStone] = new SoundGroup { sounds = { sound } };
+
+			soundManager.PlaySound(new Vector3(3, 4, 5), SoundGroup.HitStone);
+
+			Assert.Equal(new Vector3(3, 4, 5), Engine.RootObjects.Single(o => o.name == "One shot audio").transform.position);
 		}
 
 		[Fact]

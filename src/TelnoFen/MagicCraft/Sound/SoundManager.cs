@@ -204,7 +204,7 @@ namespace TelnoFen.MagicCraft.Sound {
 				var group = groups[groupId];
 				AudioClip clip = group.GetRandomClip();
 				if (clip != null) {
-					AudioSource.PlayClipAtPoint(clip, Vector3.zero, Volume * EffectsVolume);
+					AudioSource.PlayClipAtPoint(clip, position, Volume * EffectsVolume);
 				}
 			} catch {
 			}
@@ -216,7 +216,7 @@ namespace TelnoFen.MagicCraft.Sound {
 				// soundId is an index into the group's list, not a key of the sounds dictionary.
 				AudioClip clip = group.GetClip(soundId);
 				if (clip != null) {
-					AudioSource.PlayClipAtPoint(clip, Vector3.zero, Volume * EffectsVolume);
+					AudioSource.PlayClipAtPoint(clip, position, Volume * EffectsVolume);
 				}
 			} catch {
 			}
