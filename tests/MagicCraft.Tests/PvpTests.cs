@@ -183,6 +183,24 @@ namespace MagicCraft.Tests
 			Assert.True(left.GameObject == null);
 		}
 
+		[Fact]
+		public void TheNearestRemotePlayerIsTargetedAndReplacedOrRemainingActorsAreDisposed()
+		{
+			// Nothing answers there, so the state stays in its Init phase.
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", FreePort());
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.CommonIsland);
+			var players = SingletonManager.Get<PlayerManager>();
+			var far = players.AddRemoteActor(7, "7", new Vector3(0, 0, 15), "player 7", 1);
+			var near = players.AddRemoteActor(9, "9", new Vector3(0, 0, 5), "player 9", 1);
+
+			Assert.Same(near, players.TargetManager.GetTargetByDistance(Vector3.zero).TargetActor);
+
+			var again = players.AddRemoteActor(9, "9", new Vector3(0, 0, 5), "player 9", 1);
+			Assert.True(near.GameObject == null);
+			players.Dispose();
+			Assert.True(far.GameObject == null && again.GameObject == null);
+		}
+
 		static ActorsCountMessage PlayerList(params int[] userIds)
 		{
 			return new ActorsCountMessage

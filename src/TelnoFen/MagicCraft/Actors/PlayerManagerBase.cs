@@ -1,6 +1,6 @@
 /*
- * Keeps the player actors of a session: a list of actors that it disposes, and a dictionary of
- * remote actors keyed by user id that it uses for building, skinning and target highlighting.
+ * Keeps the player actors of a session: a list of actors and a dictionary of remote actors keyed
+ * by user id that it uses for building, skinning and target highlighting; it disposes both.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,7 +37,12 @@ namespace TelnoFen.MagicCraft.Actors
             actor.Build(position);
             actor.SetSkin(skinId);
 
-            // A repeated userId replaces the stored entry.
+            // A repeated userId replaces the stored entry, and the actor it held is disposed.
+            RemotePlayerActor old;
+            if (RemotePlayerActors.TryGetValue(userId, out old))
+            {
+                old.Dispose();
+            }
             RemotePlayerActors[userId] = actor;
             return actor;
         }
@@ -55,6 +60,10 @@ namespace TelnoFen.MagicCraft.Actors
         public override void Dispose()
         {
             foreach (var actor in Actors)
+            {
+                actor.Dispose();
+            }
+            foreach (var actor in RemotePlayerActors.Values)
             {
                 actor.Dispose();
             }

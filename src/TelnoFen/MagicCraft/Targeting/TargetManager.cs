@@ -219,9 +219,6 @@ namespace TelnoFen.MagicCraft.Targeting
 						currentTarget = actor.Value;
 						closestDistance = currentDistance;
 					}
-					// The loop stops at the first actor within range, so this returns the first
-					// match in dictionary order.
-					break;
 				}
 			}
 			if (currentTarget != null)
