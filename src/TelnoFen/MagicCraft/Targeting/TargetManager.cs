@@ -152,9 +152,10 @@ namespace TelnoFen.MagicCraft.Targeting
 					nguiManager_.SetTarget(remote.Nickname, remote.PersId);
 				}
 			}
-			// The list is rebuilt only when the count of remote players changes, not when members
-			// change with equal count.
-			if (playerManager_.RemotePlayerActors.Count != targets.Count)
+			// The list is rebuilt when the count of remote players changes or one of its actors
+			// is no longer among them.
+			if (playerManager_.RemotePlayerActors.Count != targets.Count
+				|| targets.Exists(t => !playerManager_.RemotePlayerActors.ContainsValue((RemotePlayerActor)t.TargetActor)))
 			{
 				targets.Clear();
 				foreach (var playerActor in playerManager_.RemotePlayerActors)
