@@ -55,9 +55,9 @@ namespace TelnoFen.Infrastructure {
 
                 GameObject weaponCameraGo = new GameObject("weapon camera");
                 WeaponCamera = weaponCameraGo.AddComponent<Camera>();
-                // Clearing nothing lets this camera draw on top of the player camera's image, and
-                // depth 2 makes it render after the player camera's depth 1.
-                WeaponCamera.clearFlags = CameraClearFlags.Nothing;
+                // Clearing only depth lets this camera draw on top of the player camera's image,
+                // and depth 2 makes it render after the player camera's depth 1.
+                WeaponCamera.clearFlags = CameraClearFlags.Depth;
                 WeaponCamera.cullingMask = 512;
                 WeaponCamera.depth = 2;
                 WeaponCamera.nearClipPlane = 0.1f;
