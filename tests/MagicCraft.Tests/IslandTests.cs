@@ -138,6 +138,41 @@ namespace MagicCraft.Tests
 		}
 
 		[Fact]
+		public void AHeldBlockKeepsItsTurnWhenTheViewHasTurned()
+		{
+			int port;
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			listener_ = StartGameServer(out port);
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			Application.persistentDataPath = Path.Combine(dir_, "client");
+			SingletonManager.Reset();
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+			var session = SingletonManager.Get<AutoSessionManager>();
+			Assert.True(session.ReadGuestRegistration(Completed(session.SendRegistrationGuest(), TimeoutSeconds)));
+			Assert.True(session.ReadServers(Completed(session.GetServers(), TimeoutSeconds)));
+			Assert.True(session.ReadServerEnter(Completed(session.ServerEnter(session.ServersInfo.realms.Values.Single()), TimeoutSeconds)));
+			var character = session.ReadPres(Completed(session.PersCreate(null), TimeoutSeconds), string.Empty);
+			Assert.True(Completed(session.PersEnter(character), TimeoutSeconds).success);
+			EnterIsland();
+
+			// Artikul 4 is voxel 4, which may be turned in the hand (logic_flags bit 3).
+			var hand = SingletonManager.Get<PlayerManager>().PlayerController.handController;
+			hand.UpdateHandItem(4);
+			RunFrames(10);
+			// The view turns about 70 degrees, then G is held with no drag.
+			Input.SetAxis(InputAxisName.MOUSE_X, 35f);
+			Engine.Frame(0.033f);
+			Input.SetAxis(InputAxisName.MOUSE_X, 0f);
+			Input.SetKey(KeyCode.G, true);
+			RunFrames(30);
+			Input.SetKey(KeyCode.G, false);
+			Engine.Frame(0.033f);
+
+			Assert.Equal(Vector3.forward, hand.GetHandledRotation() * Vector3.forward);
+		}
+
+		[Fact]
 		public void PrivateIslandDigsEveryBlockInTheFixedTime()
 		{
 			EnterState(GameStateType.PrivateIsland);

@@ -203,7 +203,7 @@ namespace TelnoFen.MagicCraft.Actors
             if(RotateVoxelInHand)
             {
                 args.used = true;
-                invisibleRotation_.transform.rotation = voxelRotation_.transform.localRotation;
+                invisibleRotation_.transform.localRotation = voxelRotation_.transform.localRotation;
             }
             RotateVoxelInHand = false;
             // Camera control is turned back on even if no rotation was active.
@@ -235,7 +235,7 @@ namespace TelnoFen.MagicCraft.Actors
                 var inputDir = inputManager_.GetRotate() * 10;
                 invisibleRotation_.transform.Rotate(cameraManager_.PlayerCamera.transform.up, inputDir.x);
                 invisibleRotation_.transform.Rotate(cameraManager_.PlayerCamera.transform.right, inputDir.y);
-                Vector3 rotated =(Vector3) invisibleRotation_.transform.rotation.eulerAngles;
+                Vector3 rotated =(Vector3) invisibleRotation_.transform.localRotation.eulerAngles;
                 // Rounds each Euler angle, which is 0..360, to the nearest multiple of 90. For
                 // example, 130 gives 1.94 and becomes 90; 135 becomes 180; 350 becomes 360, the
                 // same as 0.
@@ -491,7 +491,7 @@ namespace TelnoFen.MagicCraft.Actors
                 Hold.layer = 9;
                 // A new block starts unrotated, both in the shown pose and in the drag
                 // accumulator.
-                invisibleRotation_.transform.rotation = voxelRotation_.transform.localRotation = Quaternion.identity;
+                invisibleRotation_.transform.localRotation = voxelRotation_.transform.localRotation = Quaternion.identity;
                 HandModel.SetActive(false);
             } else {
                 articulView_ = new ArtikulView(NewArticul, true);
