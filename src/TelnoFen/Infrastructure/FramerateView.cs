@@ -1,7 +1,7 @@
 /*
  * Shows a frame-rate readout in the top-right corner, refreshed every updateInterval seconds. It
- * waits for the logic-loaded phase, then builds the text object and subscribes its Update to the
- * shared UnityEvent service's per-frame callback.
+ * waits for the logic-loaded phase, then builds the text object under its own overlay canvas and
+ * subscribes its Update to the shared UnityEvent service's per-frame callback.
  */
 using TelnoFen.MagicCraft;
 using System;
@@ -22,7 +22,11 @@ namespace TelnoFen.Infrastructure {
             SingletonManager.Get(out unityEvent_);
             unityEvent_.Subscribe(UnityEventType.Update, Update);
 
+            // A UI Text is drawn only under a Canvas.
+            GameObject canvasGo = new GameObject("FramerateCanvas");
+            canvasGo.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             GameObject go = new GameObject("FramerateView");
+            go.transform.SetParent(canvasGo.transform, false);
             text_ = go.AddComponent<UnityEngine.UI.Text>();
             text_.alignment = TextAnchor.UpperRight;
             text_.fontSize = 28;

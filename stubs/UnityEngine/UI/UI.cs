@@ -1,5 +1,6 @@
-// Stand-ins for uGUI (UnityEngine.UI) Text and Outline: components that keep their settings; a
-// GameObject that gets a Graphic gets a RectTransform. Nothing is drawn.
+// Stand-ins for uGUI (UnityEngine.UI) Text and Outline, and the Canvas they are drawn in:
+// components that keep their settings; a GameObject that gets a Graphic or a Canvas gets a
+// RectTransform. Nothing is drawn.
 namespace UnityEngine.EventSystems
 {
 	public class UIBehaviour : MonoBehaviour
@@ -45,5 +46,16 @@ namespace UnityEngine
 	public enum TextAnchor
 	{
 		UpperRight = 2
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+	}
+
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay = 0
 	}
 }
