@@ -284,7 +284,7 @@ namespace TelnoFen.MagicCraft.Actors
                 HandShakingDampher = Mathf.Lerp(HandShakingDampher, 0f, 0.2f);
             },new Vector3(-15,-20,0f),HitDuration* 0.2f).SetEase(Ease.OutQuad));
 
-            hitSequence_.Insert(0.3f * HitDuration, DOTween.To(()=>{return AnimHand.transform.localRotation;},p=>{
+            hitSequence_.Insert(0.2f * HitDuration, DOTween.To(()=>{return AnimHand.transform.localRotation;},p=>{
                 AnimHand.transform.localRotation = p;
                 HandShakingDampher = Mathf.Lerp(HandShakingDampher, 1.0f, 0.2f);
             },new Vector3(-50f, 0, -30f), HitDuration* 0.8f).SetEase(Ease.InOutQuad));
