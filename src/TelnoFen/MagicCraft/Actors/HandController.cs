@@ -310,7 +310,7 @@ namespace TelnoFen.MagicCraft.Actors
             },new Vector3(70,0,0f),HitDuration* 0.2f).SetEase(Ease.InQuad));
             hitSequence_.Insert(0.2f * HitDuration, DOTween.To(()=>{return AnimTool.transform.localRotation;},p=>{
                 AnimTool.transform.localRotation = p;
-                HandShakingDampher = Mathf.Lerp(HandShakingDampher, 0f, 0.2f);
+                HandShakingDampher = Mathf.Lerp(HandShakingDampher, 1.0f, 0.2f);
             },new Vector3(0,0,0f),HitDuration* 0.8f).SetEase(Ease.InOutQuad));
 
             hitSequence_.Insert(0.0f, DOTween.To(()=>{return AnimTool.transform.localPosition;},p=>{
