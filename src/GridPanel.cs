@@ -47,7 +47,7 @@ public class GridPanel
 
         UIWidget widget = gameObject.AddComponent<UIWidget>();
         widget.width = width;
-        widget.height = width;
+        widget.height = height;
         // A centred grid pins every anchor side to the parent's centre. Otherwise the widget is
         // pinned to the parent's bottom centre, with the top edge 80 plus height above it, which
         // is 130 with the default height of 50.
