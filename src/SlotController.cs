@@ -249,6 +249,11 @@ public class SlotController
         {
             slotManager_.OnUpdatePlayerPanelSlot -= UpdatePlayerPanelSlot;
         }
+        // Only the full constructor subscribed, and only it set the input manager.
+        if (inputManager_ != null)
+        {
+            inputManager_.ButtonPressed -= OnButtonPressed;
+        }
 
         // After this, methods that index the widget array, such as FillSlotView, GetItem or
         // SelectSlotByIndex, cannot be used on this controller.
