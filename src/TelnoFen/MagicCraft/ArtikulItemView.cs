@@ -2,8 +2,9 @@
  * Builds a small 3D preview of an articul under a given parent transform, choosing the model by
  * what the articul defines. A non-zero model_id uses an InstrumentView, and a non-zero voxel_id
  * builds a single-voxel mesh. Any other articul uses an ArtikulView, and a null articul gets a
- * plain cube. View exposes the resulting transform. The object owns the created GameObject, which
- * Dispose destroys, so callers must dispose it when the preview is no longer needed.
+ * plain cube. View exposes the resulting transform. The object owns the created GameObject and a
+ * voxel's mesh, which Dispose destroys, so callers must dispose it when the preview is no longer
+ * needed.
  */
 using System;
 using TelnoFen.Infrastructure;
@@ -18,6 +19,8 @@ namespace TelnoFen.MagicCraft
         private VoxelEngine.MeshBuilder builder;
 
         private GameObject gameobject_;
+
+        private UnityEngine.Mesh mesh_;
 
         InstrumentView instrumantView_;
 
@@ -72,7 +75,7 @@ namespace TelnoFen.MagicCraft
 
                         // Each preview gets its own new Mesh, so building one voxel never
                         // overwrites another preview's geometry.
-                        meshFilter.sharedMesh = new UnityEngine.Mesh();
+                        meshFilter.sharedMesh = mesh_ = new UnityEngine.Mesh();
                         builder.BuildSingleVoxel(voxelData, meshFilter.sharedMesh);
 
                         meshRenderer.sharedMaterial = voxelManager.Settings.VoxelMaterial;
@@ -123,6 +126,11 @@ namespace TelnoFen.MagicCraft
             if (gameobject_ != null)
             {
                 UnityEngine.Object.Destroy(gameobject_);
+            }
+            // The preview's own mesh is not destroyed with its GameObject.
+            if (mesh_ != null)
+            {
+                UnityEngine.Object.Destroy(mesh_);
             }
         }
     }
