@@ -13,6 +13,7 @@ using System.Threading;
 using GameServer;
 using Interlace.Amf;
 using TelnoFen.Infrastructure;
+using TelnoFen.Infrastructure.FileSystem;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Actors;
 using TelnoFen.MagicCraft.Authorization;
@@ -20,6 +21,7 @@ using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Network.Server;
+using TelnoFen.MagicCraft.Sound;
 using TelnoFen.VoxelEngine;
 using UnityEngine;
 using Xunit;
@@ -136,6 +138,41 @@ namespace MagicCraft.Tests
 		}
 
 		[Fact]
+		public void AHeldBlockKeepsItsTurnWhenTheViewHasTurned()
+		{
+			int port;
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			listener_ = StartGameServer(out port);
+			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			Application.persistentDataPath = Path.Combine(dir_, "client");
+			SingletonManager.Reset();
+			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
+			var session = SingletonManager.Get<AutoSessionManager>();
+			Assert.True(session.ReadGuestRegistration(Completed(session.SendRegistrationGuest(), TimeoutSeconds)));
+			Assert.True(session.ReadServers(Completed(session.GetServers(), TimeoutSeconds)));
+			Assert.True(session.ReadServerEnter(Completed(session.ServerEnter(session.ServersInfo.realms.Values.Single()), TimeoutSeconds)));
+			var character = session.ReadPres(Completed(session.PersCreate(null), TimeoutSeconds), string.Empty);
+			Assert.True(Completed(session.PersEnter(character), TimeoutSeconds).success);
+			EnterIsland();
+
+			// Artikul 4 is voxel 4, which may be turned in the hand (logic_flags bit 3).
+			var hand = SingletonManager.Get<PlayerManager>().PlayerController.handController;
+			hand.UpdateHandItem(4);
+			RunFrames(10);
+			// The view turns about 70 degrees, then G is held with no drag.
+			Input.SetAxis(InputAxisName.MOUSE_X, 35f);
+			Engine.Frame(0.033f);
+			Input.SetAxis(InputAxisName.MOUSE_X, 0f);
+			Input.SetKey(KeyCode.G, true);
+			RunFrames(30);
+			Input.SetKey(KeyCode.G, false);
+			Engine.Frame(0.033f);
+
+			Assert.Equal(Vector3.forward, hand.GetHandledRotation() * Vector3.forward);
+		}
+
+		[Fact]
 		public void PrivateIslandDigsEveryBlockInTheFixedTime()
 		{
 			EnterState(GameStateType.PrivateIsland);
@@ -171,6 +208,51 @@ namespace MagicCraft.Tests
 			Assert.Equal(3f, dig.GetDigTime(Stone, 0), 3);
 			dig.MinimumTime = 5f;
 			Assert.Equal(5f, dig.GetDigTime(Stone, 0), 3);
+		}
+
+		[Fact]
+		public void ADigSoundPlaysWhereTheBlockWas()
+		{
+			SingletonManager.Add(new QueueManager());
+			SingletonManager.Add(new FilesManager());
+			var soundManager = new SoundManager();
+			var sound = new Sound { filename = "dig.wav" };
+			sound.UpdateData();
+			soundManager.groups[SoundGroup.HitStone] = new SoundGroup { sounds = { sound } };
+
+			soundManager.PlaySound(new Vector3(3, 4, 5), SoundGroup.HitStone);
+
+			Assert.Equal(new Vector3(3, 4, 5), Engine.RootObjects.Single(o => o.name == "One shot audio").transform.position);
+		}
+
+		[Fact]
+		public void AnInstrumentViewDisposedBeforeItsModelTaskRunsGetsNoModel()
+		{
+			int port;
+			LuaApi.DataDir = Path.Combine(dir_, "server");
+			listener_ = StartGameServer(out port);
+			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
+			SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor()).Init();
+			var queue = SingletonManager.Add(new QueueManager());
+			queue.Init();
+			SingletonManager.Add(new FilesManager());
+			var thrown = new List<string>();
+			Application.LogCallback logged = (condition, stackTrace, type) =>
+			{
+				if (type == LogType.Exception)
+					thrown.Add(condition);
+			};
+			Application.logMessageReceived += logged;
+			try
+			{
+				new InstrumentView(ContentMap.Artikuls[Pickaxe].model_id).Dispose();
+				RunFramesUntil(() => queue.DefaultQueue.IsIdle, TimeoutSeconds);
+			}
+			finally
+			{
+				Application.logMessageReceived -= logged;
+			}
+			Assert.Empty(thrown);
 		}
 
 		// ---- placing -------------------------------------------------------------------------
