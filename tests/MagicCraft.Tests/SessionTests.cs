@@ -296,6 +296,22 @@ namespace MagicCraft.Tests
 		}
 
 		[Fact]
+		public void ARestartWhoseFallbackCharacterIsRefusedEndsWithoutASession()
+		{
+			SignIn("registration");
+			EnterRealmAndCreate("Hero");
+			// Another account's character is entered last, then the first account signs in again.
+			Assert.True(Session.ReadLogin(Completed(Session.SendLogin("other@example.com", "secret", "registration", true), TimeoutSeconds)));
+			EnterRealmAndCreate("Other");
+			SignIn("login");
+
+			StartGame();
+
+			// The saved character is not the account's, and a second blank one is refused.
+			Assert.False(Restore());
+		}
+
+		[Fact]
 		public void TheCharacterWindowCreatesANamedCharacterWithTheChosenSkin()
 		{
 			EnterMainMenu();

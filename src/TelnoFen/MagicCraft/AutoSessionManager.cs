@@ -186,12 +186,16 @@ namespace TelnoFen.MagicCraft
         private void EnterStep7_HandlePersCreate(object sender, EventArgs e)
             {
             HttpCommandTask task = (HttpCommandTask)sender;
-            // On failure neither event fires, so the caller waits indefinitely.
+            // A failure falls back to login like the other steps.
             if (task.success)
                 {
                 CharacterData pers = this.ReadPres(task, string.Empty);
                 var taskPersEnter = this.PersEnter(pers);
                 taskPersEnter.Completed += this.HandlePersEnter;
+                }
+            else
+                {
+                CreateSessionFromLogin();
                 }
             }
 
@@ -202,6 +206,10 @@ namespace TelnoFen.MagicCraft
                 {
                 this.hasSession = true;
                 SessionCheckingCompleted();
+                }
+            else
+                {
+                CreateSessionFromLogin();
                 }
             }
 
