@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -14,6 +15,7 @@ using TelnoFen.Infrastructure.FileSystem;
 using TelnoFen.Infrastructure.SingletonManagerCore;
 using TelnoFen.MagicCraft;
 using TelnoFen.MagicCraft.Content;
+using TelnoFen.MagicCraft.GameStates;
 using UnityEngine;
 using Xunit;
 using static MagicCraft.Tests.TestGame;
@@ -89,6 +91,60 @@ namespace MagicCraft.Tests
 			{
 				DataStorage.version = version;
 			}
+		}
+
+		[Fact]
+		public void AnUnzipThatFailedIsDoneAgainFromAWholeDownload()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "unzip-tests-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				ResetGame();
+				Application.persistentDataPath = Path.Combine(dir, "persistent");
+				SingletonManager.Init();
+				SingletonManager.Add<UnityEvent>(new UnityEventRuntimeConductor());
+				SingletonManager.InitiatePhase(SingletonPhase.Init);
+				var zip = new MemoryStream();
+				using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+				using (var writer = new StreamWriter(archive.CreateEntry("map.txt").Open()))
+					writer.Write("island");
+				byte[] whole = zip.ToArray();
+
+				// A download cut short: the end of the archive is missing.
+				Assert.False(Unzip(dir, "cut", whole.Take(whole.Length / 2).ToArray()));
+				Assert.True(Unzip(dir, "whole", whole));
+
+				Assert.Equal("island", File.ReadAllText(Path.Combine(Application.persistentDataPath, "pack", "maps", "map.txt")));
+			}
+			finally
+			{
+				ResetGame();
+				Directory.Delete(dir, true);
+			}
+		}
+
+		/// <summary>
+		/// Loads the bytes as dir/folder/pack.zip and unzips them into "maps"; true when that
+		/// completed, false when it ended with an error.
+		/// </summary>
+		private static bool Unzip(string dir, string folder, byte[] bytes)
+		{
+			string file = Path.Combine(dir, folder, "pack.zip");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllBytes(file, bytes);
+			var holder = new FileHolder(new FileGetter("file://" + file), FileType.Bytes);
+			bool loaded = false;
+			holder.Completed += (s, e) => loaded = true;
+			holder.Start();
+			RunFramesUntil(() => loaded, 10);
+
+			var task = new UnzipTask("maps", holder);
+			bool? completed = null;
+			task.Completed += (s, e) => completed = true;
+			task.Error += (s, e) => completed = false;
+			task.Start();
+			RunFramesUntil(() => completed.HasValue, 10);
+			return completed.Value;
 		}
 
 		private static void AssertSameAmf(object expected, object actual)

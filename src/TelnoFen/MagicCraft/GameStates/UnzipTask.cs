@@ -39,8 +39,8 @@ namespace TelnoFen.MagicCraft.GameStates
 
             byte[] data = fileHolder_.loadedBytes;
 
-            // An existing folder counts as already extracted, so a folder left by a failed
-            // extraction is never refreshed.
+            // An existing folder counts as already extracted; a failed extraction deletes its
+            // folder, so the next start extracts again.
             if (Directory.Exists(Destination))
                 {
                 Complete();
@@ -49,7 +49,7 @@ namespace TelnoFen.MagicCraft.GameStates
                 {
                 SingletonManager.Get<UnityEvent>(out unityEvent_);
                 // Progress is polled each frame while extraction runs and the subscription is
-                // dropped on success.
+                // dropped when it ends.
                 unityEvent_.Subscribe(UnityEventType.Update, Report);
 
                 IOUtils.DeleteDirectory(Destination);
@@ -72,6 +72,8 @@ namespace TelnoFen.MagicCraft.GameStates
 
         private void HandleError(object sender, ErrorEventArguments e)
             {
+            unityEvent_.Unsubscribe(UnityEventType.Update, Report);
+            IOUtils.DeleteDirectory(Destination);
             CompleteWithError(e.Message, -1);
             }
 
