@@ -320,11 +320,11 @@ namespace MagicCraft.Tests
 			bool completed = false;
 
 			var view = OpenCharacterWindow(CreateCharacterWindow.Mode.CreateNormalCharacter, () => completed = true);
-			// One toggle per selectable skin, each with its preview actor.
+			// One toggle per selectable skin, each with its own preview actor only.
 			UIToggle[] cells = view.GetComponentsInChildren<UIToggle>();
 			Assert.Equal(ContentMap.Skins.Values.Count(skin => skin.selectable == 1), cells.Length);
 			Assert.True(cells.Length > 1);
-			Assert.All(cells, cell => Assert.NotEmpty(cell.GetComponentsInChildren<PlayerHierarchy>()));
+			Assert.All(cells, cell => Assert.Single(cell.GetComponentsInChildren<PlayerHierarchy>()));
 			view.input.value = "Knight";
 			Click(cells[1]);
 			Click(view.submit);

@@ -77,9 +77,10 @@ namespace TelnoFen.MagicCraft.Authorization
 				SetContent(hierarchy_.gameObject.transform, true, true);
 			}
 
-			// EventDelegate.Set replaces the button's existing handlers, so calling Start again
-			// does not make Submit fire twice.
+			// EventDelegate.Set replaces the button's existing handlers, and the view handler is
+			// removed before it is added, so calling Start again runs neither twice.
 			EventDelegate.Set(hierarchy_.submit.onClick, Submit);
+			ViewChanged -= CreateCharacterWindow_ViewChanged;
 			ViewChanged += CreateCharacterWindow_ViewChanged;
 			Open();
 		}
@@ -106,6 +107,8 @@ namespace TelnoFen.MagicCraft.Authorization
 			{
 				toggleGo = (GameObject)GameObject.Instantiate(skinCellPrefab_.gameObject);
 				toggleGo.transform.SetParent(skinCellPrefab_.transform.parent, false);
+				// The clone copies the template's preview actor too; only its own skin's stays.
+				GameObject.Destroy(toggleGo.GetComponentInChildren<PlayerHierarchy>(true).gameObject);
 			}
 
 			var uiToggle = toggleGo.GetComponent<UIToggle>();
@@ -146,7 +149,11 @@ namespace TelnoFen.MagicCraft.Authorization
 
 		void HandleSetSkin(object sender, EventArgs e)
 		{
-			ReportCompleted();
+			var task = (HttpCommandTask)sender;
+			if(task.success)
+			{
+				ReportCompleted();
+			}
 		}
 
 		void HandlePersCreate(object sender, EventArgs e)
