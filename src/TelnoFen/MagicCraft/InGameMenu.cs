@@ -263,8 +263,8 @@ namespace TelnoFen.MagicCraft
 		}
 
 		/// <summary>
-		/// Leaves fullscreen by clearing the flag, or enters it at a size built from the largest
-		/// width and largest height in Screen.resolutions, taken separately.
+		/// Leaves fullscreen by clearing the flag, or enters it at the mode of Screen.resolutions
+		/// with the largest width, the taller of those with that width.
 		/// </summary>
 		void ToggleFullscreen()
 		{
@@ -276,15 +276,16 @@ namespace TelnoFen.MagicCraft
 			else
 			{
 				Vector2 resolution = Vector2.zero;
-				// For modes 1600x1200 and 1920x1080 this yields 1920x1200; an empty list leaves
+				// For modes 1600x1200 and 1920x1080 this yields 1920x1080; an empty list leaves
 				// 0x0.
 				foreach (Resolution resol in Screen.resolutions)
 				{					
 					if (resol.width > resolution.x)
 					{
 						resolution.x = resol.width;
+						resolution.y = resol.height;
 					}
-					if (resol.height > resolution.y)
+					if (resol.width == resolution.x && resol.height > resolution.y)
 					{
 						resolution.y = resol.height;
 					}
