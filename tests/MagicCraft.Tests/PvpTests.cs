@@ -1,6 +1,7 @@
 // Shared islands (issue 8): the UNet messages through GeneratedNetworkCode, the remote players'
 // join/leave sweep of ClientBaseGameState fed by a UNet server, the PvP list that
-// PVPInstancesManager reads from pvp_instances, and the limbo's pvp_check retries. The Lua backend
+// PVPInstancesManager reads from pvp_instances, and the limbo's pvp_check retries; a disposed PvP
+// manager and UNet server no longer react to the connection (issue 19). The Lua backend
 // here is a small HTTP double, because the game server stand-in always has room (no pvp_info).
 using System;
 using System.Collections.Generic;
@@ -152,8 +153,11 @@ namespace MagicCraft.Tests
 			Assert.Equal(1700000000, got.startTime);
 		}
 
-		[Fact]
-		public void RemotePlayersJoinAndLeaveWithThePlayerList()
+		/// <summary>
+		/// The shared-island state connected to a UNet server of the test's own; returns the
+		/// server's end of the connection.
+		/// </summary>
+		static NetworkConnection ConnectSharedIsland()
 		{
 			Assert.True(NetworkServer.Listen(0));
 			NetworkConnection client = null;
@@ -168,6 +172,13 @@ namespace MagicCraft.Tests
 			server.Connected += (s, e) => connected = true;
 			server.Connect();
 			RunFramesUntil(() => client != null && connected, TimeoutSeconds);
+			return client;
+		}
+
+		[Fact]
+		public void RemotePlayersJoinAndLeaveWithThePlayerList()
+		{
+			NetworkConnection client = ConnectSharedIsland();
 
 			client.Send(ServerToClientMessageId.SEND_INITIAL_DATA, new InitialMessage { player = new PlayerInfo { userId = 5 }, playerLooksMessage = new PlayerLooksMessage() });
 			client.Send(ServerToClientMessageId.ACTORS_COUNT_CHANGED, PlayerList(5, 7, 9));
@@ -181,6 +192,41 @@ namespace MagicCraft.Tests
 			RunFramesUntil(() => remote.ContainsKey(11), TimeoutSeconds);
 			Assert.Equal(new[] { 9, 11 }, remote.Keys.OrderBy(k => k));
 			Assert.True(left.GameObject == null);
+		}
+
+		[Fact]
+		public void ADisposedPvpManagerNoLongerLeavesTheStateOnADisconnect()
+		{
+			NetworkConnection client = ConnectSharedIsland();
+			GameState state = SingletonManager.Get<GameState>();
+
+			SingletonManager.Get<PVPInstancesManager>().Dispose();
+			client.Send(ServerToClientMessageId.DISCONNECTED, new NullMessage());
+			RunFrames(30);
+
+			Assert.Same(state, SingletonManager.Get<GameState>());
+		}
+
+		[Fact]
+		public void ADisposedSharedIslandServerReportsNoTimeout()
+		{
+			NetworkConnection client = ConnectSharedIsland();
+			var server = SingletonManager.Get<Server>();
+			bool started = false;
+			server.SyncStarted += (s, e) => started = true;
+			client.Send(ServerToClientMessageId.SEND_INITIAL_DATA, new InitialMessage { player = new PlayerInfo { userId = 5 }, playerLooksMessage = new PlayerLooksMessage() });
+			client.Send(ServerToClientMessageId.SCENE_STATUS_CHANGED, new LocationStatusMessage
+			{
+				actorsStatus = new ActorStatusMessage[0], changedVoxels = new VoxelStateChangeMessage[0], final = true,
+			});
+			RunFramesUntil(() => started, TimeoutSeconds);
+			bool timedOut = false;
+			server.DisonnectedByTimeout += (s, e) => timedOut = true;
+
+			server.Dispose();
+			RunFrames((int)(DataStorage.disconnectTime / 0.033f) + 30);
+
+			Assert.False(timedOut);
 		}
 
 		static ActorsCountMessage PlayerList(params int[] userIds)

@@ -131,9 +131,6 @@ namespace TelnoFen.MagicCraft.Managers
             server_.SendEnterPVP(DataStorage.forkId, DataStorage.islandId);
         }
 
-        /// <summary>
-        /// Not removed in Dispose, unlike the two other server handlers.
-        /// </summary>
         private void OnDisconnectedFromUnet(object sender, EventArgs e)
         {
             if (isCommonIsland_ && isFromPvPtoPvp_)
@@ -195,6 +192,7 @@ namespace TelnoFen.MagicCraft.Managers
         {
             server_.PVPInstancesReceived -= OnPVPInstancesReceived;
             server_.PVPInstanceEnter -= OnPVPInstancesEnter;
+            server_.DisonnectedFromUnet -= OnDisconnectedFromUnet;
             base.Dispose();
         }
     }

@@ -29,6 +29,7 @@ namespace TelnoFen.MagicCraft.Network.Server
             Client.UnregisterHandler(20000);
             Log.Info("DisconnectFromServer");
             network.CurrentNetworkManager.ClientConnected -= HandleClientConnected;
+            network.NetworkUpdate -= LocalNetworkUpdate;
             network.CurrentNetworkManager.StopClient();
             Log.Info("NetworkManager.Shutdown");
             // Shuts down the whole UNet stack, not just this client, so later UNet use must start
