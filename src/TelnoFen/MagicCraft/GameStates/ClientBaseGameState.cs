@@ -43,6 +43,13 @@ namespace TelnoFen.MagicCraft.GameStates
 			server.ActorLookChanged += HandleActorLookChanged;
 		}
 
+		public override void Dispose()
+		{
+			server.ActorStatusChanged -= HandleActorStatusChanged;
+			server.ActorsCountChanged -= HandleActorsCountChanged;
+			server.ActorLookChanged -= HandleActorLookChanged;
+		}
+
 		/// <summary>
 		/// Works as mark and sweep: every actor is marked offline, each listed player is marked
 		/// online or added, and offline actors are removed. Example: local actors 5 and 7, event

@@ -86,6 +86,9 @@ namespace TelnoFen.MagicCraft.GameStates
 
 		public override void Dispose()
 		{
+			base.Dispose();
+			server.VoxelStatusChanged -= HandleVoxelStatusChanged;
+			server.DisonnectedByTimeout -= HandleDisonnectedByTimeout;
 			clientServerManager_.Dispose();
 		}
 	}
