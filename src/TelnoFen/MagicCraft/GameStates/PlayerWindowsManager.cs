@@ -245,8 +245,10 @@ namespace TelnoFen.MagicCraft.GameStates
 
 		public override void Clear()
 		{
+			cursorManager_.VisibleChanged -= OnCursorVisibleChanged;
 			hudWindow_.InventoryButtonClicked -= HandleInventoryClick;
 			hudWindow_.MenuButtonClicked -= HandleMenuClick;
+			hudWindow_.HomeButtonClicked -= HandleHomeClick;
 
 			hudWindow_.Clear();
 
