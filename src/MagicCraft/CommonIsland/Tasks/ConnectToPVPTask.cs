@@ -26,12 +26,14 @@ namespace MagicCraft.CommonIsland.Tasks
 
 		private void HandleConnected(object sender, EventArgs args)
 		{
+			server_.Connected -= HandleConnected;
 			server_.SyncStarted += OnSyncStarted;
 			server_.SendReady();
 		}
 
 		private void OnSyncStarted(object sender,EventArgs e)
 		{
+			server_.SyncStarted -= OnSyncStarted;
 			Complete();
 		}
 	}

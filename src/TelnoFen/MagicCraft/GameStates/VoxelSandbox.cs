@@ -366,6 +366,10 @@ namespace TelnoFen.MagicCraft.GameStates
 			// Unsubscribing from the shared slot manager stops it from keeping this disposed state
 			// alive or calling into it.
 			slotManager_.ActiveSlotChanged -= HandleActiveSlotChanged;
+			if (targetManager_ != null)
+			{
+				SingletonManager.Get<UnityEvent>().Unsubscribe(UnityEventType.Update, targetManager_.Update);
+			}
 
 			voxelEnviroment_.Dispose();
 

@@ -30,9 +30,8 @@ namespace TelnoFen.MagicCraft.Network
         {
             if (CurrentNetworkManager != null)
             {
-                // Destroys only the manager component; the GameObject created from the prefab
-                // stays.
-                Object.Destroy(CurrentNetworkManager);
+                // Destroys the GameObject created from the prefab, with the manager on it.
+                Object.Destroy(CurrentNetworkManager.gameObject);
             }
             base.Dispose();
         }

@@ -29,6 +29,10 @@ namespace TelnoFen.MagicCraft.Network {
             unityEvent.Subscribe(UnityEventType.Update, Update);
         }
 
+        public override void Dispose() {
+            SingletonManager.Get<UnityEvent>().Unsubscribe(UnityEventType.Update, Update);
+        }
+
         void Update() {
             if (Time.time >= nextUpdateTime) {
                 // Adding the rate to the old deadline, not to Time.time, keeps ticks on a fixed

@@ -102,6 +102,13 @@ namespace TelnoFen.MagicCraft.Network.Server
             timer_.Completeted += HandleTimer;
         }
 
+        public override void Dispose()
+        {
+            if (timer_ != null)
+                timer_.Stop();
+            base.Dispose();
+        }
+
         void HandleTimer()
         {
             SendCommands();
