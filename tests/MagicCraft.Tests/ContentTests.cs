@@ -1,5 +1,6 @@
 // Content (issue 3, job J3): the AMF3 codec on the shipped content tables, ContentMap filled from a
-// map, and ContentManager loading from the deploy host stand-in with the version gate both ways.
+// map, and ContentManager loading from the deploy host stand-in with the version gate both ways; a
+// downloaded zip whose unzip failed is unzipped again (issue 19).
 using System;
 using System.Collections.Generic;
 using System.IO;
