@@ -83,8 +83,11 @@ namespace MagicCraft.Tests
 				&& SingletonManager.Get<QueueManager>().DefaultQueue.IsIdle, TimeoutSeconds);
 		}
 
-		[Fact]
-		public void EnteringMeshesTheChunksAroundThePlayerAndADugBlockIsGoneAfterReEntry()
+		/// <summary>
+		/// Starts the game server stand-in and does what the main menu's Play does: a guest enters
+		/// the one realm with a new character and lands on the private island.
+		/// </summary>
+		void EnterIslandAsGuest()
 		{
 			int port;
 			LuaApi.DataDir = Path.Combine(dir_, "server");
@@ -93,7 +96,6 @@ namespace MagicCraft.Tests
 			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
 			Application.persistentDataPath = Path.Combine(dir_, "client");
 
-			// What the main menu's Play does: a guest enters the one realm with a new character.
 			SingletonManager.Reset();
 			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
 			var session = SingletonManager.Get<AutoSessionManager>();
@@ -103,6 +105,12 @@ namespace MagicCraft.Tests
 			var character = session.ReadPres(Completed(session.PersCreate(null), TimeoutSeconds), string.Empty);
 			Assert.True(Completed(session.PersEnter(character), TimeoutSeconds).success);
 			EnterIsland();
+		}
+
+		[Fact]
+		public void EnteringMeshesTheChunksAroundThePlayerAndADugBlockIsGoneAfterReEntry()
+		{
+			EnterIslandAsGuest();
 
 			// Look straight down and hold the button until the block under the player gives way.
 			VoxelKey? dug = null;
@@ -140,21 +148,7 @@ namespace MagicCraft.Tests
 		[Fact]
 		public void AHeldBlockKeepsItsTurnWhenTheViewHasTurned()
 		{
-			int port;
-			LuaApi.DataDir = Path.Combine(dir_, "server");
-			listener_ = StartGameServer(out port);
-			DataStorage.rpc = string.Format("http://127.0.0.1:{0}/lua/", port);
-			ServerConfig.DEPLOY_BASE_URL = string.Format("http://127.0.0.1:{0}/", port);
-			Application.persistentDataPath = Path.Combine(dir_, "client");
-			SingletonManager.Reset();
-			GameStateSwitcher.LoadGameStateAsync(GameStateType.MainMenu);
-			var session = SingletonManager.Get<AutoSessionManager>();
-			Assert.True(session.ReadGuestRegistration(Completed(session.SendRegistrationGuest(), TimeoutSeconds)));
-			Assert.True(session.ReadServers(Completed(session.GetServers(), TimeoutSeconds)));
-			Assert.True(session.ReadServerEnter(Completed(session.ServerEnter(session.ServersInfo.realms.Values.Single()), TimeoutSeconds)));
-			var character = session.ReadPres(Completed(session.PersCreate(null), TimeoutSeconds), string.Empty);
-			Assert.True(Completed(session.PersEnter(character), TimeoutSeconds).success);
-			EnterIsland();
+			EnterIslandAsGuest();
 
 			// Artikul 4 is voxel 4, which may be turned in the hand (logic_flags bit 3).
 			var hand = SingletonManager.Get<PlayerManager>().PlayerController.handController;
