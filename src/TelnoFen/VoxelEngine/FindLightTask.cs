@@ -9,14 +9,14 @@ namespace TelnoFen.VoxelEngine
         /// Starts once the chunk reaches 16, after the FindLightTask is taken it moves through 32
         /// to 512, and 512 is the state SpreadLightTask waits for.
         /// </summary>
-        public override int ReadyState => 16;
+        public override int ReadyState => VoxelChunkState.ReadyToApplyLogic;
 
         protected override void Perform()
         {
-            Chunk.UpdateState(32);
-            Chunk.UpdateState(64);
-            Chunk.UpdateState(128);
-            Chunk.UpdateState(256);
+            Chunk.UpdateState(VoxelChunkState.ApplyingLogic);
+            Chunk.UpdateState(VoxelChunkState.LogicApplied);
+            Chunk.UpdateState(VoxelChunkState.ReadyToFindLight);
+            Chunk.UpdateState(VoxelChunkState.FindingLight);
 
             if (!dummyMode && !Chunk.Empty)
             {
@@ -24,14 +24,14 @@ namespace TelnoFen.VoxelEngine
                 chunk.FindLight();
             }
 
-            Chunk.UpdateState(512);
+            Chunk.UpdateState(VoxelChunkState.LightFound);
         }
 
         public override bool CollectData()
         {
             // All chunks in this chunk's column need state 8 or more, meaning loaded, before light
             // is found.
-            return CheckNeighbours(8, false, true);
+            return CheckNeighbours(VoxelChunkState.Loaded, false, true);
         }
     }
 }

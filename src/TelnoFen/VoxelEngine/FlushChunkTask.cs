@@ -7,7 +7,7 @@ namespace TelnoFen.VoxelEngine
         /// <summary>
         /// Runs after rendering ends at 32768; ReleaseData then moves the chunk to 65536.
         /// </summary>
-        public override int ReadyState => 32768;
+        public override int ReadyState => VoxelChunkState.ReadyToFlushMesh;
 
         protected override void Perform()
         {
@@ -31,7 +31,7 @@ namespace TelnoFen.VoxelEngine
             base.ReleaseData();
             voxelManager_.Renderer.Release(Chunk);
             // Also reached when CollectData failed, as long as the caller still calls ReleaseData.
-            Chunk.UpdateState(65536);
+            Chunk.UpdateState(VoxelChunkState.Rendered);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace TelnoFen.VoxelEngine
         /// </summary>
         private static BinaryReaderPool pool = new BinaryReaderPool();
 
-        public override int ReadyState => 2;
+        public override int ReadyState => VoxelChunkState.ReadyToLoad;
 
         private class BinaryReaderHolder
         {
@@ -51,7 +51,7 @@ namespace TelnoFen.VoxelEngine
         {
             // Init runs between states 4 and 8, so the chunk is not seen as loaded until its data
             // is filled.
-            Chunk.UpdateState(4);
+            Chunk.UpdateState(VoxelChunkState.Loading);
             Chunk.Init(false);
 
             if (!dummyMode)
@@ -74,7 +74,7 @@ namespace TelnoFen.VoxelEngine
                 }
             }
 
-            Chunk.UpdateState(8);
+            Chunk.UpdateState(VoxelChunkState.Loaded);
         }
 
         public override void ReleaseData()

@@ -299,7 +299,7 @@ namespace TelnoFen.VoxelEngine
                 {
                     var t = flush_[i];
                     // Checks for state 32768, which RenderChunkTask sets when rendering ends.
-                    var state = t.Chunk.Is(32768, false);
+                    var state = t.Chunk.Is(VoxelChunkState.ReadyToFlushMesh, false);
 
                     if (state)
                     {

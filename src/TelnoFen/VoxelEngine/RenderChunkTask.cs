@@ -7,18 +7,18 @@ namespace TelnoFen.VoxelEngine
         /// <summary>
         /// Runs after spreading ends at 4096, through 16384 and then 32768.
         /// </summary>
-        public override int ReadyState => 8192;
+        public override int ReadyState => VoxelChunkState.ReadyToRender;
 
         protected override void Perform()
         {
-            Chunk.UpdateState(16384);
+            Chunk.UpdateState(VoxelChunkState.Rendering);
 
             if (!dummyMode)
             {
                 voxelManager_.Renderer.Render(Chunk);
             }
 
-            Chunk.UpdateState(32768);
+            Chunk.UpdateState(VoxelChunkState.ReadyToFlushMesh);
         }
 
         public override bool CollectData()

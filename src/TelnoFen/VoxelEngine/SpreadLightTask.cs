@@ -10,11 +10,11 @@ namespace TelnoFen.VoxelEngine
         /// </summary>
         private LightWorker worker_;
 
-        public override int ReadyState => 1024;
+        public override int ReadyState => VoxelChunkState.ReadyToSpreadLight;
 
         protected override void Perform()
         {
-            Chunk.UpdateState(2048);
+            Chunk.UpdateState(VoxelChunkState.SpreadingLight);
 
             if (!dummyMode && !Chunk.Empty)
             {
@@ -22,7 +22,7 @@ namespace TelnoFen.VoxelEngine
                 chunk.SpreadLight(worker_);
             }
 
-            Chunk.UpdateState(4096);
+            Chunk.UpdateState(VoxelChunkState.LightSpread);
         }
 
         public override void ReleaseData()
@@ -34,7 +34,7 @@ namespace TelnoFen.VoxelEngine
         {
             // Needs light found, state 512, in the column and in the neighbours around, since
             // light spreads across chunk borders.
-            if (CheckNeighbours(512, true, true))
+            if (CheckNeighbours(VoxelChunkState.LightFound, true, true))
             {
                 worker_ = voxelManager_.LightCalculationPool.Get();
 

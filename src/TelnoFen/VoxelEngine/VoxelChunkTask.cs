@@ -52,7 +52,7 @@ namespace TelnoFen.VoxelEngine
                 // Set state to unusable. Sorry.
                 if (!Chunk.HasMap)
                 {
-                    Chunk.UpdateState(1);
+                    Chunk.UpdateState(VoxelChunkState.Null);
                 }
 
                 Log.Error("Unable to perform task {1} for {0}", Chunk, GetType().Name);

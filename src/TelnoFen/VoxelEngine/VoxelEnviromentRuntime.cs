@@ -187,10 +187,10 @@ namespace TelnoFen.VoxelEngine {
         void AssumeChunksLoaded() {
             for (int i = 0; i < voxelManager_.map.Length; i++) {
                 VoxelChunk chunk = voxelManager_.map[i];
-                if (chunk.State == 1) {
-                    chunk.UpdateState(2);
-                    chunk.UpdateState(4);
-                    chunk.UpdateState(8);
+                if (chunk.State == VoxelChunkState.Null) {
+                    chunk.UpdateState(VoxelChunkState.ReadyToLoad);
+                    chunk.UpdateState(VoxelChunkState.Loading);
+                    chunk.UpdateState(VoxelChunkState.Loaded);
                 }
             }
         }
@@ -206,8 +206,8 @@ namespace TelnoFen.VoxelEngine {
                         queues_[i].TryAdd(chunk, true, chunk.distance > 16);
                     }
                 }
-            } else if (chunk.Is(65536)) {
-                chunk.UpdateState(131072);
+            } else if (chunk.Is(VoxelChunkState.Rendered)) {
+                chunk.UpdateState(VoxelChunkState.ReadyToClear);
                 try {
                     Monitor.Enter(chunksToClear_);
                     chunksToClear_.Enqueue(chunk);
@@ -237,7 +237,7 @@ namespace TelnoFen.VoxelEngine {
                     // column drop their map; sync mode keeps every map.
                     if (ChunkIsUseless(chunk)) {
                         chunk.Empty = false;
-                        chunk.UpdateState(1);
+                        chunk.UpdateState(VoxelChunkState.Null);
                         chunk.DisposeMap();
                     }
                 }
@@ -251,7 +251,7 @@ namespace TelnoFen.VoxelEngine {
             // Flushing is only started from UnityUpdate on the main thread, so it never
             // auto-starts or runs in the background.
             flushQueue_ = new VoxelEnviromentTaskQueue<FlushChunkTask>();
-            flushQueue_.SetUp(32768, 0, false);
+            flushQueue_.SetUp(VoxelChunkState.ReadyToFlushMesh, 0, false);
             flushQueue_.allowAutoStart = false;
             flushQueue_.allowAutoAdd = false;
             flushQueue_.allowBackground = false;
@@ -262,15 +262,15 @@ namespace TelnoFen.VoxelEngine {
             rendererQueue.maxLocalTaskCount = count;
             // Each queue is handed the next stage: load, day light, spread light, render, then
             // flush.
-            rendererQueue.SetUp(4096, 8192, true, flushQueue_);
+            rendererQueue.SetUp(VoxelChunkState.LightSpread, VoxelChunkState.ReadyToRender, true, flushQueue_);
 
             var spreadQueue = new VoxelEnviromentTaskQueue<SpreadLightTask>();
             spreadQueue.maxLocalTaskCount = count;
-            spreadQueue.SetUp(512, 1024, true, rendererQueue);
+            spreadQueue.SetUp(VoxelChunkState.LightFound, VoxelChunkState.ReadyToSpreadLight, true, rendererQueue);
 
             var dayLightQueue = new VoxelEnviromentTaskQueue<FindLightTask>();
             dayLightQueue.maxLocalTaskCount = count;
-            dayLightQueue.SetUp(8, 16, true, spreadQueue);
+            dayLightQueue.SetUp(VoxelChunkState.Loaded, VoxelChunkState.ReadyToApplyLogic, true, spreadQueue);
 
             // Sync mode has no load stage, so day light starts the chain and the indices below
             // shift by one.
@@ -286,7 +286,7 @@ namespace TelnoFen.VoxelEngine {
 
                 var loadQueue = new VoxelEnviromentTaskQueue<LoadChunkTask>();
                 loadQueue.maxLocalTaskCount = count;
-                loadQueue.SetUp(1, 2, false, dayLightQueue);
+                loadQueue.SetUp(VoxelChunkState.Null, VoxelChunkState.ReadyToLoad, false, dayLightQueue);
 
                 queues_ = new VoxelEnviromentTaskQueue[5];
                 queues_[0] = loadQueue;
@@ -355,10 +355,10 @@ namespace TelnoFen.VoxelEngine {
                     }
 
                     if (!voxelEnviroment_.loadSyncMode && ChunkIsUseless(chunk)) {
-                        chunk.UpdateState(1);
+                        chunk.UpdateState(VoxelChunkState.Null);
                         chunk.DisposeMap();
                     } else {
-                        chunk.UpdateState(4096);
+                        chunk.UpdateState(VoxelChunkState.LightSpread);
                     }
                 }
             } finally {
@@ -372,10 +372,10 @@ namespace TelnoFen.VoxelEngine {
                 VoxelChunk chunk = voxelManager_.map[i];
                 // Chunks flagged for an immediate rebuild are moved through every state at once
                 // and rendered and flushed on this thread.
-                if (chunk.Is(262144)) {
+                if (chunk.Is(VoxelChunkState.ReadyToUpdate)) {
 
-                    chunk.UpdateState(8);
-                    chunk.UpdateState(16);
+                    chunk.UpdateState(VoxelChunkState.Loaded);
+                    chunk.UpdateState(VoxelChunkState.ReadyToApplyLogic);
 
                     bool changed = false;
 
@@ -383,7 +383,7 @@ namespace TelnoFen.VoxelEngine {
                         FindLightTask findLightTask = new FindLightTask();
                         findLightTask.Assign(chunk);
                         findLightTask.Start();
-                        chunk.UpdateState(1024);
+                        chunk.UpdateState(VoxelChunkState.ReadyToSpreadLight);
 
                         SpreadLightTask spreadLightTask = new SpreadLightTask() {
                             checkNeighbours = false
@@ -393,14 +393,14 @@ namespace TelnoFen.VoxelEngine {
                         spreadLightTask.Start();
                         spreadLightTask.ReleaseData();
                     } else {
-                        chunk.UpdateState(32);
-                        chunk.UpdateState(64);
-                        chunk.UpdateState(128);
-                        chunk.UpdateState(256);
-                        chunk.UpdateState(512);
-                        chunk.UpdateState(1024);
-                        chunk.UpdateState(2048);
-                        chunk.UpdateState(4096);
+                        chunk.UpdateState(VoxelChunkState.ApplyingLogic);
+                        chunk.UpdateState(VoxelChunkState.LogicApplied);
+                        chunk.UpdateState(VoxelChunkState.ReadyToFindLight);
+                        chunk.UpdateState(VoxelChunkState.FindingLight);
+                        chunk.UpdateState(VoxelChunkState.LightFound);
+                        chunk.UpdateState(VoxelChunkState.ReadyToSpreadLight);
+                        chunk.UpdateState(VoxelChunkState.SpreadingLight);
+                        chunk.UpdateState(VoxelChunkState.LightSpread);
 
                         // Only the last edited voxel is used to recompute day light, and -1 means
                         // nothing is pending.
@@ -445,7 +445,7 @@ namespace TelnoFen.VoxelEngine {
 
             // A chunk counts as useless only if it is hidden, not empty and matches state 4104 in
             // the mode passed as true.
-            if (!chunk.visible && !chunk.Empty && chunk.Is(4104, true)) {
+            if (!chunk.visible && !chunk.Empty && chunk.Is(VoxelChunkState.NotVisibleAndIdle, true)) {
 
                 for (int i = 0; i < VoxelKey.Neighbours.Length; i++) {
                     VoxelKey n = chunk.ChunkKey + VoxelKey.Neighbours[i];
