@@ -16,7 +16,7 @@ namespace TelnoFen.VoxelEngine
 		protected override VoxelChunkTask GetTask(VoxelChunk chunk)
 		{
 			// Each task fetched from the pool is bound to its chunk before the queue uses it.
-			var task = (VoxelChunkTask)pool_.Get();
+			var task = pool_.Get();
 			task.Assign(chunk);
 			return task;
 		}
