@@ -136,8 +136,8 @@ namespace TelnoFen.VoxelEngine
 
             // The integer cast truncates toward zero, so a negative position near the origin picks
             // chunk 0.
-            var playerVoxelIndex = (int)playerPosition2D_.x / voxelManager_.Settings.ChunkSize;
-            var playerVoxelIndex2 = (int)playerPosition2D_.y / voxelManager_.Settings.ChunkSize;
+            var playerChunkX = (int)playerPosition2D_.x / voxelManager_.Settings.ChunkSize;
+            var playerChunkZ = (int)playerPosition2D_.y / voxelManager_.Settings.ChunkSize;
 
             // Flush runs every frame meanwhile and ends the load once both lists are empty, so
             // flush_ is set only when filled.
@@ -151,8 +151,8 @@ namespace TelnoFen.VoxelEngine
                 {
                     for (int k = 0; k < voxelManager_.Settings.LevelSizeY; k++)
                     {
-                        Add(tasks_, new LoadChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
-                        Add(tasks_, new FindLightTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
+                        Add(tasks_, new LoadChunkTask(), i + playerChunkX, k, j + playerChunkZ);
+                        Add(tasks_, new FindLightTask(), i + playerChunkX, k, j + playerChunkZ);
                     }
                 }
             }
@@ -163,10 +163,10 @@ namespace TelnoFen.VoxelEngine
                 {
                     for (int k = 0; k < voxelManager_.Settings.LevelSizeY; k++)
                     {
-                        Add(tasks_, new SpreadLightTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
-                        Add(tasks_, new RenderChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
+                        Add(tasks_, new SpreadLightTask(), i + playerChunkX, k, j + playerChunkZ);
+                        Add(tasks_, new RenderChunkTask(), i + playerChunkX, k, j + playerChunkZ);
 
-                        Add(flush, new FlushChunkTask(), i + playerVoxelIndex, k, j + playerVoxelIndex2);
+                        Add(flush, new FlushChunkTask(), i + playerChunkX, k, j + playerChunkZ);
                     }
                 }
             }
@@ -299,12 +299,9 @@ namespace TelnoFen.VoxelEngine
                 {
                     var t = flush_[i];
                     // Checks for state 32768, which RenderChunkTask sets when rendering ends.
-                    var state = t.Chunk.Is(VoxelChunkState.ReadyToFlushMesh, false);
-
-                    if (state)
+                    if (t.Chunk.Is(VoxelChunkState.ReadyToFlushMesh, false))
                     {
-                        var data = t.CollectData();
-                        if (data)
+                        if (t.CollectData())
                         {
                             t.Start();
                             t.ReleaseData();
@@ -329,7 +326,7 @@ namespace TelnoFen.VoxelEngine
             }
         }
 
-        private void HandleSomethingWentWrong(VoxelChunk obj)
+        private void HandleSomethingWentWrong(VoxelChunk chunk)
         {
             Break();
         }
