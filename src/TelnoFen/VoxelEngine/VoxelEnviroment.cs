@@ -200,8 +200,8 @@ namespace TelnoFen.VoxelEngine {
             settings_.defaultVoxelData = new VoxelData();
             settings_.defaultVoxelData.TexUVs = new Dictionary<byte, TextureUV>();
 
-            foreach (byte item in BoxSide.sides) {
-                settings_.defaultVoxelData.TexUVs[item] = new TextureUV(
+            foreach (byte side in BoxSide.sides) {
+                settings_.defaultVoxelData.TexUVs[side] = new TextureUV(
                     new Vector2(errorTexture.atlasX, errorTexture.atlasY),
                     errorTexture.flags
                 );
@@ -302,8 +302,8 @@ namespace TelnoFen.VoxelEngine {
                         // Uses the first side UV of the block as the atlas offset for the whole
                         // model, falling back to side 0 of the default data.
                         var texUV = settings_.defaultVoxelData.TexUVs[0];
-                        foreach (var item2 in data.TexUVs.Values) {
-                            texUV = item2;
+                        foreach (var sideUV in data.TexUVs.Values) {
+                            texUV = sideUV;
                             break;
                         }
 
