@@ -665,8 +665,8 @@ namespace TelnoFen.VoxelEngine
                         {
                             // Hold time and drag distance are checked once; after that digging
                             // runs until released or cancelled.
-                            var send = (Time.unscaledTime - this.digStartTime) > this.digStartPause;
-                            if (send)
+                            var pauseOver = (Time.unscaledTime - this.digStartTime) > this.digStartPause;
+                            if (pauseOver)
                             {
                                 var distance = Vector2.Distance(this.diggingStartPosition_, this.inputManager_.PointerPosition);
                                 bool notMove = distance < this.digStartDistance;
