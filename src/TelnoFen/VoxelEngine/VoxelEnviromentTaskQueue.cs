@@ -129,7 +129,7 @@ namespace TelnoFen.VoxelEngine
 						{
 							if (chunk.Is(currentChunkState, false))
 							{
-								if (QueueChunkState != (int)ChunkState.Unset)
+								if (QueueChunkState != ChunkState.Unset)
 								{
 									// Marking the chunk now keeps it from passing the state check
 									// of this queue again until it moves on.
@@ -181,7 +181,7 @@ namespace TelnoFen.VoxelEngine
 					{
 						// A chunk whose state changed after it was queued is left in the queue and
 						// not started.
-						if (QueueChunkState == (int)ChunkState.Unset || chunk.Is(QueueChunkState, false))
+						if (QueueChunkState == ChunkState.Unset || chunk.Is(QueueChunkState, false))
 						{
 							task = GetTask(chunk);
 							var background = item.background && allowBackground;
@@ -236,8 +236,7 @@ namespace TelnoFen.VoxelEngine
 				System.Threading.Monitor.Enter(queue_);
 				if (queue_.Count > index)
 				{
-					var item = queue_[index];
-					return item;
+					return queue_[index];
 				}
 				else
 				{
@@ -291,10 +290,10 @@ namespace TelnoFen.VoxelEngine
 
 				// The chunk is captured before the task is cleared, because the task object goes
 				// back to the pool.
-				var colum = task.Chunk;
+				var chunk = task.Chunk;
 				task.ReleaseData();
 				task.Chunk = null;
-				if (nextQueue_ != null && task.tryPassToNextQueue && nextQueue_.TryAdd(colum, task.tryPassToNextQueue, task.background) && !ThreadManager.profilerMode)
+				if (nextQueue_ != null && task.tryPassToNextQueue && nextQueue_.TryAdd(chunk, task.tryPassToNextQueue, task.background) && !ThreadManager.profilerMode)
 				{
 					// The next queue is only kicked directly when it uses the same threading mode
 					// as this one.
