@@ -251,7 +251,7 @@ namespace TelnoFen.VoxelEngine {
             // Flushing is only started from UnityUpdate on the main thread, so it never
             // auto-starts or runs in the background.
             flushQueue_ = new VoxelEnviromentTaskQueue<FlushChunkTask>();
-            flushQueue_.SetUp(VoxelChunkState.ReadyToFlushMesh, 0, false);
+            flushQueue_.SetUp(VoxelChunkState.ReadyToFlushMesh, ChunkState.Unset, false);
             flushQueue_.allowAutoStart = false;
             flushQueue_.allowAutoAdd = false;
             flushQueue_.allowBackground = false;
