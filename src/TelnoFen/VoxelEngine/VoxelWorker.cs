@@ -87,14 +87,14 @@ namespace TelnoFen.VoxelEngine
 			int i;
 			float iY, iZ, iX;
 			#endregion
-			int o = 0;
-			// The walk is bounded by distance along the ray, not by step count; o only counts
+			int steps = 0;
+			// The walk is bounded by distance along the ray, not by step count; steps only counts
 			// steps.
 			while (Vector3.Distance(from
 				, HitPoint)
 				< limit)
 			{
-				o++;
+				steps++;
 				if (idVoxel.InRange(voxelManager_))
 				{
 					// The wrap from the previous step becomes the empty cell, so empty always
