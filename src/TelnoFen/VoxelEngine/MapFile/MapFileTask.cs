@@ -136,7 +136,7 @@ namespace TelnoFen.VoxelEngine.MapFile
                 }
                 else
                 {
-                    if ((ulong)prev == (ulong)current)
+                    if (prev == current)
                     {
                         ++voxelsequenceLength;
                     }
@@ -196,7 +196,7 @@ namespace TelnoFen.VoxelEngine.MapFile
             ushort count = 0;
             int a;
             int j = 0;
-            int s = length / (dataSize + 2);
+            int runCount = length / (dataSize + 2);
             if (length == 0)
             {
                 return;
@@ -208,7 +208,7 @@ namespace TelnoFen.VoxelEngine.MapFile
                 // SeekOrigin.Begin makes start an absolute position in the underlying stream, not
                 // one relative to the current position.
                 reader.BaseStream.Seek(start, SeekOrigin.Begin);
-                for (a = 0; a < s; ++a)
+                for (a = 0; a < runCount; ++a)
                 {
                     if (dataSize == 1) value = reader.ReadByte();
                     if (dataSize == 2) value = reader.ReadUInt16();
@@ -262,8 +262,7 @@ namespace TelnoFen.VoxelEngine.MapFile
             {
                 // Packs the channels with r in the highest byte. Example: r 0x12, g 0x34, b 0x56,
                 // a 0x78 give 0x12345678.
-                ulong a = (ulong)(vox.r << 24 | vox.g << 16 | vox.b << 8 | vox.a);
-                return a;
+                return (ulong)(vox.r << 24 | vox.g << 16 | vox.b << 8 | vox.a);
             }
             return 0;
 
