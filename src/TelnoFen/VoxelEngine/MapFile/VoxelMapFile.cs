@@ -19,11 +19,11 @@ namespace TelnoFen.VoxelEngine.MapFile
         {
             Data = data;
             MemoryStream ms = new MemoryStream(data);
-            MapFileDeserializeTask m = new MapFileDeserializeTask(ms, true);
-            m.readAllChunks = readAllChunks;
-            m.Start();
+            MapFileDeserializeTask deserializeTask = new MapFileDeserializeTask(ms, true);
+            deserializeTask.readAllChunks = readAllChunks;
+            deserializeTask.Start();
             // Headers is read from the task as soon as Start returns.
-            Headers = m.ChunksHeaders;
+            Headers = deserializeTask.ChunksHeaders;
         }
 
         /// <summary>
@@ -65,8 +65,8 @@ namespace TelnoFen.VoxelEngine.MapFile
             OldFormat.VoxelMapFileSerializeTask task = new OldFormat.VoxelMapFileSerializeTask(savePath, true);
             task.Start();
 
-            MapFileSerializeTask task1 = new MapFileSerializeTask(savePath, true);
-            task1.Start();
+            MapFileSerializeTask serializeTask = new MapFileSerializeTask(savePath, true);
+            serializeTask.Start();
         }
     }
 }
