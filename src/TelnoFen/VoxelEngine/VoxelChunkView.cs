@@ -25,7 +25,7 @@ namespace TelnoFen.VoxelEngine
         public VoxelChunkView()
         {
             GameObject = new GameObject();
-            GameObject.layer = 8;
+            GameObject.layer = (int)UnityLayers.VoxelEnviroment;
             Mesh = new UnityEngine.Mesh();
         }
 
