@@ -202,28 +202,28 @@ namespace TelnoFen.VoxelEngine
         {
             if (enabled)
             {
-                VoxelEventArgs created, playerVoxel;
+                VoxelEventArgs hitVoxel, freeVoxel;
                 Vector3 point;
                 byte sideIndex;
-                VoxelRayCastWrap(this.inputManager_.Target, out playerVoxel, out created, out point, out sideIndex);
+                VoxelRayCastWrap(this.inputManager_.Target, out freeVoxel, out hitVoxel, out point, out sideIndex);
 
                 if (this.InteractiveVoxelClicked != null)
                 {
-                    if (created != null)
+                    if (hitVoxel != null)
                     {
-                        if (created.Voxel != null)
+                        if (hitVoxel.Voxel != null)
                         {
-                            if (created.Voxel.Value != 0)
+                            if (hitVoxel.Voxel.Value != 0)
                             {
                                 foreach (var artikul in ContentMap.Artikuls.Values)
                                 {
                                     // The first artikul whose voxel id matches, with a building id
                                     // and type 2, decides the building; later matches are ignored.
-                                    if (artikul.voxel_id != 0 && artikul.voxel_id == created.Voxel.Value && artikul.building_id != 0 && artikul.type_id == 2)
+                                    if (artikul.voxel_id != 0 && artikul.voxel_id == hitVoxel.Voxel.Value && artikul.building_id != 0 && artikul.type_id == 2)
                                     {
-                                        created.Update((ushort)artikul.id);
+                                        hitVoxel.Update((ushort)artikul.id);
                                         this.InteractiveVoxelClicked(this,
-                                            new InteractiveVoxelArgs(created.GlobalKey.ToPositionId(), artikul.building_id, created.GlobalKey));
+                                            new InteractiveVoxelArgs(hitVoxel.GlobalKey.ToPositionId(), artikul.building_id, hitVoxel.GlobalKey));
                                         args.used = true;
                                         return;
                                     }
@@ -256,35 +256,35 @@ namespace TelnoFen.VoxelEngine
                         return;
 
                     var buildArtikulID = (ushort)artikul.voxel_id;
-                    if (playerVoxel != null && playerVoxel.Voxel != null)
+                    if (freeVoxel != null && freeVoxel.Voxel != null)
                     {
-                        if (!this.currentIsland.CanBuild || this.isOtherPlayerIsland_ || !currentIsland.IsAllowChange(playerVoxel.GlobalKey))
+                        if (!this.currentIsland.CanBuild || this.isOtherPlayerIsland_ || !currentIsland.IsAllowChange(freeVoxel.GlobalKey))
                         {
                             this.CantBuildBlockForbidden = true;
                             return;
                         }
                         // BlockLogic may refuse placement for its own reasons; no message is shown
                         // then.
-                        if (!this.voxelManager_.BlockLogic.CanBuildBlock(buildArtikulID, playerVoxel.GlobalKey, created.GlobalKey, sideIndex))
+                        if (!this.voxelManager_.BlockLogic.CanBuildBlock(buildArtikulID, freeVoxel.GlobalKey, hitVoxel.GlobalKey, sideIndex))
                         {
                             return;
                         }
                         // Changes are made only in rendered chunks.
-                        bool allowed = playerVoxel.Voxel != null && playerVoxel.Voxel.parent != null && playerVoxel.Voxel.parent.Is(ChunkState.Rendered);
+                        bool allowed = freeVoxel.Voxel != null && freeVoxel.Voxel.parent != null && freeVoxel.Voxel.parent.Is(ChunkState.Rendered);
                         if (allowed == false)
                         {
                             // At y 255 or higher the height message is raised as well as the
                             // warning.
-                            if (playerVoxel.GlobalKey.y >= 255)
+                            if (freeVoxel.GlobalKey.y >= 255)
                                 this.CantBuildBlockHeightForbidden = true;
-                            Log.Warning("Unable to change voxel - chunk not Rendered! " + playerVoxel.Voxel.parent);
+                            Log.Warning("Unable to change voxel - chunk not Rendered! " + freeVoxel.Voxel.parent);
                         }
-                        else if (this.voxelManager_.BlockLogic.BuildVoxelLogic(playerVoxel, created, buildArtikulID, sideIndex, this.cameraManager_.PlayerCamera.transform.position, point))
+                        else if (this.voxelManager_.BlockLogic.BuildVoxelLogic(freeVoxel, hitVoxel, buildArtikulID, sideIndex, this.cameraManager_.PlayerCamera.transform.position, point))
                         {
                             if (this.InteractiveVoxelAdded != null)
                                 if (artikul.building_id != 0 && artikul.type_id == 2)
                                 {
-                                    this.InteractiveVoxelAdded(this, new InteractiveVoxelArgs(playerVoxel.GlobalKey.ToPositionId(), artikul.building_id, playerVoxel.GlobalKey));
+                                    this.InteractiveVoxelAdded(this, new InteractiveVoxelArgs(freeVoxel.GlobalKey.ToPositionId(), artikul.building_id, freeVoxel.GlobalKey));
                                 }
                             args.used = true;
                         }
@@ -340,49 +340,49 @@ namespace TelnoFen.VoxelEngine
         /// </summary>
         internal void HandleMouseRightClick(object sender, InputEventArgs e)
         {
-            VoxelEventArgs created, playerVoxel;
+            VoxelEventArgs hitVoxel, freeVoxel;
             Vector3 point;
-            VoxelRayCastWrap(this.inputManager_.Target, out playerVoxel, out created, out point);
+            VoxelRayCastWrap(this.inputManager_.Target, out freeVoxel, out hitVoxel, out point);
 
             if (!this.creativeMode)
             {
-                if (playerVoxel == null)
+                if (freeVoxel == null)
                 {
                     Log.Info("Null voxel raycast!");
                     return;
                 }
-                if (playerVoxel.Voxel == null)
+                if (freeVoxel.Voxel == null)
                 {
-                    Log.Info("Null voxel at " + playerVoxel.GlobalKey.ToString());
+                    Log.Info("Null voxel at " + freeVoxel.GlobalKey.ToString());
                     return;
                 }
-                Log.Info(playerVoxel.Voxel.ToString(true));
+                Log.Info(freeVoxel.Voxel.ToString(true));
             }
             else
             {
                 if (this.hit)
-                    this.ApplyHit(created, point);
+                    this.ApplyHit(hitVoxel, point);
 
                 if (this.Digging)
                 {
-                    if (created != null)
+                    if (hitVoxel != null)
                     {
-                        this.SelectedKey = created.GlobalKey;
+                        this.SelectedKey = hitVoxel.GlobalKey;
                     }
                     else
                     {
                         this.SelectedKey.Set(-1, -1, -1);
                     }
 
-                    if (created != null && created.Voxel != null && created.Voxel.parent.Is(ChunkState.Rendered))
+                    if (hitVoxel != null && hitVoxel.Voxel != null && hitVoxel.Voxel.parent.Is(ChunkState.Rendered))
                     {
                         if (this.selectedVoxel_ == null)
                         {
-                            this.BeginDig(created, playerVoxel);
+                            this.BeginDig(hitVoxel, freeVoxel);
                         }
                         else
                         {
-                            this.ContinueDig(created, playerVoxel, point);
+                            this.ContinueDig(hitVoxel, freeVoxel, point);
                         }
                     }
                     else
@@ -398,10 +398,10 @@ namespace TelnoFen.VoxelEngine
                 }
 
                 // Removes the aimed non-empty block immediately, whatever the dig progress.
-                if (created != null)
-                    if (created.Voxel != null)
-                        if (created.Voxel.Value != 0)
-                            this.PopSelectedVoxel(created.GlobalKey, created.Voxel);
+                if (hitVoxel != null)
+                    if (hitVoxel.Voxel != null)
+                        if (hitVoxel.Voxel.Value != 0)
+                            this.PopSelectedVoxel(hitVoxel.GlobalKey, hitVoxel.Voxel);
             }
         }
 
@@ -652,12 +652,12 @@ namespace TelnoFen.VoxelEngine
             {
                 if ((allowBuildAndDig_ || CompileConstants.MOBILE))
                 {
-                    VoxelEventArgs created, playerVoxel;
+                    VoxelEventArgs hitVoxel, freeVoxel;
                     Vector3 point;
-                    VoxelRayCastWrap(this.inputManager_.Target, out playerVoxel, out created, out point);
+                    VoxelRayCastWrap(this.inputManager_.Target, out freeVoxel, out hitVoxel, out point);
 
                     if (this.hit)
-                        this.ApplyHit(created, point);
+                        this.ApplyHit(hitVoxel, point);
 
                     if (this.Digging)
                     {
@@ -678,9 +678,9 @@ namespace TelnoFen.VoxelEngine
                         }
                         else
                         {
-                            if (created != null)
+                            if (hitVoxel != null)
                             {
-                                this.SelectedKey = created.GlobalKey;
+                                this.SelectedKey = hitVoxel.GlobalKey;
                             }
                             else
                             {
@@ -689,15 +689,15 @@ namespace TelnoFen.VoxelEngine
 
                             // Unlike the creative right click, per-frame digging checks that the
                             // chunk is interactable, not that it is rendered.
-                            if (created != null && created.Voxel != null && created.Voxel.parent.Interactable)
+                            if (hitVoxel != null && hitVoxel.Voxel != null && hitVoxel.Voxel.parent.Interactable)
                             {
                                 if (this.selectedVoxel_ == null)
                                 {
-                                    this.BeginDig(created, playerVoxel);
+                                    this.BeginDig(hitVoxel, freeVoxel);
                                 }
                                 else
                                 {
-                                    this.ContinueDig(created, playerVoxel, point);
+                                    this.ContinueDig(hitVoxel, freeVoxel, point);
                                 }
                             }
                             else
@@ -714,7 +714,7 @@ namespace TelnoFen.VoxelEngine
                     }
 
                     // Returns before cursor and creative handling when the ray hits nothing.
-                    if (created == null)
+                    if (hitVoxel == null)
                     {
                         if (!CompileConstants.MOBILE)
                             this.voxelCursor_.SetVisible(false);
@@ -725,14 +725,14 @@ namespace TelnoFen.VoxelEngine
 
                     if (!CompileConstants.MOBILE)
                     {
-                        this.voxelCursor_.Set(created.GlobalKey);
+                        this.voxelCursor_.Set(hitVoxel.GlobalKey);
 
                         VoxelsEntries voxelBalance = null;
-                        if (created.Voxel != null)
+                        if (hitVoxel.Voxel != null)
                         {
-                            if (ContentMap.Voxels.ContainsKey(created.Voxel.Value))
+                            if (ContentMap.Voxels.ContainsKey(hitVoxel.Voxel.Value))
                             {
-                                voxelBalance = ContentMap.Voxels[created.Voxel.Value];
+                                voxelBalance = ContentMap.Voxels[hitVoxel.Voxel.Value];
                             }
                         }
 
@@ -743,19 +743,19 @@ namespace TelnoFen.VoxelEngine
                         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.V) && voxelBalance != null)
                         {
                             // Rotation cycles through 24 orientations; 23 wraps to 0.
-                            created.Voxel.Rotation = (byte)((created.Voxel.Rotation + 1) % 24);
+                            hitVoxel.Voxel.Rotation = (byte)((hitVoxel.Voxel.Rotation + 1) % 24);
                             // Chunk state is changed so the rotated block is redrawn.
-                            created.Voxel.parent.UpdateState(ChunkState.Displayed);
+                            hitVoxel.Voxel.parent.UpdateState(ChunkState.Displayed);
                         }
                     }
 
                     if (this.creativeMode)
                     {
-                        if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Q) && created.Voxel != null && created.Voxel.Value != 0)
+                        if (UnityEngine.Input.GetKey(UnityEngine.KeyCode.Q) && hitVoxel.Voxel != null && hitVoxel.Voxel.Value != 0)
                         {
                             // Q is read with GetKey, so the area is removed every frame while it
                             // is held.
-                            this.BigPopSelectedVoxel(created.GlobalKey);
+                            this.BigPopSelectedVoxel(hitVoxel.GlobalKey);
                         }
                     }
                 }
