@@ -70,7 +70,7 @@ namespace TelnoFen.VoxelEngine
         private NGUIManager NGUIManager_;
         private VoxelDebug voxelDebug_;
         public LootManager LootManager { get; private set; }
-        readonly Color MessageColor1 = new Color(1.000f, 0.300f, 0.000f);
+        readonly Color MessageColor = new Color(1.000f, 0.300f, 0.000f);
 
         public event EventHandler<InteractiveVoxelArgs> InteractiveVoxelAdded;
 
@@ -587,16 +587,16 @@ namespace TelnoFen.VoxelEngine
                     }
                 }
                 if (CantDigBlockForbidden)
-                    LocalizedMessage(MessageKeyDig, MessageColor1);
+                    LocalizedMessage(MessageKeyDig, MessageColor);
 
                 if (CantBuildBlockForbidden)
-                    LocalizedMessage(MessageKeyBuild, MessageColor1);
+                    LocalizedMessage(MessageKeyBuild, MessageColor);
 
                 if (CantBuildBlockHeightForbidden)
-                    LocalizedMessage("Message_BuildForbidden_Height", MessageColor1);
+                    LocalizedMessage("Message_BuildForbidden_Height", MessageColor);
 
                 if (CantDigBlockIndestructable)
-                    LocalizedMessage("Message_BlockIndestructable", MessageColor1);
+                    LocalizedMessage("Message_BlockIndestructable", MessageColor);
 
                 this.MakeEffects(point, VoxelFull.Voxel.Value, false);
             }
