@@ -257,8 +257,8 @@ namespace TelnoFen.VoxelEngine.BlockLogic
                         // The fractional height of the click picks the stair shape: the lower half
                         // is packed with first argument 0, the upper half with 5 and a mirrored
                         // direction.
-                        var tempClickPoint = clickPoint.y - (int)clickPoint.y;
-                        if (tempClickPoint < 0.5f)
+                        var clickHeightInBlock = clickPoint.y - (int)clickPoint.y;
+                        if (clickHeightInBlock < 0.5f)
                         {
                             // Wraps the direction into 0..3, so 0 becomes 3.
                             mirroredClickedDir = (byte)((mirroredClickedDir + 3) % 4);
