@@ -244,7 +244,7 @@ namespace TelnoFen.VoxelEngine
                 this.CantDigBlockForbidden = false;
                 if (allowBuild && (allowBuildAndDig_ || CompileConstants.MOBILE) && this.HandArticulId != 0 && !this.voxelManager_.lockChanges)
                 {
-                    var artikul = ContentMap.Artikuls[(int)this.HandArticulId];
+                    var artikul = ContentMap.Artikuls[this.HandArticulId];
                     // Held items with no voxel id cannot be placed.
                     if (artikul.voxel_id == 0)
                         return;
