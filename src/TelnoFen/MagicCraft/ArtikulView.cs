@@ -21,8 +21,8 @@ namespace TelnoFen.MagicCraft
 			quad_.transform.SetParent(View.transform, false);
 			if (hand)
 			{
-				View.layer = 9;
-				quad_.layer = 9;
+				View.layer = (int)UnityLayers.HandEnviroment;
+				quad_.layer = (int)UnityLayers.HandEnviroment;
 			}
 		}
 

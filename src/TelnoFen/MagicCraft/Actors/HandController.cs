@@ -77,7 +77,7 @@ namespace TelnoFen.MagicCraft.Actors
             tr.localPosition = Vector3.zero;
             tr.localRotation = Quaternion.identity;
             tr.localScale = Vector3.one;
-            Holder.layer = 9;
+            Holder.layer = (int)UnityLayers.HandEnviroment;
 
             AnimHand = new GameObject("Anim.Hand");
             tr = AnimHand.transform;
@@ -85,7 +85,7 @@ namespace TelnoFen.MagicCraft.Actors
             tr.localPosition = new Vector3(0.175f, -0.3f, 0.3f);
             tr.localRotation = Quaternion.Euler(-50, 0, -30);
             tr.localScale = Vector3.one;
-            AnimHand.layer = 9;
+            AnimHand.layer = (int)UnityLayers.HandEnviroment;
 
 
             // Load and set hand-model
@@ -96,7 +96,7 @@ namespace TelnoFen.MagicCraft.Actors
             tr.localPosition =  new Vector3(0, 0, -0.1f);
             tr.localRotation =  Quaternion.Euler(-90f, -180, 0);
             tr.localScale = new Vector3(0.4f, 0.6f, 0.4f);
-            HandModel.layer = 9;
+            HandModel.layer = (int)UnityLayers.HandEnviroment;
 
             AnimItem = new GameObject("Anim.Item");
             tr = AnimItem.transform;
@@ -104,7 +104,7 @@ namespace TelnoFen.MagicCraft.Actors
             tr.localPosition = Vector3.zero;
             tr.localRotation = Quaternion.identity;
             tr.localScale = Vector3.one;
-            AnimItem.layer = 9;
+            AnimItem.layer = (int)UnityLayers.HandEnviroment;
             
             // The held block hangs from the item pivot, so it moves with the swing tween on
             // AnimItem.
@@ -114,7 +114,7 @@ namespace TelnoFen.MagicCraft.Actors
             voxelPosition_.transform.localRotation = Quaternion.Euler(0, -50, 0);
             voxelPosition_.transform.localScale = Vector3.one * 0.4f;
             voxelPosition_.AddComponent<BoxCollider>();
-            voxelPosition_.layer = 9;
+            voxelPosition_.layer = (int)UnityLayers.HandEnviroment;
 
             voxelRotation_ = new GameObject("Voxel Rotation");
             // In rotatable mode this object has no parent. UpdateRotation copies the pivot's world
@@ -129,7 +129,7 @@ namespace TelnoFen.MagicCraft.Actors
                 voxelRotation_.transform.localScale =  Vector3.one * 0.6f;
             }
 
-            voxelRotation_.layer = 9;
+            voxelRotation_.layer = (int)UnityLayers.HandEnviroment;
 
             if(DebugRotation)
             {
@@ -153,7 +153,7 @@ namespace TelnoFen.MagicCraft.Actors
             // Removes the collider that CreatePrimitive adds in debug mode.
             GameObject.Destroy(invisibleRotation_.GetComponent<BoxCollider>());
             
-            invisibleRotation_.layer = 9;
+            invisibleRotation_.layer = (int)UnityLayers.HandEnviroment;
 
             AnimTool = new GameObject("Anim.Tool");
             tr = AnimTool.transform;
@@ -161,11 +161,11 @@ namespace TelnoFen.MagicCraft.Actors
             tr.localPosition = new Vector3(0.8f, -0.9f, 1.2f);
             tr.localRotation = Quaternion.identity;
             tr.localScale = Vector3.one;
-            AnimTool.layer = 9;
+            AnimTool.layer = (int)UnityLayers.HandEnviroment;
 
             // The weapon camera draws only layer 9 and clears depth alone, so the hand draws over
             // the world the player camera has already rendered.
-            cameraManager_.WeaponCamera.cullingMask = 1 << 9;
+            cameraManager_.WeaponCamera.cullingMask = (int)UnityLayerFlags.HandEnviroment;
             cameraManager_.WeaponCamera.clearFlags = CameraClearFlags.Depth;
             
             MakeSequences(); 
@@ -481,14 +481,14 @@ namespace TelnoFen.MagicCraft.Actors
                 instrumentView_.View.transform.localPosition = new Vector3(0,0,0);
                 instrumentView_.View.transform.localRotation = Quaternion.Euler(0,80,0);
                 instrumentView_.View.transform.localScale = Vector3.one;
-                instrumentView_.View.layer = 9;
+                instrumentView_.View.layer = (int)UnityLayers.HandEnviroment;
                 HandModel.SetActive(false);
             } else if (voxelId != 0)
             {
                 Hold = VoxelSingleRenderer.RenderVoxel(NewArticul, voxelRotation_.transform);
                 // Offset by half a unit on every axis from the rotation pivot.
                 Hold.transform.localPosition = -0.5f * Vector3.one;
-                Hold.layer = 9;
+                Hold.layer = (int)UnityLayers.HandEnviroment;
                 // A new block starts unrotated, both in the shown pose and in the drag
                 // accumulator.
                 invisibleRotation_.transform.localRotation = voxelRotation_.transform.localRotation = Quaternion.identity;
