@@ -89,8 +89,7 @@ namespace TelnoFen.MagicCraft.Actors
 
 
             // Load and set hand-model
-            UnityEngine.Object Prepa = Resources.Load("Arm");
-            HandModel = (GameObject)GameObject.Instantiate(Prepa);
+            HandModel = (GameObject)GameObject.Instantiate(Resources.Load("Arm"));
             tr = HandModel.transform;
             tr.SetParent(AnimHand.transform);
             tr.localPosition =  new Vector3(0, 0, -0.1f);
@@ -235,7 +234,7 @@ namespace TelnoFen.MagicCraft.Actors
                 var inputDir = inputManager_.GetRotate() * 10;
                 invisibleRotation_.transform.Rotate(cameraManager_.PlayerCamera.transform.up, inputDir.x);
                 invisibleRotation_.transform.Rotate(cameraManager_.PlayerCamera.transform.right, inputDir.y);
-                Vector3 rotated =(Vector3) invisibleRotation_.transform.localRotation.eulerAngles;
+                Vector3 rotated = invisibleRotation_.transform.localRotation.eulerAngles;
                 // Rounds each Euler angle, which is 0..360, to the nearest multiple of 90. For
                 // example, 130 gives 1.94 and becomes 90; 135 becomes 180; 350 becomes 360, the
                 // same as 0.
