@@ -114,14 +114,13 @@ namespace TelnoFen.MagicCraft
 
 		public CharacterData ReadPres(HttpCommandTask task, string name)
 		{
-			string sessionId;
+			string characterId;
 
-			// The value read is the character id, despite the local variable's name.
-			if (AmfHelper.TryGet(task.responseAmf, "pers_id", out sessionId))
+			if (AmfHelper.TryGet(task.responseAmf, "pers_id", out characterId))
 			{
 				return new CharacterData
 				{
-					characterId = sessionId,
+					characterId = characterId,
 					name = name,
 				};
 			}
@@ -219,8 +218,7 @@ namespace TelnoFen.MagicCraft
 			SetSesstionRealm(realm);
 			StringDic data = HttpService.BuildRequest("server_enter");
 			data["server_id"] = realm.id;
-			var task = HttpService.Send(data);
-			return task;
+			return HttpService.Send(data);
 
 		}
 
@@ -243,32 +241,28 @@ namespace TelnoFen.MagicCraft
 			{
 				data["name"] = characterName;
 			}
-			var task = HttpService.Send(data);
-			return task;
+			return HttpService.Send(data);
 		}
 
 		internal HttpCommandTask PersEnter(CharacterData character)
 		{
 			// The character is stored before the request is sent.
 			SetSesstionPers(character);
-			var task = HttpService.Send("pers_enter");
-			return task;
+			return HttpService.Send("pers_enter");
 		}
 
 		internal HttpCommandTask SetPersName(string characterName)
 		{
 			StringDic data = HttpService.BuildRequest("set_name");
 			data["name"] = characterName;
-			var task = HttpService.Send(data);
-			return task;
+			return HttpService.Send(data);
 		}
 
 		internal HttpCommandTask SetSkin(int skinId)
 		{
 			StringDic data = HttpService.BuildRequest("set_skin");
 			data["skin_id"] = skinId;
-			var task = HttpService.Send(data);
-			return task;
+			return HttpService.Send(data);
 		}
 
 		protected void SetSesstionUser(int userId, string sessionId, bool forceRemember = false)
