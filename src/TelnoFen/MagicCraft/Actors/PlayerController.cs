@@ -64,10 +64,9 @@ namespace TelnoFen.MagicCraft.Actors
                 SlotManager slotManager = SingletonManager.Get<SlotManager>();
                 // A slot spawn of exactly Vector3.zero counts as unset and falls back to the
                 // parsed ClientSettings value; SpawnRotation follows the same rule.
-                Vector3 spawnPosition = slotManager.playerSpawnPosition == Vector3.zero ?
+                return slotManager.playerSpawnPosition == Vector3.zero ?
                     Vector3Utils.Parse(ContentMap.ClientSettings.spawnPosition) :
                     slotManager.playerSpawnPosition;
-                return spawnPosition;
             }
         }
         

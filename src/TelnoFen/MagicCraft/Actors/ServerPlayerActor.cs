@@ -17,8 +17,7 @@ namespace TelnoFen.MagicCraft.Actors
 
             var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
             cube.transform.SetParent(this.GameObject.transform, false);
-            Collider collider = cube.GetComponent<Collider>();
-            GameObject.Destroy(collider);
+            GameObject.Destroy(cube.GetComponent<Collider>());
             this.GameObject.name = "ServerPlayerActor " + UserId;
         }
     }
