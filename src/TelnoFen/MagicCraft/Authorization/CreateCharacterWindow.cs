@@ -168,8 +168,8 @@ namespace TelnoFen.MagicCraft.Authorization
 					: hierarchy_.input.value;
 
 				CharacterData character = sessionManager.ReadPres(task, realmDesiredName);
-				HttpCommandTask task1 = sessionManager.PersEnter(character);
-				task1.Completed += HandleEnterTaskCompleted;
+				HttpCommandTask enterTask = sessionManager.PersEnter(character);
+				enterTask.Completed += HandleEnterTaskCompleted;
 			}
 		}
 
@@ -187,8 +187,8 @@ namespace TelnoFen.MagicCraft.Authorization
 
 		void SendSkin()
 		{
-			var t = sessionManager.SetSkin(selectedSkin);
-			t.Completed += HandleSetSkin;
+			var task = sessionManager.SetSkin(selectedSkin);
+			task.Completed += HandleSetSkin;
 		}
 
 		void SetSkin(UIToggle uiToggle, int id)
