@@ -120,9 +120,9 @@ namespace TelnoFen.MagicCraft.Targeting
 			}
 			else
 			{
-				var position1 = PlayerActor.GameObject.transform.position;
-				var position2 = CurrentTarget.TargetTransform.position;
-				return Vector3Utils.CheckIfWithinDistance(position1, position2, TargetingMaxDistance);
+				var playerPosition = PlayerActor.GameObject.transform.position;
+				var targetPosition = CurrentTarget.TargetTransform.position;
+				return Vector3Utils.CheckIfWithinDistance(playerPosition, targetPosition, TargetingMaxDistance);
 			}
 		}
 
@@ -203,8 +203,8 @@ namespace TelnoFen.MagicCraft.Targeting
 			Vector3 position;
 			// Squared distances are compared, avoiding square roots; e.g. min 1 and max 30 give 1
 			// and 900.
-			var range1 = TargetingMinDistance * TargetingMinDistance;
-			var range2 = TargetingMaxDistance * TargetingMaxDistance;
+			var minDistanceSqr = TargetingMinDistance * TargetingMinDistance;
+			var maxDistanceSqr = TargetingMaxDistance * TargetingMaxDistance;
 			float currentDistance;
 			Target target = null;
 			ActorBase currentTarget = null;
@@ -213,7 +213,7 @@ namespace TelnoFen.MagicCraft.Targeting
 			{
 				position = actor.Value.GameObject.transform.position - point;
 				currentDistance = position.sqrMagnitude;
-				if (range1 <= currentDistance && currentDistance <= range2)
+				if (minDistanceSqr <= currentDistance && currentDistance <= maxDistanceSqr)
 				{
 					if (closestDistance > currentDistance)
 					{
