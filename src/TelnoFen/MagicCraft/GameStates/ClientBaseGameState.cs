@@ -63,9 +63,9 @@ namespace TelnoFen.MagicCraft.GameStates
 			}
 
 			//add
-			foreach(var r in e.actors)
+			foreach(var actorData in e.actors)
 			{
-				var userId = r.userId;
+				var userId = actorData.userId;
 				// The local player's own id is never turned into a remote actor.
 				if(userId == server.playerId_)
 				{
@@ -74,8 +74,8 @@ namespace TelnoFen.MagicCraft.GameStates
 
 				if(!RemoteActors.ContainsKey(userId))
 				{
-					var rpActor = playerManager_.AddRemoteActor(userId, r.persId, r.spawnPosition, r.nickname, r.skinId);
-					rpActor.UpdateHandItem(r.handArtikul);
+					var rpActor = playerManager_.AddRemoteActor(userId, actorData.persId, actorData.spawnPosition, actorData.nickname, actorData.skinId);
+					rpActor.UpdateHandItem(actorData.handArtikul);
 					rpActor.online = true;
 				}
 				else

@@ -175,11 +175,11 @@ namespace TelnoFen.MagicCraft.GameStates
 
 			// The observer is not stored here; it is only given the interaction objects it
 			// forwards input to.
-			InputObserver Input = new InputObserver();
-			Input.VoxelInteraction = VoxelInteraction;
-			Input.HandController = VoxelInteraction.handController;
-			Input.ShapeInteractiion = ShapeInteraction;
-			Input.ActorsInteraction = ActorsInteraction;
+			InputObserver inputObserver = new InputObserver();
+			inputObserver.VoxelInteraction = VoxelInteraction;
+			inputObserver.HandController = VoxelInteraction.handController;
+			inputObserver.ShapeInteractiion = ShapeInteraction;
+			inputObserver.ActorsInteraction = ActorsInteraction;
 		}
 
 		private void TargetAttacked(object sender, ActorEventArgs args)
