@@ -63,11 +63,9 @@ namespace TelnoFen.MagicCraft.GameStates
                 VoxelKey key = new VoxelKey(x, y, z);
                 VoxelChunk chunk = voxelManager_.GetChunk(key);
                 
-                object chunkProperties = chunkAmf.Properties["chunk"];
-                AmfObject chunkProps = chunkProperties as AmfObject;
+                AmfObject chunkProps = chunkAmf.Properties["chunk"] as AmfObject;
 
-                object chunkRotationProperties = chunkAmf.Properties["rotation"];
-                AmfObject chunkRotationProps = chunkRotationProperties as AmfObject;
+                AmfObject chunkRotationProps = chunkAmf.Properties["rotation"] as AmfObject;
 
                 // Chunks the voxel manager does not know are skipped silently, so their server
                 // data is dropped.
