@@ -195,8 +195,7 @@ namespace TelnoFen.MagicCraft
 					Restart();
 					break;
 				case InGameMenuItemCode.Language:
-					Content.ContentManager contentManager = SingletonManager.Get<Content.ContentManager>();
-					contentManager.ChangeLanguage();
+					SingletonManager.Get<Content.ContentManager>().ChangeLanguage();
 					break;
 			}
 		}

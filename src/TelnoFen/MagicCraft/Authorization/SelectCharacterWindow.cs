@@ -35,8 +35,7 @@ namespace TelnoFen.MagicCraft.Authorization
 						grid.AddButton(title, () => SelectCharacter(lambda));
 					}
 
-					string txt = Localisations.Get(Localisations.UI_Auth_CreateNewCharacter);
-					grid.AddButton(txt, () => CreateNewCharacterByUser());
+					grid.AddButton(Localisations.Get(Localisations.UI_Auth_CreateNewCharacter), () => CreateNewCharacterByUser());
 
 					Open();
 				}
