@@ -24,7 +24,7 @@ public class GridPanel
     {
         GameObject gridPanelGo = new GameObject("gridPanel");
         gridPanelGo.transform.SetParent(parent, false);
-        gridPanelGo.layer = 5;
+        gridPanelGo.layer = (int)UnityLayers.UI;
 
         if (addPanel)
         {
@@ -36,7 +36,7 @@ public class GridPanel
 
         gameObject = new GameObject("grid");
         gameObject.transform.SetParent(gridPanelGo.transform, false);
-        gameObject.layer = 5;
+        gameObject.layer = (int)UnityLayers.UI;
 
         grid_ = gameObject.AddComponent<UIGrid>();
         grid_.cellWidth = width;

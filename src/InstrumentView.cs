@@ -59,7 +59,7 @@ public class InstrumentView : IDisposable
         model_.transform.localPosition = Vector3.zero;
         model_.transform.localRotation = Quaternion.identity;
         model_.transform.localScale = Vector3.one;
-        if (hand_) model_.layer = 9;
+        if (hand_) model_.layer = (int)UnityLayers.HandEnviroment;
     }
 
     public void Dispose()

@@ -58,7 +58,7 @@ namespace TelnoFen.Infrastructure {
                 // Clearing only depth lets this camera draw on top of the player camera's image,
                 // and depth 2 makes it render after the player camera's depth 1.
                 WeaponCamera.clearFlags = CameraClearFlags.Depth;
-                WeaponCamera.cullingMask = 512;
+                WeaponCamera.cullingMask = (int)UnityLayerFlags.HandEnviroment;
                 WeaponCamera.depth = 2;
                 WeaponCamera.nearClipPlane = 0.1f;
                 WeaponCamera.farClipPlane = 10f;

@@ -80,7 +80,7 @@ namespace TelnoFen.Infrastructure {
             GameObject go = new GameObject("Version label");
             UILabel label = go.AddComponent<UILabel>();
             go.transform.SetParent(UiRoot.BottomLeftContainer.transform, false);
-            go.layer = 5;
+            go.layer = (int)UnityLayers.UI;
             label.alignment = NGUIText.Alignment.Left;
             label.pivot = UIWidget.Pivot.BottomLeft;
             label.trueTypeFont = defaultFont;
