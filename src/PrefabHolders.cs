@@ -16,9 +16,7 @@ public enum PrefabHolders
     NGuiPrimitive,          // 3D объекты без света для UI.
     SplashScreen,           // Сплеш-скрин для света.
 
-    // Other names the code uses for the environment holders (cameras and voxel materials).
-    A = Enviroment,
-    A_Mobile = EnviromentMobile,
+    // Other names the code uses for the environment holders (cameras).
     Cameras = Enviroment,
     Mobile = EnviromentMobile
 }

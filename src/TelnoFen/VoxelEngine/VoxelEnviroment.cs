@@ -87,7 +87,7 @@ namespace TelnoFen.VoxelEngine {
             // InitVoxelManager reads.
             string atlasFullBundlePath = ContentMap.Atlases[6].GetFullBundlePath();
             textureBundleFile_ = filesManager_.AddLoadBundleTask(atlasFullBundlePath);
-            prefabsManager_.Load(CompileConstants.MOBILE? PrefabHolders.A_Mobile : PrefabHolders.A);
+            prefabsManager_.Load(CompileConstants.MOBILE? PrefabHolders.EnviromentMobile : PrefabHolders.Enviroment);
         }
 
         public override void Dispose() {
