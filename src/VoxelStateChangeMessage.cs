@@ -18,7 +18,7 @@ public class VoxelStateChangeMessage : MessageBase {
 	public override void Serialize(NetworkWriter writer) {
 		writer.WritePackedUInt32((uint)chunkIndex3D);
 		writer.WritePackedUInt32((uint)voxelIndex3D);
-		writer.WritePackedUInt32((uint)value);
+		writer.WritePackedUInt32(value);
 		writer.Write(slotName);
 		// The byte widens to a packed uint on write and is cast back to byte on read.
 		writer.WritePackedUInt32(rotation);

@@ -199,8 +199,7 @@ namespace TelnoFen.Network.Client
             // position carried by the event.
             var spawnPosition = e.IsDropFromPlayer ? place.position + place.forward * 3 : e.Position;
             var lootManager = voxelSandbox.VoxelInteraction.LootManager;
-            var lootCount = e.Count;
-            lootManager.SpawnLoot(e.ArticulId, spawnPosition, e.FromRef, null, lootCount, e.IsDropFromCraft, false);
+            lootManager.SpawnLoot(e.ArticulId, spawnPosition, e.FromRef, null, e.Count, e.IsDropFromCraft, false);
         }
 
         void GetCraftResult(object sender, CraftGetResultArgs e)
@@ -260,8 +259,8 @@ namespace TelnoFen.Network.Client
                     SlotModel slotModel;
                     // The take is sent to the server only when a panel or backpack slot accepted
                     // the item; otherwise nothing is reported.
-                    if (TryAddToPanelOrBackpack(e.loot.articulId, (int)loot.count, out slotModel))
-                        server_.SendTakeLootAndPutToSlot(loot.articulId, loot.Id, slotModel.name, (int)loot.count);
+                    if (TryAddToPanelOrBackpack(e.loot.articulId, loot.count, out slotModel))
+                        server_.SendTakeLootAndPutToSlot(loot.articulId, loot.Id, slotModel.name, loot.count);
                     break;
             }
         }
