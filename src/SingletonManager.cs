@@ -142,8 +142,7 @@ public class SingletonManager {
                 ? permanentSingletons
                 : currentSingletons;
 
-            Singleton r = collection.Add(t, singleton);
-            return r;
+            return collection.Add(t, singleton);
         }
 
         public static T Add<T>(bool permanent = false) where T : Singleton, new()

@@ -14,8 +14,7 @@ namespace MagicCraft.GameStates
 			GameStateType gameStateType = GameStateType.Enter;
 			if (CompileConstants.EDITOR)
 			{
-				int type = PlayerPrefs.GetInt("EditorSelectedGameStateTypeBeforeAuth", (int)gameStateType);
-				gameStateType = (GameStateType)type;
+				gameStateType = (GameStateType)PlayerPrefs.GetInt("EditorSelectedGameStateTypeBeforeAuth", (int)gameStateType);
 			}
 
 			GameStateSwitcher.LoadGameStateAsync(gameStateType);			

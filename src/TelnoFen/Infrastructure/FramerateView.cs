@@ -59,8 +59,7 @@ namespace TelnoFen.Infrastructure {
             if (timeleft <= 0.0)
             {
                 float fps = accum/frames;
-                string format = System.String.Format("{0:F2} FPS", fps);
-                text_.text = format;
+                text_.text = System.String.Format("{0:F2} FPS", fps);
 
                 // Below 10 is red, 10 up to 30 is yellow, and 30 or more is green.
                 if (fps < 10.0f)
