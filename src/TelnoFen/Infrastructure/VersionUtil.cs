@@ -12,15 +12,15 @@ namespace TelnoFen.Infrastructure
         /// </summary>
         public static bool Compare(string current, string required)
         {
-            string[] a = (current ?? string.Empty).Split('.');
-            string[] b = (required ?? string.Empty).Split('.');
+            string[] currentParts = (current ?? string.Empty).Split('.');
+            string[] requiredParts = (required ?? string.Empty).Split('.');
 
-            for (int i = 0; i < Math.Max(a.Length, b.Length); i++)
+            for (int i = 0; i < Math.Max(currentParts.Length, requiredParts.Length); i++)
             {
-                int x = i < a.Length ? Part(a[i]) : 0;
-                int y = i < b.Length ? Part(b[i]) : 0;
-                if (x != y)
-                    return x > y;
+                int currentPart = i < currentParts.Length ? Part(currentParts[i]) : 0;
+                int requiredPart = i < requiredParts.Length ? Part(requiredParts[i]) : 0;
+                if (currentPart != requiredPart)
+                    return currentPart > requiredPart;
             }
             return true;
         }
