@@ -22,7 +22,7 @@ public class UIPopupMessageBox : MonoBehaviour
 
     public void AddMessage(string text, Color color)
     {
-        var go = (GameObject)Object.Instantiate(messageTemplate.gameObject);
+        var go = Object.Instantiate(messageTemplate.gameObject);
         go.transform.SetParent(transform, false);
         go.SetActive(true);
 
