@@ -43,8 +43,7 @@ namespace UnityEngine
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			Vector3 v = WorldToViewportPoint(position);
-			return ViewportToScreenPoint(v);
+			return ViewportToScreenPoint(WorldToViewportPoint(position));
 		}
 
 		public Vector3 ViewportToScreenPoint(Vector3 position)

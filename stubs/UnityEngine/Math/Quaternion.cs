@@ -63,10 +63,9 @@ namespace UnityEngine
 		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			Quaternion r = new Quaternion(
+			return new Quaternion(
 				a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t,
-				a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t);
-			return r.normalized;
+				a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t).normalized;
 		}
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
