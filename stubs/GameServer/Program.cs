@@ -36,7 +36,7 @@ namespace GameServer
 				Environment.Exit(1);
 			}
 
-			var listener = Start(port, deployDir);
+			Start(port, deployDir);
 			Console.WriteLine("GameServer on http://127.0.0.1:{0}/ serving {1}", port, deployDir);
 			SharedIslandServer.Start(10002);
 			// The shared-island server's messages are handled in the engine's frames.
