@@ -17,7 +17,7 @@ namespace GameServer
 		/// </summary>
 		const int DEFAULT_SKIN = 5;
 		const string PVP_HOST = "127.0.0.1";
-		const int PVP_PORT = 10002;
+		internal const int PVP_PORT = 10002;
 
 		static Dictionary<string, object> Sync(Call call)
 		{

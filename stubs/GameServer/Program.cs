@@ -38,7 +38,7 @@ namespace GameServer
 
 			Start(port, deployDir);
 			Console.WriteLine("GameServer on http://127.0.0.1:{0}/ serving {1}", port, deployDir);
-			SharedIslandServer.Start(10002);
+			SharedIslandServer.Start(LuaApi.PVP_PORT);
 			// The shared-island server's messages are handled in the engine's frames.
 			while (true)
 			{
