@@ -24,9 +24,9 @@ namespace TelnoFen.MagicCraft.Network.Server
 
         public override void Dispose()
         {
-            // Handler 20000 is the initial data handler registered by the subclass; Client is null
+            // The SEND_INITIAL_DATA handler is the one registered by the subclass; Client is null
             // if Connect never ran.
-            Client.UnregisterHandler(20000);
+            Client.UnregisterHandler(ServerToClientMessageId.SEND_INITIAL_DATA);
             Log.Info("DisconnectFromServer");
             network.CurrentNetworkManager.ClientConnected -= HandleClientConnected;
             network.NetworkUpdate -= LocalNetworkUpdate;

@@ -30,14 +30,14 @@ namespace TelnoFen.MagicCraft.Network.Server
         /// </summary>
         private void HandleConnected(object sender, System.EventArgs e)
         {
-            this.Client.RegisterHandler(20001, this.HandleActorsCountChanged);
-            this.Client.RegisterHandler(20002, this.HandleSceneStatusChangedBase);
-            this.Client.RegisterHandler(20000, this.HandleInitialDataBase);
-            this.Client.RegisterHandler(20003, this.HangleError);
-            this.Client.RegisterHandler(20004, this.HandleSpawnLoot);
-            this.Client.RegisterHandler(20005, this.HandleDisconnected);
-            this.Client.RegisterHandler(20006, this.HandleActorLookChanged);
-            this.Client.RegisterHandler(20007, this.HandleAttackSucceed);
+            this.Client.RegisterHandler(ServerToClientMessageId.ACTORS_COUNT_CHANGED, this.HandleActorsCountChanged);
+            this.Client.RegisterHandler(ServerToClientMessageId.SCENE_STATUS_CHANGED, this.HandleSceneStatusChangedBase);
+            this.Client.RegisterHandler(ServerToClientMessageId.SEND_INITIAL_DATA, this.HandleInitialDataBase);
+            this.Client.RegisterHandler(ServerToClientMessageId.ERROR, this.HangleError);
+            this.Client.RegisterHandler(ServerToClientMessageId.SPAWN_LOOT, this.HandleSpawnLoot);
+            this.Client.RegisterHandler(ServerToClientMessageId.DISCONNECTED, this.HandleDisconnected);
+            this.Client.RegisterHandler(ServerToClientMessageId.ACTOR_LOOK_CHANGED, this.HandleActorLookChanged);
+            this.Client.RegisterHandler(ServerToClientMessageId.ATTACK_SUCCEED, this.HandleAttackSucceed);
         }
 
         internal override void SendReady()
@@ -47,14 +47,14 @@ namespace TelnoFen.MagicCraft.Network.Server
 
         public override void Dispose()
         {
-            this.Client.UnregisterHandler(20001);
-            this.Client.UnregisterHandler(20002);
-            this.Client.UnregisterHandler(20000);
-            this.Client.UnregisterHandler(20003);
-            this.Client.UnregisterHandler(20004);
-            this.Client.UnregisterHandler(20005);
-            this.Client.UnregisterHandler(20006);
-            this.Client.UnregisterHandler(20007);
+            this.Client.UnregisterHandler(ServerToClientMessageId.ACTORS_COUNT_CHANGED);
+            this.Client.UnregisterHandler(ServerToClientMessageId.SCENE_STATUS_CHANGED);
+            this.Client.UnregisterHandler(ServerToClientMessageId.SEND_INITIAL_DATA);
+            this.Client.UnregisterHandler(ServerToClientMessageId.ERROR);
+            this.Client.UnregisterHandler(ServerToClientMessageId.SPAWN_LOOT);
+            this.Client.UnregisterHandler(ServerToClientMessageId.DISCONNECTED);
+            this.Client.UnregisterHandler(ServerToClientMessageId.ACTOR_LOOK_CHANGED);
+            this.Client.UnregisterHandler(ServerToClientMessageId.ATTACK_SUCCEED);
 
             network.NetworkUpdate -= this.LocalNetworkUpdate;
             this.Connected -= this.HandleConnected;
