@@ -18,21 +18,21 @@ namespace TelnoFen.MagicCraft.Logic
         public static void InitSlots(Dictionary<char, List<SlotModel>> slots, bool creativeMode = false, bool useStorage = true) {
             // The storage list 's' is created only when useStorage is set. Otherwise SetSlot
             // silently ignores 's' codes and GetSlotByCode returns null for them.
-            char[] slotCodes = useStorage ? new char[] { 'b', 's', 'p' } : new char[] { 'b', 'p' };
+            char[] slotCodes = useStorage ? new char[] { SlotModel.BACKPACK, SlotModel.STORAGE, SlotModel.PANEL } : new char[] { SlotModel.BACKPACK, SlotModel.PANEL };
             for (int i = 0; i < slotCodes.Length; i++) {
                 char code = slotCodes[i];
                 int slotsCount = 0;
                 
                 switch (code) {
-                    case 'b':
+                    case SlotModel.BACKPACK:
                         // In creative mode the backpack gets one slot per known article, so the
                         // fill loop below never runs past the list.
                         slotsCount = creativeMode ? ContentMap.Artikuls.Count : ContentMap.ClientSettings.backpackSize;
                         break;
-                    case 's':
+                    case SlotModel.STORAGE:
                         slotsCount = ContentMap.ClientSettings.storageSize;
                         break;
-                    case 'p':                        
+                    case SlotModel.PANEL:                        
                         slotsCount = creativeMode ? 12 : ContentMap.ClientSettings.panelSize;
                         break;
                 }
@@ -50,7 +50,7 @@ namespace TelnoFen.MagicCraft.Logic
                     slotList.Add(slot);
                 }
                      
-                if (creativeMode && code == 'b') {
+                if (creativeMode && code == SlotModel.BACKPACK) {
                     int index = 0;
                     // Fills backpack slots with 999 of each article, in the dictionary's
                     // enumeration order.
