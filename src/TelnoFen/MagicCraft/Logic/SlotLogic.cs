@@ -84,9 +84,9 @@ namespace TelnoFen.MagicCraft.Logic
             // non-numeric suffix or an out-of-range index throws.
             char code = slotCode[0];
             string index = slotCode.Remove(0, 1);
-            int num = int.Parse(index);
+            int slotIndex = int.Parse(index);
             if (slotsDic.ContainsKey(code)) {
-                SlotModel slot = slotsDic[code][num];
+                SlotModel slot = slotsDic[code][slotIndex];
                 slot.artikul = artikul;
                 slot.count = count;
             }
@@ -100,7 +100,7 @@ namespace TelnoFen.MagicCraft.Logic
         /// gives 4 and Move. With slotB full, the swap rule applies instead.
         /// </summary>
         public static MoveSwapError CanMoveSwapSlot(SlotModel slotA, SlotModel slotB, int count, out int newCount) {
-            bool countLessSlot = slotA.count == count;
+            bool wholeStack = slotA.count == count;
             newCount = 0;
             if (count <= 0 || count > slotA.count || slotA.IsEmpty)
                 return MoveSwapError.Error;
@@ -111,14 +111,14 @@ namespace TelnoFen.MagicCraft.Logic
             }
 
             if (slotA.artikul != slotB.artikul)
-                return countLessSlot ? MoveSwapError.Swap : MoveSwapError.ErrorSwap;
+                return wholeStack ? MoveSwapError.Swap : MoveSwapError.ErrorSwap;
 
             int amountToStack = ContentMap.Artikuls[slotB.artikul].stack_size - slotB.count;
             newCount = amountToStack < count ? amountToStack : count;
             if (newCount > 0)
                 return MoveSwapError.Move;
 
-            return countLessSlot ? MoveSwapError.Swap : MoveSwapError.ErrorSwap;
+            return wholeStack ? MoveSwapError.Swap : MoveSwapError.ErrorSwap;
         }
 
         /// <summary>
@@ -204,11 +204,11 @@ namespace TelnoFen.MagicCraft.Logic
         public static SlotModel GetSlotByCode(Dictionary<char, List<SlotModel>> slotsDic, string slotCode) {
             char code = slotCode[0];
             string index = slotCode.Remove(0, 1);
-            int num = int.Parse(index);
-            List<SlotModel> slot;
-            if (slotsDic.TryGetValue(code, out slot)) {
-                foreach (var entry in slot) {
-                    if (entry.index == num) {
+            int slotIndex = int.Parse(index);
+            List<SlotModel> slotList;
+            if (slotsDic.TryGetValue(code, out slotList)) {
+                foreach (var entry in slotList) {
+                    if (entry.index == slotIndex) {
                         return entry;
                     }
                 }
