@@ -248,11 +248,11 @@ namespace TelnoFen.MagicCraft.Managers
         internal bool GetFirstNotEmptySlot(char slotCode, ushort artikul, out SlotModel slot)
         {
             // Returns the first slot in list order that holds this artikul with a positive count.
-            foreach (var variable in slots[slotCode])
+            foreach (var candidate in slots[slotCode])
             {
-                if (variable.artikul == artikul && variable.count > 0)
+                if (candidate.artikul == artikul && candidate.count > 0)
                 {
-                    slot = variable;
+                    slot = candidate;
                     return true;
                 }
             }
@@ -288,16 +288,16 @@ namespace TelnoFen.MagicCraft.Managers
                 return false;
             }
 
-            foreach (var variable in slots[slotCode])
+            foreach (var candidate in slots[slotCode])
             {
                 // The first pass fills an existing stack. With a stack size of 64, a slot holding
                 // 60 takes 4 more (64) but not 5 (65).
-                if (variable.artikul == artikul)
+                if (candidate.artikul == artikul)
                 {
-                    int remainderCount = variable.count + count;
+                    int remainderCount = candidate.count + count;
                     if (remainderCount <= stack_size)
                     {
-                        slot = variable;
+                        slot = candidate;
                         return true;
                     }      
                 }
@@ -305,11 +305,11 @@ namespace TelnoFen.MagicCraft.Managers
 
             // Only when no stack has room does the second pass take the first empty slot, one with
             // artikul 0.
-            foreach (var variable in slots[slotCode])
+            foreach (var candidate in slots[slotCode])
             {
-                if (variable.artikul == 0)
+                if (candidate.artikul == 0)
                 {
-                    slot = variable;
+                    slot = candidate;
                     return true;
                 }
             }
