@@ -102,20 +102,20 @@ namespace TelnoFen.MagicCraft.Managers
             // Example: a 3x3 grid holding article 5 at (1,0) and (1,1) gives "|1|2|5/5/". The same
             // shape anywhere in the grid produces the same string, and empty cells inside the box
             // add "_/".
-            string str = string.Format("|{0}|{1}|", 1 + maxX - minX, 1 + maxY - minY);
+            string pattern = string.Format("|{0}|{1}|", 1 + maxX - minX, 1 + maxY - minY);
             for (int y = minY; y <= maxY; y++) {
                 for (int x = minX; x <= maxX; x++) {
                     var item = craftSlots[y][x];
                     if (!item.IsEmpty) {
-                        str += string.Format("{0}/", item.artikul);
+                        pattern += string.Format("{0}/", item.artikul);
                         tempCraftItems_.Add(item);
                     } else {
-                        str += "_/";
+                        pattern += "_/";
                     }
                 }
             }
             // Recipe keys must be MD5 hashes of this exact pattern format.
-            var hash = Hashing.CreateMD5(str);
+            var hash = Hashing.CreateMD5(pattern);
             if (!craftManager.recipies.ContainsKey(hash)) {
                 SetCraftResult(null);
                 return;
