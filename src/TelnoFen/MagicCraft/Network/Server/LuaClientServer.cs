@@ -66,7 +66,7 @@ namespace TelnoFen.MagicCraft.Network.Server
         {
             // The queue is flushed as soon as it holds 25 commands; smaller batches wait for the
             // save timer or for Dispose.
-            if (commands_.voxelServerCommands.Count >= 25)
+            if (commands_.voxelServerCommands.Count >= LuaServerCommands.STACK_COUNT)
                 SendCommands();
         }
 
