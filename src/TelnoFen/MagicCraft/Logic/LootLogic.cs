@@ -13,9 +13,8 @@ namespace TelnoFen.MagicCraft.Logic
     public static class LootLogic
     {
         public static ushort GetLootArtikul(ushort voxelValue) {
-            VoxelsEntries entries = ContentMap.Voxels[voxelValue];
             // The drop id is narrowed to ushort, so the content value must fit that range.
-            return (ushort)entries.drop_artikul_id;
+            return (ushort)ContentMap.Voxels[voxelValue].drop_artikul_id;
         }
 
         public static PlayerLootItem[] LootToArray(Dictionary<int, PlayerLootItem> dic) {

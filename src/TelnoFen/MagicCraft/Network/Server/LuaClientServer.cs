@@ -93,10 +93,9 @@ namespace TelnoFen.MagicCraft.Network.Server
         public override void OnDataLoaded()
         {
             base.OnDataLoaded();
-            var timeToSaveInterval = ContentMap.ClientSettings.timeToSaveInterval;
             // Repeating timer that flushes the queue every timeToSaveInterval, so a small batch
             // never waits for the 25-command limit.
-            timer_ = new UnityTimer(timeToSaveInterval, true);
+            timer_ = new UnityTimer(ContentMap.ClientSettings.timeToSaveInterval, true);
             timer_.repeat = true;
 
             timer_.Completeted += HandleTimer;

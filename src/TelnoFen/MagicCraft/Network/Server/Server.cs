@@ -54,8 +54,7 @@ namespace TelnoFen.MagicCraft.Network.Server
         /// </summary>
         public override void OnDataLoaded()
         {
-            var pingTimeInterval = ContentMap.ClientSettings.pingTimeInterval;
-            luaClientService.InitPingTimer(pingTimeInterval);
+            luaClientService.InitPingTimer(ContentMap.ClientSettings.pingTimeInterval);
         }
 
         public override void Dispose()
