@@ -17,9 +17,7 @@ namespace TelnoFen.MagicCraft.Network {
         protected NetworkConductor() { }
 
         protected ConnectionConfig GetConfig() {
-            ConnectionConfig config = new ConnectionConfig();
-
-            return config;
+            return new ConnectionConfig();
         }
 
         public override void Init() {
