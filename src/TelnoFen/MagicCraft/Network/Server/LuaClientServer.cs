@@ -66,7 +66,7 @@ namespace TelnoFen.MagicCraft.Network.Server
         {
             // The queue is flushed as soon as it holds 25 commands; smaller batches wait for the
             // save timer or for Dispose.
-            if (commands_.voxelServerCommands.Count >= 25)
+            if (commands_.voxelServerCommands.Count >= LuaServerCommands.STACK_COUNT)
                 SendCommands();
         }
 
@@ -93,10 +93,9 @@ namespace TelnoFen.MagicCraft.Network.Server
         public override void OnDataLoaded()
         {
             base.OnDataLoaded();
-            var timeToSaveInterval = ContentMap.ClientSettings.timeToSaveInterval;
             // Repeating timer that flushes the queue every timeToSaveInterval, so a small batch
             // never waits for the 25-command limit.
-            timer_ = new UnityTimer(timeToSaveInterval, true);
+            timer_ = new UnityTimer(ContentMap.ClientSettings.timeToSaveInterval, true);
             timer_.repeat = true;
 
             timer_.Completeted += HandleTimer;
