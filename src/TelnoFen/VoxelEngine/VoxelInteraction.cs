@@ -5,6 +5,7 @@ using TelnoFen.MagicCraft.Actors;
 using TelnoFen.MagicCraft.Content;
 using TelnoFen.MagicCraft.GameStates;
 using TelnoFen.MagicCraft.Logic;
+using TelnoFen.MagicCraft.Managers;
 using TelnoFen.MagicCraft.Sound;
 using TelnoFen.VoxelEngine.VoxelEffects;
 using System;
@@ -218,8 +219,8 @@ namespace TelnoFen.VoxelEngine
                                 foreach (var artikul in ContentMap.Artikuls.Values)
                                 {
                                     // The first artikul whose voxel id matches, with a building id
-                                    // and type 2, decides the building; later matches are ignored.
-                                    if (artikul.voxel_id != 0 && artikul.voxel_id == hitVoxel.Voxel.Value && artikul.building_id != 0 && artikul.type_id == 2)
+                                    // and the building type, decides the building; later matches are ignored.
+                                    if (artikul.voxel_id != 0 && artikul.voxel_id == hitVoxel.Voxel.Value && artikul.building_id != 0 && artikul.type_id == ArtikulTypeId.Building)
                                     {
                                         hitVoxel.Update((ushort)artikul.id);
                                         this.InteractiveVoxelClicked(this,
@@ -282,7 +283,7 @@ namespace TelnoFen.VoxelEngine
                         else if (this.voxelManager_.BlockLogic.BuildVoxelLogic(freeVoxel, hitVoxel, buildArtikulID, sideIndex, this.cameraManager_.PlayerCamera.transform.position, point))
                         {
                             if (this.InteractiveVoxelAdded != null)
-                                if (artikul.building_id != 0 && artikul.type_id == 2)
+                                if (artikul.building_id != 0 && artikul.type_id == ArtikulTypeId.Building)
                                 {
                                     this.InteractiveVoxelAdded(this, new InteractiveVoxelArgs(freeVoxel.GlobalKey.ToPositionId(), artikul.building_id, freeVoxel.GlobalKey));
                                 }
